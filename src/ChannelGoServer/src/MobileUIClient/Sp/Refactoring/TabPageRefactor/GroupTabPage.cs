@@ -1,0 +1,34 @@
+using Imps.Client.Mobile.Common;
+using Imps.Client.Mobile.Contact;
+using Imps.Client.Mobile.Controls;
+using Imps.Client.Mobile.Controls.TreeViewEx;
+using Imps.Client.Mobile.Sp.ChatManage;
+using Imps.Client.Mobile.Util;
+using Imps.Client.Mobile.Utility;
+using System.Windows.Forms;
+using TabControlEx;
+using TreeViewEx;
+using Imps.Client.Mobile.Api.FetionApi.Wrap.Fetion2005Mobile.Mobile_Ex;
+using Imps.Client.Mobile.Api.FetionApi.Wrap.Fetion2005Mobile ;
+using Imps.Client.Mobile.Api.FetionApi.Wrap.Fetion2005;
+using Imps.Client.Mobile.Api.FetionApi.Wrap;
+using Imps.Client.Mobile.Api.FetionApi;
+
+
+
+namespace Imps.Client.Mobile.Sp.Refactoring.TabPageRefactor
+{
+  public class GroupTabPage : TabPageBase
+  {
+    public GroupTabPage() { }
+
+    public override TabControlEx.TabPage CreateTabPage(CreateTabPageFlag flag)
+    {
+      base.CreateTabPage(flag);
+      _tabPageEx.TipText = "群组的TabPage";
+      _tabPageEx.TabPageType = TabControlEx.TabPageType.GroupPage;
+      _tabPageEx.Controls.Add(TreeViewManager.GetGroupTreeView);
+      return _tabPageEx;
+    }
+  }
+}

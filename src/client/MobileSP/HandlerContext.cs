@@ -1,0 +1,3 @@
+namespace Imps.Client.Mobile.Sp.Refactoring
+{
+}

@@ -1,0 +1,10 @@
+namespace Imps.Client.Mobile.Sp.Refactoring
+{
+    public enum NewsInfoMenuType
+    {
+        Unknow,
+        NewsInfoCatalog,
+        NewsInfoTitle,
+        NewsInfoContent
+    }
+}

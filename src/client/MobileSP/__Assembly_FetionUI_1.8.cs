@@ -1,0 +1,10 @@
+using System.Collections;
+
+internal class AssemblyTables
+{
+	
+	internal static Hashtable FirstTable;
+	
+	internal static Hashtable SecondTable;
+	
+}
