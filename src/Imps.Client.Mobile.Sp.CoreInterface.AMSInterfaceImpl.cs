@@ -1,4 +1,5 @@
 using Imps.Client.Mobile.Utility;
+using Imps.Client.Mobile.Util;
 using Imps.Client.Mobile.Sp.Refactoring.NetCallBackRefactor;
 using Imps.Client.Mobile.Sp.CoreInterface;
 using Imps.Client.Mobile.Api;

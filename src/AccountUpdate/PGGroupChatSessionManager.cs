@@ -86,6 +86,7 @@ namespace Imps.Client.Mobile.Sp.Refactoring
                 ChattingSession pgSession = em.Value as ChattingSession;
                 if (pgSession._MessageInstance._IMSendManager.ID == callID.ToString())
                 {
+                    if (bDele)
                     _pgGroupSessionList.Remove(pgSession._Uri);
                     return pgSession;
                 }

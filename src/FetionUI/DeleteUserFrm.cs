@@ -5,6 +5,7 @@ using System.Windows.Forms;
 using Imps.Client.Mobile.Utility;
 using Imps.Client.Mobile.Util;
 using Imps.Client.Mobile.Sp.Refactoring;
+using StringTable = Imps.Client.Mobile.Utility.StringTable;
 
 namespace Imps.Client.Mobile.Sp
 {

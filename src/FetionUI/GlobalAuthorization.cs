@@ -4,6 +4,7 @@ using System.Windows.Forms;
 using Imps.Client.Mobile.Util;
 using Imps.Client.Mobile.Utility;
 using Imps.Client.Mobile.Sp.Refactoring;
+using StringTable = Imps.Client.Mobile.Utility.StringTable;
 
 namespace Imps.Client.Mobile.Sp
 {
@@ -72,6 +73,7 @@ namespace Imps.Client.Mobile.Sp
 		public void Assign(Authorization p_objAuthroization)
 		{
             this.Text = Imps.Client.Mobile.Utility.StringTable.StringTable.Windows_Form_Title + Imps.Client.Mobile.Utility.StringTable.StringTable.MainForm.miOwnerGlobalAuthorization ;
+			f = this.Text;
 			DisplayUI(p_objAuthroization);
 		}
 		

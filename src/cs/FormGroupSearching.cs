@@ -3,12 +3,12 @@ using System.ComponentModel;
 using System.Windows.Forms;
 using System.Drawing;
 using System.Runtime.InteropServices;
-using Sp.Widget;
-using Zenmevio.Client.Mobile.Sp.Refactoring;
-using Zenmevio.Client.Mobile.Util;
-using Zenmevio.Client.Mobile.Utility;
+using Imps.Client.Mobile.Sp.Refactoring;
+using Imps.Client.Mobile.Util;
+using Imps.Client.Mobile.Utility;
+using StringTable = Imps.Client.Mobile.Utility.StringTable;
 
-namespace Zenmevio.Client.Mobile.Sp
+namespace Imps.Client.Mobile.Sp
 {
     public class FormGroupSearching : frmScollingFormBase
     {
@@ -230,10 +230,10 @@ namespace Zenmevio.Client.Mobile.Sp
                 formSearchResult._sSearchCagetoryID = categoryID;
                 formSearchResult._sSearchTypeKeyWord = txtSearchByTypeKey.Text.Trim();
             }
-            Sp.Refactoring.ShowFormManager.AddShowedForm(formSearchResult);
+            ShowFormManager.AddShowedForm(formSearchResult);
             DialogResult dr = formSearchResult.ShowDialog();
-            Sp.Refactoring.ShowFormManager.CloseShowedForm(formSearchResult);
-            Sp.Refactoring.ShowFormManager.BringLastFormFront();
+            ShowFormManager.CloseShowedForm(formSearchResult);
+            ShowFormManager.BringLastFormFront();
             if (dr == DialogResult.Cancel)
             {
                 DialogResult = DialogResult.Cancel;

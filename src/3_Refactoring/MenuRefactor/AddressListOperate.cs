@@ -8,7 +8,6 @@ using Imps.Client.Mobile.Sp.Chatting;
 using Imps.Client.Mobile.Sp.ChatManage;
 using Imps.Client.Mobile.Sp.History;
 using Imps.Client.Mobile.Sp.Refactoring.TreeViewRefactor;
-using Imps.Client.Mobile.MainForm;
 using Imps.Client.Mobile.Controls;
 using Imps.Client.Mobile.Controls.ListControl;
 using Imps.Client.Mobile.Controls.TreeViewEx;

@@ -19,8 +19,8 @@ namespace Imps.Client.Mobile.Sp.Refactoring.MenuRefactor
 
         private void miCancelVoiceClip_Click(object sender, EventArgs e)
         {
-            ChatManager.RecordVoiceMessage(ChatFrmManager.GetChatFrmManagerInstance()._outputPanel);
             Imps.Client.Mobile.Utility.ToolsUtility.IsCancelRecord = true;
+            ChatManager.RecordVoiceMessage(ChatFrmManager.GetChatFrmManagerInstance()._outputPanel);
             ChatFrmManager.GetChatFrmManagerInstance()._outputPanel.tbInput.Focus();
         }
     }

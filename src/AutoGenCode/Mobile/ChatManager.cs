@@ -337,7 +337,7 @@ namespace Imps.Client.Mobile.Sp.Refactoring
 			{
 				op.StartRecord();
 				_brecord = true;
-                op.AddMessage(StringTable.MessageBox.InfoCaption, "录制语音消息中，按录音图标或“发送”菜单发送语音消息，按“取消”菜单取消语音消息。", String.Empty, MessageType.systemMessage);
+                op.AddMessage(StringTable.MessageBox.InfoCaption, "录制语音消息中，按录音图标或“发送”菜单发送语音消息，按“取消”菜单取消语音消息。", String.Empty, MessageType.SystemMessage);
                 MainFormControlManager.SetChatMenuRightBaseMenuItem(false);
                 ChatCommonMethod.SetSendMessageMenuItemProperty(MenuItemsControlManager.ChatSend, 312);
                 ChatPageButtonManager.SetInviteAddBuddyToMultiChatButton(op, 5, false);

@@ -11,7 +11,7 @@ namespace Imps.Client.Mobile.Sp
     /// <summary>
     /// 系统配置界面
     /// </summary>
-    public class ConfigureInfoForm : Imps.Client.Mobile.Sp.Refactoring.frmScollingFormBase
+    public class ConfigureInfoForm : frmScollingFormBase
     {
         #region variable
         private CheckBox ckbMsgSound;

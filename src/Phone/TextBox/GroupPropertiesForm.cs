@@ -1,4 +1,3 @@
-using Imps.Client.Mobile.Win32Api;
 using System;
 using System.Windows.Forms;
 using System.Drawing;
@@ -6,6 +5,7 @@ using Imps.Client.Mobile.Controls;
 using Imps.Client.Mobile.Utility;
 using Imps.Client.Mobile.Sp.Refactoring;
 using Imps.Client.IMCore;
+using StringTable = Imps.Client.Mobile.Utility.StringTable;
 
 namespace Imps.Client.Mobile.Sp
 {

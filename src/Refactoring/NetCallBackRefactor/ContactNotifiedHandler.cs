@@ -5,6 +5,7 @@ using Imps.Client.IMCore;
 using Imps.Client.Mobile.Sp.Chatting;
 using System.Threading;
 using System.Collections;
+using Imps.Client.Mobile.Sp.Refactoring.TreeViewRefactor;
 
 namespace Imps.Client.Mobile.Sp.Refactoring.NetCallBackRefactor
 {

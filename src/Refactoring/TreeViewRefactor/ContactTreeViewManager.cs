@@ -113,7 +113,7 @@ namespace Imps.Client.Mobile.Sp.Refactoring.TreeViewRefactor
 				}
 
 				if(MainFormControlManager.GetContactsTreeView.TreeNodes[i].Contact._Uri == ui.contact._Uri)
-					TreeNodesManager.DeleteBuddyNode(i);
+				{ TreeNodesManager.DeleteBuddyNode(i); continue; }
 
 				if(arrGroup.Contains(MainFormControlManager.GetContactsTreeView.TreeNodes[i].Contact._Uri))
 				{

@@ -35,7 +35,9 @@ namespace Imps.Client.Mobile.Sp.Refactoring.TreeViewRefactor
 			SetPGGroupMenuEnabled(true);
 			RefreshTreeView(MainFormControlManager.GetPGGroupTreeView);
 
+            MainFormControlManager.GetPGGroupTreeView.DrawCompleted -= new EventHandler(tvExPGGroupInfo_DrawCompleted);
             MainFormControlManager.GetPGGroupTreeView.DrawCompleted += new EventHandler(tvExPGGroupInfo_DrawCompleted);
+            MainFormControlManager.GetPGGroupTreeView.TreeeViewItemCountChanged -= new EventHandler(OnTreeViewItemCountChange);
             MainFormControlManager.GetPGGroupTreeView.TreeeViewItemCountChanged += new EventHandler(OnTreeViewItemCountChange);
 		}
 

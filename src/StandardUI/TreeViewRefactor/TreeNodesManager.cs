@@ -790,7 +790,7 @@ namespace Imps.Client.Mobile.Sp.Refactoring.TreeViewRefactor
                 PGGroup localGroup = PGGroupManager._PGGroup.GetPGGroup(pgGroup.Uri);
                 if (localGroup == null)
                 {
-                    return;
+                    continue;
                 }
                 if (pgGroup.Name != null)
                 {
@@ -819,7 +819,7 @@ namespace Imps.Client.Mobile.Sp.Refactoring.TreeViewRefactor
                     localGroup.MemberOnlineCount = pgGroup.MemberOnlineCount;
                     localGroup.CurrentMemberCount = pgGroup.CurrentMemberCount;
                 }
-                UpdateGroupTreeNodeInfoByPGGroupInfo(pgGroup);
+                UpdateGroupTreeNodeInfoByPGGroupInfo(localGroup);
             }
             tvGroupInfo.Refresh();
         }

@@ -397,7 +397,6 @@ namespace Imps.Client.Mobile.Sp
             LoadMainForm();
             this.tabControl2.tbKeyDeal.Focus();
             ToolsUtility.TreeView = this.tvExContactInfo;
-            ProgramManager.CheckLoginStatus();
             this.tabControl2.tbKeyDeal.Focus();
         }
         #endregion

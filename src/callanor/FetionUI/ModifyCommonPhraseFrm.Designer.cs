@@ -166,7 +166,7 @@ namespace Imps.Client.Mobile.Sp
                 MessageBox.Show(string.Format(StringTable.CommonClass.Phrase_Max_Length_String, 256), StringTable.CommonClass.Warn_Caption);
                 return false;
             }
-            else if (_phraseList.Contains(txtPhrase.Text.Replace("\r\n", "")))
+            else if (txtPhrase.Text.Replace("\r\n", "") != _commonPhrase && _phraseList.Contains(txtPhrase.Text.Replace("\r\n", "")))
             {
                 MessageBox.Show(StringTable.CommonClass.Phrase_Is_Already_String, StringTable.CommonClass.Warn_Caption);
                 return false;

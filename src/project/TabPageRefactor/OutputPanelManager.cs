@@ -142,7 +142,6 @@ namespace Imps.Client.Mobile.Sp.Refactoring.TabPageRefactor
 						//已通知，右击菜单
 					else if(msgItem.TransferStatus == TransmissionStatus.None)//传输中右击菜单换成取消菜单
 					{ 
-						msgItem.TransferStatus = TransmissionStatus.Cancel; 
 						_ContactMenuExManager.InitDownloadContectMenu2(msgItem, fileDownloadStatus.Cancel);
 					}
 				}
@@ -217,7 +216,7 @@ namespace Imps.Client.Mobile.Sp.Refactoring.TabPageRefactor
 				if (c != null)
 				{
 					if (c._friendsType == FriendsType.MobileBuddy)
-						GetMobileBuddyTipMessage(c.GetNickName);
+						return GetMobileBuddyTipMessage(c.GetNickName);
 					else
 					{
 						if (c._friendsType == FriendsType.Stranger)

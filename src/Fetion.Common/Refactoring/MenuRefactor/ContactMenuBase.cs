@@ -7,6 +7,7 @@ using Imps.Client.Mobile.Sp.Refactoring.TreeViewRefactor;
 using Imps.Client.Mobile.Utility;
 using Imps.Client.Mobile.Utility.GraphicManager;
 using Imps.Client.Mobile.Utility.StringTable;
+using StringTable = Imps.Client.Mobile.Utility.StringTable;
 using Imps.Client.IMCore;
 using Imps.Client.Mobile.Api.Proc;
 using Imps.Client.Mobile.Poom;

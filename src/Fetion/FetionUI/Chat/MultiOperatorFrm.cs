@@ -377,7 +377,7 @@ namespace Imps.Client.Mobile.Sp.ChatManage
 		{
 			if (ui.contact._parentContactListId != "")
 			{
-				string[] uris = CommonUtil.MobileString.ParseUri(ui.contact._parentContactListId, ' ');
+				string[] uris = MobileString.ParseUri(ui.contact._parentContactListId, ' ');
 				foreach (string uriString in uris)
 				{
 					foreach (TreeNode node in this.tvMultiOperator.Nodes)

@@ -15,6 +15,7 @@ using Imps.Client.Mobile.Controls;
 using Imps.Client.Mobile.Controls.OutputPanel;
 using Imps.Client.Mobile.Controls.InputPanel.GoogleInput;
 using Imps.Client.Mobile.Utility.StringTable;
+using StringTable = Imps.Client.Mobile.Utility.StringTable;
 
 
 namespace Imps.Client.Mobile.Sp.History
@@ -111,6 +112,7 @@ namespace Imps.Client.Mobile.Sp.History
             _isCanSendMsg = isCanSendMsg;
 
             this.Text = StringTable.HistoryText.History_Message_Title_Text;
+            _default_Title_Text = this.Text;
             
             //解析文件信息
             if (_type == SaveMessageType.SYSTEM)
@@ -843,7 +845,7 @@ namespace Imps.Client.Mobile.Sp.History
                     //重设置位置信息
                     _fsSysMsg.Seek(_lSysMsgFileOffset--, SeekOrigin.Begin);
                     if (_fsSysMsg.Read(bInfo, 0, 1) <= 0)                        
-                        return;
+                        break;
 
                     alInfo.Insert(0, bInfo[0]);
                     byte[] bInfoAr = (byte[])alInfo.ToArray(typeof(byte));
@@ -915,7 +917,7 @@ namespace Imps.Client.Mobile.Sp.History
                     //重设置位置信息
                     _fsSysMsg.Seek(_lSysMsgPrevFileOffset++, SeekOrigin.Begin);
                     if (_fsSysMsg.Read(bInfo, 0, 1) <= 0)
-                        return;
+                        break;
 
                     alInfo.Add(bInfo[0]);
                     byte[] bInfoAr = (byte[])alInfo.ToArray(typeof(byte));

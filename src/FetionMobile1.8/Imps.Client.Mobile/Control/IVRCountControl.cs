@@ -36,15 +36,15 @@ namespace Imps.Client.Mobile.Sp.Refactoring
 			{
 				isExcess = false;
 				_ivrCountingList = new ArrayList();
-				StartCounting();
 				AddIVR();
+				StartCounting();
 			}
 			//如果用户用每分钟发送语音的话，超过了三条被禁止发送
 			else if (_ivrCountingList.Count == 0) 
 			{
 				isExcess = false;
-				StartCounting();
 				AddIVR();
+				StartCounting();
 			}
 			else if (_ivrCountingList.Count < 3) 
 			{

@@ -196,7 +196,7 @@ namespace Imps.Client.Mobile.Sp.Refactoring.MenuRefactor
                 ChatFrmManager.GetChatFrmManagerInstance().SetLabelTipMessage(StringTable.Send_Sms_To_Buddy_Text);
                 ChatFrmManager.GetChatFrmManagerInstance()._outputPanel.tbInput.MaxLength = Common.GetSendSmsMaxLength();
             }
-            ChatPageButtonManager.CheckupInviteAddBuddyMultiChat(ChatFrmManager.GetChatFrmManagerInstance()._outputPanel, session, MultiChatOptionMode.SMS);
+            ChatPageButtonManager.CheckupInviteAddBuddyMultiChat(ChatFrmManager.GetChatFrmManagerInstance()._outputPanel, session, 5);
         }
 
         private void miChatOptionHistory_Click(object sender, EventArgs e)

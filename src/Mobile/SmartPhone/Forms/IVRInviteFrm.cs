@@ -14,7 +14,6 @@ using Imps.Client.Mobile.Sp.Refactoring;
 using Imps.Client.Mobile.Utility.StringTable;
 using Imps.Client.Mobile.Sp.Framework.CustomExControls;
 using Imps.Client.Mobile.Sp.Framework;
-using Imps.Client.Mobile.Sp.FormBase;
 using Imps.Client.Mobile.Sp.Framework.Net;
 #endregion
 namespace Imps.Client.Mobile.Sp

@@ -2,7 +2,7 @@ using Imps.Client.Mobile.Sp.CoreInterface.AmsLoginOffPackage;
 using Imps.Client.Mobile.Sp.CoreInterface.AmsInterfaceEnum;
 using Imps.Client.Mobile.CustomControls;
 
-namespace Imps.Client.Mobile.Sp.CoreInterface.LoginInfo
+namespace Imps.Client.Mobile.Sp.LoginInfo
 {
     public class LoginInfoInstance
     {

@@ -10,6 +10,7 @@ using Imps.Client.Mobile.Utility.Status;
 using Imps.Client.UI.Utility.History;
 using Imps.Client.IMCore;
 using System.Windows.Forms;
+using StringTable = Imps.Client.Mobile.Utility.StringTable;
 namespace Imps.Client.Mobile.Sp.History
 {
     public class MessageHistoryTreeViewManager

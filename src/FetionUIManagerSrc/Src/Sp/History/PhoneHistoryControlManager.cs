@@ -6,6 +6,7 @@ using Imps.Client.Mobile.Api.PhoneLog;
 using Imps.Client.Mobile.Controls.ListControl;
 using Imps.Client.Mobile.Utility;
 using Imps.Client.Mobile.Utility.Status;
+using StringTable = Imps.Client.Mobile.Utility.StringTable;
 
 namespace Imps.Client.Mobile.Sp.History
 {
@@ -49,7 +50,7 @@ namespace Imps.Client.Mobile.Sp.History
                         _callHistory.ListControlItems.Add(CreateCallHistoryItem(entry));
                     else if (type == CalledType.accepted && entry.iom == CallLogEntry.enumIOM.InCall && entry.Connected)
                         _callHistory.ListControlItems.Add(CreateCallHistoryItem(entry));
-                    else if (type == CalledType.callOut && entry.iom == CallLogEntry.enumIOM.OutCall)
+                    else if (type == CalledType.called && entry.iom == CallLogEntry.enumIOM.OutCall)
                         _callHistory.ListControlItems.Add(CreateCallHistoryItem(entry));
                     else if (type == CalledType.unAccepted && entry.iom == CallLogEntry.enumIOM.MissedCall)
                         _callHistory.ListControlItems.Add(CreateCallHistoryItem(entry));

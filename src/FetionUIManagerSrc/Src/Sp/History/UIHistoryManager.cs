@@ -10,7 +10,9 @@ using Imps.Client.Mobile.Util;
 using Imps.Client.Mobile.Utility;
 using Imps.Client.Mobile.Utility.Status;
 using TabControlEx;
+using TabPage = TabControlEx.TabPage;
 using Imps.Client.UI.Utility.History;
+using StringTable = Imps.Client.Mobile.Utility.StringTable;
 
 namespace Imps.Client.Mobile.Sp.History
 {

@@ -15,6 +15,7 @@ using Imps.Client.Mobile.Util;
 using Imps.Client.IMCore;
 using Imps.Client.Mobile.Sp.ContactManage;
 using Imps.Client.Mobile.Utility.StringTable;
+using StringTable = Imps.Client.Mobile.Utility.StringTable;
 using Imps.Client.Mobile.AutoUpdater.Common;
 using Imps.Client.Mobile.Utility.FolderBrowser;
 using Imps.Client.Mobile.Sp.ChatManage;

@@ -253,7 +253,9 @@ namespace Imps.Client.Mobile.Sp.ChatManage
                     g1.Dispose();
                     g1 = null;
                     BitmapFile.SaveToFile(b1, this.SelectPortraitPath, 16);
-                    File.Delete(tmpSelectPortraitPath);
+                    bp.Dispose();
+                    if (tmpSelectPortraitPath.StartsWith(ToolsUtility.CustPortrait))
+                        File.Delete(tmpSelectPortraitPath);
                     this.PortraitChange = true;
                     this.DialogResult = DialogResult.OK;
                     return;
@@ -481,7 +483,7 @@ namespace Imps.Client.Mobile.Sp.ChatManage
                     }
 
                     this.SelectPortraitPath = filename;
-                    if (this.SelectPortraitPath.ToUpper() != this.FromPortraitPath)
+                    if (this.SelectPortraitPath.ToUpper() != this.FromPortraitPath.ToUpper())
                     {
                         this.pbFace.Image = new Bitmap(this.SelectPortraitPath);
                         if (this.SelectPortraitPath != (ToolsUtility.CustPortrait + fileinfo.Name))
@@ -552,7 +554,7 @@ namespace Imps.Client.Mobile.Sp.ChatManage
                     }
                     this.SelectPortraitPath = filename;
                     
-                    if (this.SelectPortraitPath.ToUpper() != this.FromPortraitPath)
+                    if (this.SelectPortraitPath.ToUpper() != this.FromPortraitPath.ToUpper())
                     {
                         this.pbFace.Image = new Bitmap(this.SelectPortraitPath);
                         if (this.SelectPortraitPath != (ToolsUtility.CustPortrait + fileinfo.Name))//如果选择的不是图片，复制就会出错

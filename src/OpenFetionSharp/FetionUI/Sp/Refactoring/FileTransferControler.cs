@@ -5,6 +5,7 @@ using Imps.Client.Mobile.Utility;
 using Imps.Client.IMCore;
 using Imps.Client.Mobile.Sp.ChatManage;
 using System.IO;
+using StringTable = Imps.Client.Mobile.Utility.StringTable;
 
 namespace Imps.Client.Mobile.Sp.Refactoring
 {

@@ -8,6 +8,7 @@ using Imps.Client.Mobile.Sp.Avatar;
 using Net.Sipc;
 using Imps.Client.Mobile.Sp.Refactoring.OutputPanelInterface;
 using Imps.Client.Net.Mcp;
+using StringTable = Imps.Client.Mobile.Utility.StringTable;
 
 namespace Imps.Client.Mobile.Sp.Refactoring.NetCallBackRefactor
 {

@@ -181,6 +181,8 @@ namespace Imps.Client.Mobile.Sp.Refactoring.MenuRefactor
                             messageHistoryTreeView.RemoveTreeNode(oldSelectNode);
                         }
                     }
+                    ShowFormManager.CloseShowedForm(frm);
+                    CommonLogicLayerMethod.DisposeFormNotSetFocus(frm);
                 }
                 else
                 {

@@ -3,6 +3,7 @@ using System.Windows.Forms;
 using Imps.Client.Mobile.Poom;
 using Imps.Client.Mobile.Util;
 using Imps.Client.Mobile.Utility;
+using StringTable = Imps.Client.Mobile.Utility.StringTable;
 
 namespace Imps.Client.Mobile.Sp.Refactoring.MenuRefactor
 {

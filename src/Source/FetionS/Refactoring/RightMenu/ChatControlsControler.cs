@@ -286,7 +286,7 @@ namespace Imps.Client.Mobile.Sp.Refactoring.MenuRefactor
             else
             {
                 UserInfo userinfo = ContactsManager.GetUserDetailsByUri(tag.Uri);
-                if (userinfo.contact._relation_status == RelationStatus.OK || userinfo.contact._relation_status == RelationStatus.ClosePhone)
+                if (userinfo != null && userinfo.contact != null && (userinfo.contact._relation_status == RelationStatus.OK || userinfo.contact._relation_status == RelationStatus.ClosePhone))
                 {
                     //用户已经是好友了 
                     miChatOptionAddBuddy.Enabled = false;

@@ -186,7 +186,7 @@ namespace Imps.Client.Mobile.Sp.Refactoring.MenuRefactor
             if (c != null && c._Uri != null && c._Uri.Length > 0)
             {
                 UserInfo info = ContactsManager.GetUserDetailsByUri(c._Uri);
-                if (info.provsioning == RelationStatus.ClosePhone)
+                if (info != null && info.provsioning == RelationStatus.ClosePhone)
                 {
                     //如果已经退订
                     System.Windows.Forms.MessageBox.Show(string.Format("{0}此用户已经退订服务", c.GetNickName), StringTable.StringTable.MessageBox.InfoCaption);
@@ -227,7 +227,7 @@ namespace Imps.Client.Mobile.Sp.Refactoring.MenuRefactor
             {
                 if (mi.Text == StringTable.StringTable.LeftMenu.AddBlackList)
                 {
-                    if (int.Parse(ToolsUtility._systemConfig.Parameters.max_blacklist) < IMCore.ContactManager._Contacts.BlockCount)
+                    if (int.Parse(ToolsUtility._systemConfig.Parameters.max_blacklist) <= IMCore.ContactManager._Contacts.BlockCount)
                     {
                         System.Windows.Forms.MessageBox.Show(StringTable.FileTransferText.Max_Black_List_Text);
                         return;

@@ -6,16 +6,15 @@ using System.Collections;
 using System.ComponentModel;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
-using SmartPhoneUtil;
-using Zenmevio.Client.Mobile.Controls.ListControl;
-using Zenmevio.Client.IMCore;
-using Zenmevio.Client.Mobile.Utility;
-using Zenmevio.Client.Mobile.Utility.StringTable;
-using Zenmevio.Client.Mobile.Util;
+using Imps.Client.Mobile.Controls.ListControl;
+using Imps.Client.IMCore;
+using Imps.Client.Mobile.Utility;
+using Imps.Client.Mobile.Utility.StringTable;
+using Imps.Client.Mobile.Util;
 
 #endregion
 
-namespace Zenmevio.Client.Mobile.Sp
+namespace Imps.Client.Mobile.Sp
 {
     /// <summary>
     /// 条件查找窗口

@@ -477,7 +477,7 @@ namespace Imps.Client.Mobile.Sp
             }
             foreach (DictionaryEntry l_address in _addressListPhoneColl)
             {
-                return ContactsManager.IsFetionBuddyByPhoneNumber(l_address.Value as string);
+                if (ContactsManager.IsFetionBuddyByPhoneNumber(l_address.Value as string)) return true;
             }
             return false;
         }

@@ -1,5 +1,4 @@
 using System;
-using System.Data;
 using System.Threading;
 using System.Windows.Forms;
 
@@ -151,11 +150,11 @@ namespace Imps.Client.Mobile.Sp
         public static bool Login()
         {
             NewLoginfrm _objLoginfrm = new NewLoginfrm();
-            Refactoring.ShowFormManager.AddShowedForm(_objLoginfrm);
+            ShowFormManager.AddShowedForm(_objLoginfrm);
             DialogResult _objDialogResult = _objLoginfrm.ShowDialog();
             if (_objDialogResult == DialogResult.OK)
             {
-                Refactoring.ShowFormManager.CloseShowedForm(_objLoginfrm);
+                ShowFormManager.CloseShowedForm(_objLoginfrm);
                 Common._loginStatu = LoginModel.TcpLogin;
 
                 CommonLogicLayerMethod.DisposeFormNotSetFocus(_objLoginfrm);
@@ -163,7 +162,7 @@ namespace Imps.Client.Mobile.Sp
             }
             else
             {
-                Refactoring.ShowFormManager.CloseShowedForm(_objLoginfrm);
+                ShowFormManager.CloseShowedForm(_objLoginfrm);
                 Common._MyLoginStatus = _objLoginfrm.MyLoginStatu;
                 CommonLogicLayerMethod.DisposeFormNotSetFocus(_objLoginfrm);
                 return false;

@@ -213,10 +213,16 @@ namespace Imps.Client.Mobile.Sp
             {
                 try
                 {
-                        new Common().CopyUserInfo(this._objUserInfoList[lvResult.SelectedIndices[0]], p_objUserInfo);
+                    string uri = this.lvResult.Items[this.lvResult.SelectedIndices[0]].SubItems[4].Text;
+                    UserInfo selected = null;
+                    for (int i = 0; this._objUserInfoList != null && i < this._objUserInfoList.Length; i++)
+                        if (this._objUserInfoList[i].contact._Uri.Trim().ToUpper() == uri.Trim().ToUpper())
+                            selected = this._objUserInfoList[i];
+                    if (selected == null) return;
+                        new Common().CopyUserInfo(selected, p_objUserInfo);
 
                     _viewBuddyInfoFrm.AsyncUpdate(
-                        this._objUserInfoList[lvResult.SelectedIndices[0]]);
+                        selected);
                 }
                 catch { }
             }

@@ -8,7 +8,6 @@ using Imps.Client.Mobile.Resources.Language;
 using Imps.Client.Mobile.Sp.ChatManage;
 using Imps.Client.Mobile.Controls;
 using Imps.Client.Mobile.Controls.ListControl;
-using Imps.Client.Mobile.Contact;
 using Imps.Client.Mobile.Controls.ListBoxEx;
 using Imps.Client.Mobile.Api.FetionApi.Wrap.Fetion2005Mobile.Mobile_Ex;
 using Imps.Client.Mobile.Api.FetionApi.Wrap.Fetion2005Mobile;
@@ -16,10 +15,10 @@ using Imps.Client.Mobile.Api.FetionApi.Wrap.Fetion2005;
 using Imps.Client.Mobile.Api.FetionApi.Wrap;
 using Imps.Client.Mobile.Api.FetionApi;
 using Imps.Client.TabPageRefactor;
-using Imps.Client.Mobile.Common;
 using Imps.Client.Mobile.Api.Proc;
 using Imps.Client.Mobile.Util;
 using Imps.Client.Mobile.Utility;
+using StringTable = Imps.Client.Mobile.Utility.StringTable;
 
 namespace Imps.Client.Mobile.Sp.Refactoring.TabPageRefactor
 {
@@ -133,8 +132,8 @@ namespace Imps.Client.Mobile.Sp.Refactoring.TabPageRefactor
                 FileTransferControler.GetFileTransferContrler().SyncMessageHistoryInfoByOpMessageItemId
                     (ChatFrmManager.GetChatFrmManagerInstance()._chattingContact, item.ID, TransmissionStatus.Waiting, null);
 
-            }
             CommonManager.AddPlayVoiceClip(ChatFrmManager.GetChatFrmManagerInstance()._chattingContact._Uri, item.ID.ToString());
+            }
         }
 
         private void saveVoiceClip_Click(object sender, EventArgs e)
@@ -338,7 +337,7 @@ namespace Imps.Client.Mobile.Sp.Refactoring.TabPageRefactor
         {
             ContextMenu contextMenu = new ContextMenu();
             int itemCount;
-            if (status == fileDownloadStatus.Waiting)
+            if (status == fileDownloadStatus.Notified)
             {
                 MenuFileTransferContextItemEx accept = new MenuFileTransferContextItemEx();
                 accept.Text = StringTable.FileTransferText.Download_Accept_Text;

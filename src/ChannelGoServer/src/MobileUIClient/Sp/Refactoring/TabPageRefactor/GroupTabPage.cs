@@ -1,5 +1,3 @@
-using Imps.Client.Mobile.Common;
-using Imps.Client.Mobile.Contact;
 using Imps.Client.Mobile.Controls;
 using Imps.Client.Mobile.Controls.TreeViewEx;
 using Imps.Client.Mobile.Sp.ChatManage;
@@ -7,7 +5,6 @@ using Imps.Client.Mobile.Util;
 using Imps.Client.Mobile.Utility;
 using System.Windows.Forms;
 using TabControlEx;
-using TreeViewEx;
 using Imps.Client.Mobile.Api.FetionApi.Wrap.Fetion2005Mobile.Mobile_Ex;
 using Imps.Client.Mobile.Api.FetionApi.Wrap.Fetion2005Mobile ;
 using Imps.Client.Mobile.Api.FetionApi.Wrap.Fetion2005;

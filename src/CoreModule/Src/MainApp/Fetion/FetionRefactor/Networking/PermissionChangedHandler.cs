@@ -38,7 +38,7 @@ namespace Imps.Client.Mobile.Sp.Refactoring.NetCallBackRefactor
         {
             frmGlobalAuthorization frm = ShowFormManager.CheckUpShowedForm(frmGlobalAuthorization.GetKeyToString()) as frmGlobalAuthorization;
             if (frm != null)
-                frm.DisplayUI(p_p_imPermissionEventArgs.authInfo[0]);
+                frm.Assign(p_p_imPermissionEventArgs.authInfo[0]);
         }
 
         private void PersonalAuthorization(IMCore.IMPermissionEventArgs p_imPermissionEventArgs)

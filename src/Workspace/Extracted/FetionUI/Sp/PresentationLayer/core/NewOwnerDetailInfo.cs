@@ -496,11 +496,11 @@ namespace Imps.Client.Mobile.Sp
         {
             if (IMCore.AccountsManager._MyUserInfoConfig.userInfo.primary_email != null && IMCore.AccountsManager._MyUserInfoConfig.userInfo.primary_email != "")
             {
-                if (IMCore.AccountsManager._MyUserInfoConfig.userInfo.primary_email == IMCore.AccountsManager._MyUserInfoConfig.userInfo.personal_email)
+                if (IMCore.AccountsManager._MyUserInfoConfig.userInfo.primary_email == "1" || IMCore.AccountsManager._MyUserInfoConfig.userInfo.primary_email == IMCore.AccountsManager._MyUserInfoConfig.userInfo.personal_email)
                     cmbDefaultMail.SelectedItem = StringTable.StringTable.CommonClass.ExtendInfo_Personal_Email;
-                else if (IMCore.AccountsManager._MyUserInfoConfig.userInfo.primary_email == IMCore.AccountsManager._MyUserInfoConfig.userInfo.work_email)
+                else if (IMCore.AccountsManager._MyUserInfoConfig.userInfo.primary_email == "2" || IMCore.AccountsManager._MyUserInfoConfig.userInfo.primary_email == IMCore.AccountsManager._MyUserInfoConfig.userInfo.work_email)
                     cmbDefaultMail.SelectedItem = StringTable.StringTable.CommonClass.ExtendInfo_Work_Email;
-                else if (IMCore.AccountsManager._MyUserInfoConfig.userInfo.primary_email == IMCore.AccountsManager._MyUserInfoConfig.userInfo.other_email)
+                else if (IMCore.AccountsManager._MyUserInfoConfig.userInfo.primary_email == "3" || IMCore.AccountsManager._MyUserInfoConfig.userInfo.primary_email == IMCore.AccountsManager._MyUserInfoConfig.userInfo.other_email)
                     cmbDefaultMail.SelectedItem = StringTable.StringTable.CommonClass.ExtendInfo_Other_Email;
                 else
                     cmbDefaultMail.SelectedItem = StringTable.StringTable.CommonClass.ExtendInfo_Personal_Email;
@@ -528,7 +528,7 @@ namespace Imps.Client.Mobile.Sp
             {
                 string sBirthday = IMCore.AccountsManager._MyUserInfoConfig.userInfo.BirthDate;
                 string[] items = sBirthday.Split('-');
-                if (items.Length != 0)
+                if (items.Length >= 3 && items[2].Length >= 2)
                 {
                     this.txtYear.Text = items[0];
                     this.txtMonth.Text = items[1];

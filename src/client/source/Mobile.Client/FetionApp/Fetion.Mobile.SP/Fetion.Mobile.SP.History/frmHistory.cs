@@ -7,6 +7,7 @@ using System.Collections.Specialized;
 using System.Drawing;
 using System.Windows.Forms;
 using TabControlEx;
+using TabControl = TabControlEx.TabControl;
 namespace Imps.Client.Mobile.Sp.History
 {
 	public class frmHistory : FormEx

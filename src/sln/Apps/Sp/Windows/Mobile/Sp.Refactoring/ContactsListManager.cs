@@ -4,6 +4,7 @@ using Imps.Client.Mobile.ControlsEx;
 using Imps.Client.Mobile.Controls;
 using Imps.Client.Mobile.Utility;
 using Imps.Client.Mobile.Utility.StringTable;
+using StringTable = Imps.Client.Mobile.Utility.StringTable;
 using Imps.Client.Mobile.Sp.Refactoring.MenuRefactor;
 using System.Drawing;
 

@@ -123,7 +123,6 @@ namespace Imps.Client.Mobile.Sp.Refactoring.NetCallBackRefactor
 
             //username
             string username = p_imMessageEventArgs.endpoints;
-            string userId = username.Substring(0, username.IndexOf("@"));
             //文件夹
             string DirFile = "\\My Documents\\Fetion\\SystemMsg";
             string msgFileName = "systemmessage.txt";
@@ -243,7 +242,7 @@ namespace Imps.Client.Mobile.Sp.Refactoring.NetCallBackRefactor
 
         private void IVRInviteVoice(IMMessengerEventArgs p_imMessageEventArgs)
         {
-            if (p_imMessageEventArgs.endpoints == "" || p_imMessageEventArgs == null) return;
+            if (p_imMessageEventArgs == null || p_imMessageEventArgs.endpoints == "") return;
             IVRInviteFrm ivrInviteFrm = ShowFormManager.CheckUpShowedForm(IVRInviteFrm.GetKeyToString()) as IVRInviteFrm;
             bool showFrmStatu = true;
             if (ivrInviteFrm == null)
@@ -467,6 +466,7 @@ namespace Imps.Client.Mobile.Sp.Refactoring.NetCallBackRefactor
                         {
                             //群消息
                             contact = PGGroupChatSessionManager.GetPGGroupSession(p_imMessageEventArgs.sPGGroupUrl,true);
+                            if (contact != null)
                             contact._NickName = PGGroupsManager.GetGroupName(p_imMessageEventArgs.sPGGroupUrl);
                         }
                 else
