@@ -11,12 +11,10 @@ using Imps.Client.Mobile.Sp.Refactoring.TreeViewRefactor;
 using Imps.Client.Mobile.FormUtility;
 using Imps.Client.Mobile.Sp.Refactoring.SmsModelRefactor;
 using Imps.Client.Mobile.Sp.Chatting;
-using Imps.Client.Mobile.Cpp.Wrap;
 using Imps.Client.Mobile.Sp.Managers;
 using Microsoft.WindowsCE.Forms;
 using Imps.Client.Mobile.Util;
 using Imps.Client.Mobile.Util.CommonUtil;
-using Imps.Client.Mobile.Sp.ImGroups;
 using ListControl = Imps.Client.Mobile.Controls.ListControl;
 
 namespace Imps.Client.Mobile.Sp.Refactoring

@@ -8,10 +8,7 @@ using Imps.Client.Mobile.Sp.Refactoring.TreeViewRefactor;
 using Imps.Client.Mobile.Poom;
 using Imps.Client.Mobile.UI_SpcCommon.MobileForm;
 using Microsoft.WindowsCE.Forms;
-using Imps.Client.Mobile.Sp.ImGroups;
 using Imps.Client.Mobile.Sp.Chatting;
-using Imps.Client.Mobile.Sp.Sms;
-using Imps.Client.Mobile.Sp.OfflineMessage;
 using Imps.Client.Mobile.Sp.Managers;
 
 

@@ -4,7 +4,6 @@ using System;
 using System.Collections;
 using System.Drawing;
 using System.Windows.Forms;
-using Imps.Client.Mobile.Pages;
 using Imps.Client.Mobile.Sp.Refactoring;
 using Imps.Client.Mobile.Sp.ScrollingForm;
 using Imps.Client.Mobile.Utility.StringTable;

@@ -58,6 +58,10 @@ namespace Imps.Client.Mobile.Sp
                             ((ChatFrm)showedForm).SetReConnecttingControls();
                         }
                      }
+                    else if (showedForm is FormBase)
+                    {
+                        ((FormBase)showedForm).OnReConnectProcess(isReConnectedSuccess);
+                    }
                    
                 }
             }

@@ -34,11 +34,11 @@ namespace Imps.Client.Mobile.Sp
         private MainMenu mmGroupSearching;
         #endregion
 
-        [DllImport("coredll.dll", EntryPoint = "GetFocus")]
-        public static extern IntPtr GetFocus();
+        public static IntPtr GetFocus()
+        { return Imps.Client.Mobile.Api.Win32Api.GetFocus(); }
 
-        [DllImport("coredll.dll", EntryPoint = "SendMessage")]
-        public static extern int SendMessage(IntPtr hWnd, uint Message, uint wParam, uint lParam);
+        public static int SendMessage(IntPtr hWnd, uint Message, uint wParam, uint lParam)
+        { return Imps.Client.Mobile.Api.Win32Api.SendMessage(hWnd, (int)Message, (int)wParam, (int)lParam); }
 
 		public FormGroupSearching()
 		{

@@ -1,6 +1,5 @@
 using System;
 using System.Windows.Forms;
-using Imps.Client.Mobile.AddContact;
 using Imps.Client.Mobile.Api.Call;
 using Imps.Client.Mobile.CommonFormControl;
 using Imps.Client.Mobile.Sp.Chatting;

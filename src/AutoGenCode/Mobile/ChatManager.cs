@@ -14,7 +14,6 @@ using Imps.Client.Mobile.Utility.StringTable;
 using Imps.Client.Mobile.Util;
 using Imps.Client.Mobile.Utility;
 using Imps.Client.IMCore;
-using FetionApiCSharpWrap;
 
 namespace Imps.Client.Mobile.Sp.Refactoring
 {
@@ -259,6 +258,47 @@ namespace Imps.Client.Mobile.Sp.Refactoring
 				NewMessageTipManager.DeleteTAbControlsNewMessagesTip(chattingContact);
 				ChattingManager.OpenChatFrm(chattingContact);
 			}
+		}
+
+		/// <summary>
+		/// 按Uri发送消息1对1.
+		/// </summary>
+		/// <param name="uri"></param>
+		public static void SendMessage2(string uri)
+		{
+			Contact c = ContactsManager.GetContactByUri(uri);
+			if (c != null)
+				SendMessage2(c, SendType.Chat);
+		}
+
+		/// <summary>
+		/// 用本机短信给号码发消息(打开短信会话).
+		/// </summary>
+		public static void SendMessageByLocalSms(string number, string name)
+		{
+			SendMessageByLocalSms(number, name, null);
+		}
+
+		/// <summary>
+		/// 用本机短信给号码发消息, text放入输入框待发送(转发短信).
+		/// </summary>
+		public static void SendMessageByLocalSms(string number, string name, string text)
+		{
+			if (number == null || number.Length == 0)
+				return;
+			CheckUpExistChattingTabPage();
+			ChatListItem chattingContact = ChattingListControlItems.CheckupExistChatListControlItemByMobileNo(number, FriendsType.PoomUser);
+			if (chattingContact == null || chattingContact.Contact == null)
+			{
+				chattingContact = GetChattingContactAndAddNodeToChattingPageByMobileNo(number, (name == null || name.Length == 0) ? number : name);
+				if (chattingContact != null && chattingContact.Contact is ChattingSession)
+					(chattingContact.Contact as ChattingSession)._FriendType = FriendsType.PoomUser;
+			}
+			if (chattingContact == null || !(chattingContact.Contact is ChattingSession))
+				return;
+			if (text != null)
+				(chattingContact.Contact as ChattingSession)._InputtingMessage = text;
+			ChattingManager.StartChattingSession(chattingContact);
 		}
 
 		/// <summary>

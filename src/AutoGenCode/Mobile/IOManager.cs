@@ -3,6 +3,7 @@ using System.Collections;
 using System.Windows.Forms;
 
 using Imps.Client.Mobile.Sp.ChatManage;
+using Imps.Client.Mobile.Sp.Chatting;
 using Imps.Client.Mobile.Util;
 using Imps.Client.Mobile.Utility;
 using Imps.Client.Mobile.Utility.StringTable;

@@ -1,7 +1,6 @@
 using System;
 using System.Drawing;
 using System.Windows.Forms;
-using Imps.Client.Mobile.Model;
 using Imps.Client.Mobile.Sp.Refactoring;
 using Imps.Client.Mobile.Utility;
 using Imps.Client.Mobile.Utility.StringTable;

@@ -39,6 +39,10 @@ namespace Imps.Client.Mobile.Sp
             this.InitControlText();
         }
 
+        public AddContactBuddyFrm(string p_strMobileNo) : this(Imps.Client.Mobile.Util.AddBuddyType.MobileNo, p_strMobileNo)
+        {
+        }
+
         public AddContactBuddyFrm(Imps.Client.Mobile.Util.AddBuddyType p_addBuddyType, string p_strID)
         {
             this._addBuddyType = p_addBuddyType;
@@ -323,8 +327,8 @@ namespace Imps.Client.Mobile.Sp
             this.txtMobileNo.Enabled = true;
         }
 
-        [DllImport("coredll.dll")]
-        public static extern IntPtr GetFocus();
+        public static IntPtr GetFocus()
+        { return Imps.Client.Mobile.Api.Win32Api.GetFocus(); }
 
         private void InitControlText()
         {
@@ -415,8 +419,8 @@ namespace Imps.Client.Mobile.Sp
             this.cmbContacts.Width = (base.Width * 0xa6) / 0xb0;
         }
 
-        [DllImport("coredll.dll")]
-        public static extern int SendMessage(IntPtr hWnd, uint Message, uint wParam, uint lParam);
+        public static int SendMessage(IntPtr hWnd, uint Message, uint wParam, uint lParam)
+        { return Imps.Client.Mobile.Api.Win32Api.SendMessage(hWnd, (int)Message, (int)wParam, (int)lParam); }
 
         private void txtMobileNo_GotFocus(object sender, EventArgs e)
         {

@@ -7,7 +7,6 @@ using Imps.Client.IMCore;
 using Imps.Client.Mobile.Utility;
 using System.Collections.Generic;
 using Imps.Client.Mobile.CoreInterface;
-using Imps.Client.Mobile.Adapter.Pim;
 
 namespace Imps.Client.Mobile.Sp.PhoneHistory
 {
@@ -50,7 +49,7 @@ namespace Imps.Client.Mobile.Sp.PhoneHistory
         /// </summary>
         public void InitCallHistory()
         {
-            _myCallHistoryColl = PhoneLog.PhoneManager.GetPhoneManagerInstance().GetPhoneLogColl(-1);
+            _myCallHistoryColl = PhoneManager.GetPhoneManagerInstance().GetPhoneLogColl(-1);
             InitCalledHistoryByType();
         }
 
@@ -59,7 +58,7 @@ namespace Imps.Client.Mobile.Sp.PhoneHistory
         /// </summary>
         public void InitCallHistory(Imps.Client.Mobile.Controls.CallListBox callHistory,CalledType myCallType)
         {
-            _myCallHistoryColl = PhoneLog.PhoneManager.GetPhoneManagerInstance().GetPhoneLogColl(-1);
+            _myCallHistoryColl = PhoneManager.GetPhoneManagerInstance().GetPhoneLogColl(-1);
 
             InitCalledHistoryByType();
         }
@@ -71,7 +70,7 @@ namespace Imps.Client.Mobile.Sp.PhoneHistory
         public System.Collections.ArrayList GetPhoneLogEntry()
         {
             ArrayList tmp = new ArrayList();
-            _myCallHistoryColl = PhoneLog.PhoneManager.GetPhoneManagerInstance().GetPhoneLogColl(-1);
+            _myCallHistoryColl = PhoneManager.GetPhoneManagerInstance().GetPhoneLogColl(-1);
 
             if (_myCallHistoryColl == null) { return null; }
 

@@ -197,7 +197,7 @@ namespace Imps.Client.Mobile.Sp.PhoneHistory
 
             ptbThumb.Image = Imps.Client.Mobile.Controls.BmpManager.Chat.AddressBmp;
 
-            if (tmpItem.CallLogEntry.Name.Length > 13)
+            if (tmpItem.CallLogEntry.Name != null && tmpItem.CallLogEntry.Name.Length > 13)
             {
                 lblPhoneName.Text = tmpItem.CallLogEntry.Name.Substring(0, 12) + "...";
             }

@@ -12,7 +12,6 @@ using Imps.Client.Mobile.Sp.Refactoring.MenuRefactor;
 using System.Drawing;
 using Microsoft.VisualBasic;
 using Imps.Client.Mobile.Utility.StringTable;
-using Imps.Client.Mobile.Adapter.Pim;
 
 
 namespace Imps.Client.Mobile.Sp.PhoneHistory
@@ -111,8 +110,10 @@ namespace Imps.Client.Mobile.Sp.PhoneHistory
 
         private void Context_Event()
         {
+            frmPhoneHistory popupContext = ShowFormManager.CheckUpShowedForm(frmPhoneHistory.GetKeyToString()) as frmPhoneHistory;
+            if (popupContext == null)
+                return;
             Controls.Win32PopupMenu contextmenu = new Win32PopupMenu();
-            PhoneHistoryMenu popupContext = new PhoneHistoryMenu();
             popupContext.GetPhoneHistoryContactMenu(contextmenu);
 
             int menuId = contextmenu.ShowPopup_ScreenCenter();
@@ -151,7 +152,9 @@ namespace Imps.Client.Mobile.Sp.PhoneHistory
         public void AmsRefersPhone()
         {
             frmPhoneHistory testFrm = new frmPhoneHistory(true);
+            ShowFormManager.AddShowedForm(testFrm);
             testFrm.ShowDialog();
+            ShowFormManager.CloseShowedForm(testFrm);
             CommonLogicLayerMethod.DisposeForm(testFrm, false);
         }
 

@@ -6,7 +6,6 @@ using TabControlEx;
 using Imps.Client.Mobile.Util;
 using Imps.Client.Mobile.Api;
 using Imps.Client.Mobile.Api.Today;
-using Imps.Client.Mobile.Api.cs;
 using Imps.Client.Mobile.Api.shnotify;
 using Imps.Client.Mobile.Utility;
 using Imps.Client.IMCore;

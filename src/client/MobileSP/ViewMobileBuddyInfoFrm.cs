@@ -10,7 +10,6 @@ using Imps.Client.IMCore;
 
 using Imps.Client.Mobile.Sp.Refactoring;
 
-using Imps.Client.Mobile.Sp.Refactoring.Events;
 
 namespace Imps.Client.Mobile.Sp
 {

@@ -9,9 +9,7 @@ using Imps.Client.Mobile.Sp.ChatManage;
 using Imps.Client.Mobile.Controls.ListBoxEx;
 using Imps.Client.Mobile.Sp;
 using Imps.Client.IMCore;
-using Imps.Client.Mobile.Window;
 using Imps.Client.Mobile.Controls.ComboxEx;
-using Imps.Client.Mobile.Map;
 using Imps.Client.Mobile.AutoUpdater.Common;
 
 namespace Imps.Client.Mobile.Sp.Refactoring.TabPageRefactor

@@ -3,16 +3,13 @@ using System.Windows.Forms;
 using TabControlEx;
 using Imps.Client.Mobile.Controls.OutputPanel;
 using Imps.Client.Mobile.AutoUpdater.Common;
-using Imps.Client.Mobile.Window;
 using Imps.Client.IMCore.MessageForm;
 using Imps.Client.Mobile.Utility;
 using Imps.Client.Mobile.Util;
-using Imps.Client.Mobile.Util.ToolsEx;
 using Imps.Client.Mobile.Utility.StringTable;
 using Imps.Client.Mobile.Sp.ChatManage;
 using Imps.Client.Mobile.Sp;
 using Imps.Client.IMCore;
-using Imps.Client.Mobile.Sp.MessageForm ;
 
 namespace Imps.Client.Mobile.Sp.Refactoring.TabPageRefactor
 {

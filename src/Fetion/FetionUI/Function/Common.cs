@@ -335,6 +335,68 @@ namespace Imps.Client.Mobile.Sp
 			return _arlBeAddedResponseList;
 		}
 
+		#region 用户资料
+		/// <summary>
+		/// 好友手机状态的显示文字
+		/// </summary>
+		public static string GetMobileDeviceStatus(MobileDeviceStatus status)
+		{
+			switch (status)
+			{
+				case MobileDeviceStatus.Online:
+					return "开机";
+				case MobileDeviceStatus.Offline:
+					return "关机";
+				default:
+					return "不可用";
+			}
+		}
+
+		/// <summary>
+		/// 把source的资料（及其contact的资料）复制到target
+		/// </summary>
+		public void CopyUserInfo(UserInfo target, UserInfo source)
+		{
+			if (target == null || source == null)
+				return;
+			target.ivr_enabled = source.ivr_enabled;
+			target.Enable_Group = source.Enable_Group;
+			target.provsioning = source.provsioning;
+			target.Name = source.Name;
+			target.Province = source.Province;
+			target.age = source.age;
+			target.lunar_animal = source.lunar_animal;
+			target.BloodType = source.BloodType;
+			target.BirthDate = source.BirthDate;
+			target.birthday_valid = source.birthday_valid;
+			target.primary_email = source.primary_email;
+			target.work_email = source.work_email;
+			target.personal_email = source.personal_email;
+			target.other_email = source.other_email;
+			target.work_phone = source.work_phone;
+			target.home_phone = source.home_phone;
+			target.other_phone = source.other_phone;
+			target.Company = source.Company;
+			target.Company_website = source.Company_website;
+			target.job_title = source.job_title;
+			target.Photo_Path = source.Photo_Path;
+			target._Is_Photo_Default = source._Is_Photo_Default;
+			target.PhotoData = source.PhotoData;
+			if (target.contact == null || source.contact == null)
+				return;
+			target.contact._Sid = source.contact._Sid;
+			target.contact._nickName = source.contact._nickName;
+			target.contact._presence = source.contact._presence;
+			target.contact._genderType = source.contact._genderType;
+			target.contact.MobileNo = source.contact.MobileNo;
+			target.contact._ScoreLevel = source.contact._ScoreLevel;
+			target.contact._mobile_status = source.contact._mobile_status;
+			target.contact.ColorRing = source.contact.ColorRing;
+			if (source.contact._userFace != null)
+				target.contact._userFace = source.contact._userFace;
+		}
+		#endregion
+
 		#region 释放内存资源
 		/// <summary>
 		/// 释放内存相关资源

@@ -13,7 +13,6 @@ using Imps.Client.Mobile.Utility.UIUtility;
 using Imps.Client.UI.Utility.History;
 using Imps.Client.Mobile.Controls;
 using Imps.Client.Mobile.Controls.OutputPanel;
-using Imps.Client.Mobile.Controls.InputPanel.GoogleInput;
 using Imps.Client.Mobile.Utility.StringTable;
 using StringTable = Imps.Client.Mobile.Utility.StringTable;
 

@@ -13,7 +13,7 @@ namespace Imps.Client.Mobile.Sp.Refactoring
 		#region Field Definition
 		private static MainForm _myMainForm;
 		private static TabPage _ContactTabPage;
-		private static MainMenu _chatMainMenu;
+		public static MainMenu _chatMainMenu;
 		private static MainMenu _chattingMainMenu;
 		private static MainMenu _mainformMainMenu;
 		private static MainMenu _contactsMainMenu;
@@ -36,6 +36,9 @@ namespace Imps.Client.Mobile.Sp.Refactoring
 		private static MainMenu _offlineMenu;
 		private static TreeViewEx _PGGroupTreeView;
 		private static bool _isConnecting = false;
+		private static TabPage _LocalMessageTabPage;
+		public static MenuItemEx _myLeftMenuItem = new MenuItemEx();
+		public static MenuItem _myRightMenuItem = new MenuItem();
 
 		#endregion
 
@@ -381,6 +384,20 @@ namespace Imps.Client.Mobile.Sp.Refactoring
 					_NewsInfoTabPage = TabPageFactory.GetTabPage(new CreateTabPageFlag(TabPageType.NewsInfoPage));
 				}
 				return _NewsInfoTabPage;
+			}
+		}
+		#endregion
+
+		#region 获取本机短信TabPage
+		public static TabPage GetLocalMessageTabPage
+		{
+			get
+			{
+				if(_LocalMessageTabPage == null)
+				{
+					_LocalMessageTabPage = new Imps.Client.Mobile.Sms.SMSTabPageFinal();
+				}
+				return _LocalMessageTabPage;
 			}
 		}
 		#endregion

@@ -1,6 +1,5 @@
 using TabControlEx;
 using Imps.Client.Mobile.Util;
-using Imps.Client.Mobile.Sp.ContactList;
 
 namespace Imps.Client.Mobile.Sp.Refactoring.TabPageRefactor
 {

@@ -2,8 +2,6 @@ using System;
 using System.Windows.Forms;
 using Microsoft.WindowsCE.Forms;
 
-using Imps.Client.Mobile.Ui.Element.SingleIcon;
-using Imps.Client.Mobile.Ui.Skin;
 
 using Imps.Client.IMCore;
 using Imps.Client.Mobile.Util;

@@ -6,6 +6,7 @@ using Imps.Client.Mobile.Util;
 using Imps.Client.Mobile.Utility;
 using Imps.Client.Mobile.Utility.StringTable;
 using Imps.Client.UI.Utility.History;
+using Imps.Client.IMCore;
 
 namespace Imps.Client.Mobile.Sp.Refactoring.MenuRefactor
 {
@@ -27,6 +28,7 @@ namespace Imps.Client.Mobile.Sp.Refactoring.MenuRefactor
         protected MenuItem miChatInputPhrase;
         protected MenuItem miChatInputSetPhrase;
         protected MenuItem miChatClosePage;
+        protected Imps.Client.Mobile.Controls.Win32PopupMenu imChat_Input;
 
         #endregion
 
@@ -38,7 +40,7 @@ namespace Imps.Client.Mobile.Sp.Refactoring.MenuRefactor
 
         #region 主菜单创建 & 初始化 & 事件
 
-        private void RegisterBaseMenuItemEvent()
+        protected virtual void RegisterBaseMenuItemEvent()
         {
             _myLeftMenuItem.Text = StringTable.CommonClass.MenuItem_Send_Text;
             _myLeftMenuItem.Click += _myLeftMenuItem_Click;
@@ -150,7 +152,7 @@ namespace Imps.Client.Mobile.Sp.Refactoring.MenuRefactor
         }
 
         //用户按下发送或者取消
-        private void _myLeftMenuItem_Click(object sender, EventArgs e)
+        protected void _myLeftMenuItem_Click(object sender, EventArgs e)
         {
             if (_myLeftMenuItem.Text == StringTable.CommonClass.MenuItem_Send_Text)
             {
@@ -232,6 +234,118 @@ namespace Imps.Client.Mobile.Sp.Refactoring.MenuRefactor
         protected void SetInsertFaceEnable(ChattingSession session)
         {
             miChatInsertFace.Enabled = ChatControlsControler.IsAllowInsertFace(session);
+        }
+
+        #endregion
+
+        #region 右键弹出菜单(Win32PopupMenu)
+
+        //右键菜单按下：弹出_myRightPopupMenu并执行选中的命令
+        protected void RightMenu_Click(object sender, EventArgs e)
+        {
+            EnableMenu();
+            int iCmd = _myRightPopupMenu.ShowRight();
+            if (iCmd != 0)
+                menuSelect(iCmd);
+        }
+
+        protected virtual void menuSelect(int nCmdID)
+        {
+            switch (nCmdID)
+            {
+                case 0x3e8:
+                    imInsertFace_Click();
+                    return;
+                case 0x3ed:
+                    imCloseChat_Click();
+                    return;
+                case 0x3ee:
+                    imCloseChatPage_Click();
+                    return;
+                case 0x3eb:
+                    imInputPhrase_Click();
+                    return;
+                case 0x3ec:
+                    imInputSetPhrase_Click();
+                    return;
+                case 0x3ea:
+                    imInputLastMsg_Click();
+                    return;
+            }
+        }
+
+        protected virtual void EnableMenu()
+        {
+            Check_FastInputMenu();
+        }
+
+        //没有过去的话或常用语时置灰
+        protected void Check_FastInputMenu()
+        {
+            if (imChat_Input == null)
+                return;
+            if (AccountsManager._fastInputMessage.LastMsgList.Count != 0)
+                imChat_Input.EnableItem(0x3ea);
+            else
+                imChat_Input.GrayedItem(0x3ea);
+            if (AccountsManager._MyUserInfoConfig.phrases.Count != 0)
+                imChat_Input.EnableItem(0x3eb);
+            else
+                imChat_Input.GrayedItem(0x3eb);
+        }
+
+        protected void imInsertFace_Click()
+        {
+            ChatCommonMethod.InsertFace();
+        }
+
+        //结束会话：关闭聊天窗口并从会话列表删除
+        protected virtual void imCloseChat_Click()
+        {
+            if (ChatCommonMethod.CheckupAllowCloseFrm())
+            {
+                ChattingSession session = ChatFrmManager.GetChatFrmManagerInstance()._chattingContact;
+                ChatCommonMethod.CloseChatPage();
+                Imps.Client.Mobile.Sp.Chatting.ChattingManager.CloseChattingSession(session);
+            }
+        }
+
+        protected void imCloseChatPage_Click()
+        {
+            miChatClosePage_Click(this, EventArgs.Empty);
+        }
+
+        protected void imInputPhrase_Click()
+        {
+            InsertTextFromPopup(AccountsManager._MyUserInfoConfig.phrases);
+        }
+
+        protected void imInputSetPhrase_Click()
+        {
+            miChatInputSetPhrase_Click(this, EventArgs.Empty);
+        }
+
+        protected void imInputLastMsg_Click()
+        {
+            InsertTextFromPopup(AccountsManager._fastInputMessage.LastMsgList);
+        }
+
+        //弹出文字列表，把选中的一条插入输入框
+        private void InsertTextFromPopup(System.Collections.ArrayList texts)
+        {
+            OutputPanel outputPanel = ChatFrmManager.GetChatFrmManagerInstance()._outputPanel;
+            if (texts == null || texts.Count == 0 || outputPanel == null)
+                return;
+            Imps.Client.Mobile.Controls.Win32PopupMenu popup = new Imps.Client.Mobile.Controls.Win32PopupMenu();
+            for (int i = 0; i < texts.Count; i++)
+                popup.Append(i + 1, texts[i].ToString());
+            int iCmd = popup.ShowRight();
+            if (iCmd <= 0 || iCmd > texts.Count)
+                return;
+            string text = texts[iCmd - 1].ToString();
+            int selectionStart = outputPanel.tbInput.SelectionStart;
+            outputPanel.tbInput.Text = outputPanel.tbInput.Text.Insert(selectionStart, text);
+            outputPanel.tbInput.SelectionStart = selectionStart + text.Length;
         }
 
         #endregion

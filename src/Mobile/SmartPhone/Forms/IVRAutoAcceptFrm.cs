@@ -6,7 +6,6 @@ using Imps.Client.IMCore.Utility;
 using Imps.Client.Mobile.Utility;
 using System.Xml.Serialization;
 using Imps.Client.IMCore.CallbackManager;
-using Imps.Client.Mobile.Controller;
 using Imps.Client.IMCore;
 using Imps.Client.Mobile.Sp.Refactoring;
 using Imps.Client.Mobile.Utility.StringTable;

@@ -7,7 +7,6 @@ using Imps.Client.Mobile.Utility;
 using System.Xml.Serialization;
 using Imps.Client.Mobile.Sp.CommonControls;
 using Imps.Client.IMCore.CallbackManager;
-using Imps.Client.Mobile.Controller;
 using Imps.Client.IMCore;
 using Imps.Client.Mobile.Controls;
 using Imps.Client.Mobile.Sp.Refactoring;

@@ -4,7 +4,6 @@ using System.Windows.Forms;
 using Imps.Client.Mobile.Utility.LogManager;
 using Imps.Client.Mobile.Utility.StringTable;
 using Imps.Client.Mobile.Utility;
-using Imps.Client.Mobile.SmartPhoneUtilF;
 using Imps.Client.IMCore;
 using Imps.Client.Mobile.Util;
 using Imps.Client.Mobile.Utility.UniversalChinessCodeUtil;

@@ -91,7 +91,7 @@ namespace Imps.Client.Mobile.Sp.History
                 nickName = sid;
             }
 
-            frmViewHistoryInfo frmHistory = new frmViewHistoryInfo(sid, nickName,true);
+            frmViewHistoryInfo frmHistory = new frmViewHistoryInfo(sid, SaveMessageType.FetionMessage,true);
             ChatFrm _chatFrm = ShowFormManager.CheckUpShowedForm(ChatFrm.GetKeyToString()) as ChatFrm;
             if (_chatFrm != null)
             {

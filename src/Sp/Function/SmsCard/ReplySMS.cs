@@ -9,7 +9,6 @@ using Imps.Client.Mobile.Sp.Refactoring;
 using Imps.Client.Mobile.Sp.ChatManage;
 using Imps.Client.Mobile.Sp.Chatting;
 
-using Imps.Client.Mobile.Api.SmsModel;
 using Imps.Client.IMCore;
 
 namespace Imps.Client.Mobile.Sp.Refactoring.SmsModelRefactor

@@ -5,7 +5,6 @@ using System.Windows.Forms;
 using TabControlEx;
 using System.Drawing;
 using Imps.Client.Mobile.Sp.Refactoring.TabPageRefactor;
-using Imps.Client.Mobile.Sp.HideWindow;
 using Imps.Client.Mobile.Sp.Refactoring;
 using Imps.Client.Mobile.Sp;
 using Imps.Client.Mobile.Utility.StringTable;
@@ -30,6 +29,7 @@ namespace Imps.Client.Mobile.Sp.ChatManage {
             _chatFrmManager = null;
         }      
         public ChatFrm SetChatFrm { set { _chatFrm = value; } }      
+        public ChattingSession m_ChattingSession { get { return _chattingContact; } }
         public void CreateChatTabControl(ChatFrm frm,ChattingSession contact) {            
             _chattingContact = contact;
             _ChatTabControl = new ChatTabControl();

@@ -1,4 +1,3 @@
-using Imps.Client.Mobile.Sp.CoreInterface.AmsLoginOffPackage;
 using Imps.Client.Mobile.Sp.CoreInterface.AmsInterfaceEnum;
 using Imps.Client.Mobile.CustomControls;
 

@@ -13,7 +13,6 @@ using Imps.Client.Mobile.Api.Sms;
 using Imps.Client.Mobile.Util;
 
 using Imps.Client.IMCore;
-using Imps.Client.Mobile.Sp.ContactManage;
 using Imps.Client.Mobile.Utility.StringTable;
 using StringTable = Imps.Client.Mobile.Utility.StringTable;
 using Imps.Client.Mobile.AutoUpdater.Common;

@@ -19,6 +19,8 @@ namespace Imps.Client.Mobile.Sp.Refactoring.MenuRefactor
 
         public SMSMenu()
         {
+            _myLeftMenuItem = MainFormControlManager._myLeftMenuItem;
+            _myRightMenuItem = MainFormControlManager._myRightMenuItem;
             MainFormControlManager._myLeftMenuItem.Text = GetSmsTabPage.GetRightMenuStr();
             MainFormControlManager._myLeftMenuItem.Enabled = true;
             MainFormControlManager._myLeftMenuItem.Click += new EventHandler(_myLeftMenuItem_Click);
@@ -36,6 +38,11 @@ namespace Imps.Client.Mobile.Sp.Refactoring.MenuRefactor
             CreateMainMenu();
 
             return base.GetMainMenu();
+        }
+
+        public override void CreateMainMenu(Imps.Client.Mobile.Util.TabPageTag tag)
+        {
+            CreateMainMenu();
         }
 
         public override void CreateMainMenu()

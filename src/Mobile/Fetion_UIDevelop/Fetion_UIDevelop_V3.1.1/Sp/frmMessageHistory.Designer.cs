@@ -196,7 +196,7 @@ namespace Imps.Client.Mobile.Sp.History
             }
             if (data != null)
             {
-                frmViewHistoryInfo view = new frmViewHistoryInfo(data._historyFileName, data._NickName, true);
+                frmViewHistoryInfo view = new frmViewHistoryInfo(data._historyFileName, SaveMessageType.FetionMessage, true);
                 view.ShowDialog();
                 bool isSendMsg = view.IsSendMsg;
                 bool isDelete = view.IsClearAllHistoryInfo;
@@ -216,7 +216,7 @@ namespace Imps.Client.Mobile.Sp.History
                             SetSearchListMenuItemEnable();
                             return;
                         }
-                        MessageHistoryTreeViewManager.GetHistoryTreeViewManagerInstance().DeleteNode();
+                        MessageHistoryTree.RemoveContacts(MessageHistoryTree.GetSelectedItem() as MessagesContactNode);
                         SetMenuItemLeftEnabled();
                     }
 
@@ -243,7 +243,7 @@ namespace Imps.Client.Mobile.Sp.History
             if (hisdata!=null)
             {
                 HistoryManager.GetHistoryManagerInstance().DeleteHistoryTargetSid(ContactsManager.GetFemooNumber(hisdata._Uri));
-                MessageHistoryTreeViewManager.GetHistoryTreeViewManagerInstance().DeleteNode();
+                MessageHistoryTree.RemoveContacts(MessageHistoryTree.GetSelectedItem() as MessagesContactNode);
             }
         }
 
@@ -264,7 +264,9 @@ namespace Imps.Client.Mobile.Sp.History
                 return;
             }
             HistoryManager.GetHistoryManagerInstance().DeleteAllHistoryDirectory();
-            MessageHistoryTreeViewManager.GetHistoryTreeViewManagerInstance().DeletaAllNode();
+            for (int g = 0; g < MessageHistoryTree.GroupCount(); g++)
+                while (MessageHistoryTree.GetGroup(g).ContactsCount() > 0)
+                    MessageHistoryTree.RemoveContacts(MessageHistoryTree.GetGroup(g).GetContacts(0));
              SetMenuItemLeftEnabled();
         }
 
@@ -284,7 +286,6 @@ namespace Imps.Client.Mobile.Sp.History
 
         protected override void OnLoadBegin()
         {
-            MessageHistoryTreeViewManager.GetHistoryTreeViewManagerInstance().InitMessageHistoryTreeView();
             SetMenuItemLeftEnabled();
         }
 

@@ -176,8 +176,63 @@ namespace Imps.Client.Mobile.Sp
         public FormBase()
         {
             KeyPress += new KeyPressEventHandler(FormEx_KeyPress);
-
+            Load += delegate(object sender, EventArgs e) { OnLoadBegin(); };
         }
+
+        #region 派生窗体使用的成员
+        protected MenuItem menuItemLeft;
+        protected MenuItem menuItemRight;
+        protected string _default_Title_Text = string.Empty;
+
+        /// <summary>
+        /// 窗体客户区
+        /// </summary>
+        public fg.GdiRect ClientGdiRect
+        {
+            get { return new fg.GdiRect(0, 0, this.ClientSize.Width, this.ClientSize.Height); }
+        }
+
+        /// <summary>
+        /// 创建左右两个软键菜单
+        /// </summary>
+        protected void CreateDefaultMenu(string left, string right)
+        {
+            menuItemLeft = new MenuItem();
+            menuItemLeft.Text = left;
+            menuItemRight = new MenuItem();
+            menuItemRight.Text = right;
+            MainMenu mainMenu = new MainMenu();
+            mainMenu.MenuItems.Add(menuItemLeft);
+            mainMenu.MenuItems.Add(menuItemRight);
+            this.Menu = mainMenu;
+        }
+
+        /// <summary>
+        /// 以模式对话框打开子窗口，打开期间登记到 ShowFormManager
+        /// </summary>
+        protected void ShowForm(Form child)
+        {
+            ShowFormManager.AddShowedForm(child);
+            child.ShowDialog();
+            ShowFormManager.CloseShowedForm(child);
+        }
+
+        /// <summary>
+        /// 窗体加载时调用，记下标题以便重连后恢复
+        /// </summary>
+        protected virtual void OnLoadBegin()
+        {
+            _default_Title_Text = this.Text;
+        }
+
+        /// <summary>
+        /// 重连中或重连成功时调用
+        /// </summary>
+        public virtual void OnReConnectProcess(bool isReConnectedSucceed)
+        {
+            this.Text = isReConnectedSucceed ? _default_Title_Text : StringTable.ReConnecting_Form_Title;
+        }
+        #endregion
         private void FormEx_KeyPress(object sender, System.Windows.Forms.KeyPressEventArgs e)
         {
             if (e.KeyChar > '0' && e.KeyChar < '9') {

@@ -9,7 +9,6 @@ using Imps.Client.Mobile.Api.Call;
 using Imps.Client.Mobile.Sp.Refactoring.TreeViewRefactor;
 using Imps.Client.Mobile.Sp.AddressList;
 using Imps.Client.Mobile.Poom;
-using Imps.Client.Mobile.Sp.Refactoring.OutputPanelInterface;
 using StringTable = Imps.Client.Mobile.Utility.StringTable;
 
 

@@ -8,7 +8,6 @@ using Imps.Client.Mobile.Utility;
 using Imps.Client.Mobile.Api.PhoneLog;
 using Imps.Client.Mobile.Sp.AddressList;
 using Imps.Client.Mobile.Poom;
-using Imps.Client.Mobile.Sp.Refactoring.OutputPanelInterface;
 using StringTable = Imps.Client.Mobile.Utility.StringTable;
 
 namespace Imps.Client.Mobile.Sp.Refactoring.MenuRefactor

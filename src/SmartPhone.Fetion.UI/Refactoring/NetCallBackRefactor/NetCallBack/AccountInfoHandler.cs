@@ -4,9 +4,7 @@ using Imps.Client.IMCore;
 using System.Windows.Forms;
 using Imps.Client.Mobile.Utility;
 using Imps.Client.Mobile.Sp.Refactoring.ControlRefactor.SipcControlRefactor;
-using Imps.Client.Mobile.Sp.Avatar;
 using Net.Sipc;
-using Imps.Client.Mobile.Sp.Refactoring.OutputPanelInterface;
 using Imps.Client.Net.Mcp;
 using StringTable = Imps.Client.Mobile.Utility.StringTable;
 

@@ -28,11 +28,11 @@ namespace Imps.Client.Mobile.Sp
         public const uint EIM_AMBIG = 1;
         public const uint EIM_NUMBERS = 2;
 
-        [DllImport("coredll.dll")]
-        public static extern IntPtr GetFocus();
+        public static IntPtr GetFocus()
+        { return Imps.Client.Mobile.Api.Win32Api.GetFocus(); }
 
-        [DllImport("coredll.dll")]
-        public static extern int SendMessage(IntPtr hWnd, uint Message, uint wParam, uint lParam);
+        public static int SendMessage(IntPtr hWnd, uint Message, uint wParam, uint lParam)
+        { return Imps.Client.Mobile.Api.Win32Api.SendMessage(hWnd, (int)Message, (int)wParam, (int)lParam); }
 
         #endregion
 

@@ -1,12 +1,10 @@
 #region namespace imports
 
 
-using ClientTool;
 using Imps.Client.IMCore;
 using Imps.Client.IMCore.CallbackManager;
 using Imps.Client.IMCore.FetionApiCallbackManager;
 using Imps.Client.IMCore.Utility;
-using Imps.Client.Mobile.Controller;
 using Imps.Client.Mobile.Sp.Framework;
 using Imps.Client.Mobile.Sp.Framework.CustomExControls;
 using Imps.Client.Mobile.Sp.Refactoring;
@@ -112,6 +110,7 @@ namespace Imps.Client.Mobile.Sp
 		/// 非禁用状态显示标题
 		/// </summary>
 		protected string _strNormalTitle = string.Empty;
+		protected string f { get { return _strNormalTitle; } set { _strNormalTitle = value; } }
 
 		/// <summary>
 		/// 窗体Menu菜单可用状态

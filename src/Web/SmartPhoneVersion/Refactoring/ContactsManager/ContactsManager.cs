@@ -7,7 +7,6 @@ using System.Windows.Forms;
 using Imps.Client.IMCore;
 using Imps.Client.Mobile.Util.CommonUtil;
 using Imps.Client.Mobile.Poom;
-using Imps.Client.Mobile.Log4Mobile;
 using Imps.Client.Mobile.Utility;
 using Imps.Client.Mobile.Utility.StringTable;
 using Imps.Client.Mobile.Utility.Protocol2005;

@@ -6,10 +6,8 @@ using Imps.Client.Mobile.Utility.StringTable;
 using Imps.Client.Mobile.Sp.Refactoring.TreeViewRefactor;
 using Imps.Client.Mobile.Poom;
 using Imps.Client.Mobile.Api.Poom;
-using Imps.Client.Mobile.Sp.UIManager;
 using Imps.Client.Mobile.Sp.Refactoring;
 using Imps.Client.IMCore;
-using Imps.Client.Mobile.Sp.Refactoring.OperatorExecute;
 
 using Imps.Client.Mobile.Sp;
 using System.Collections.Specialized;

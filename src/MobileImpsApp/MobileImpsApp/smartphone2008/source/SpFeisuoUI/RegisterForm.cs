@@ -3,17 +3,16 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 using Imps.Client.IMCore;
-using Imps.Client.Mobile.Contacts;
 using Imps.Client.Mobile.Api;
 using Imps.Client.Mobile.Api.Proc;
 using Imps.Client.Mobile.Sp.Refactoring;
 using Imps.Client.Mobile.Util;
-using Imps.Client.Mobile.Util.DB;
 using Imps.Client.Mobile.Utility.StringTable;
+using ConfigInfo = Imps.Client.Mobile.Utility.SystemConfig;
 
 namespace Imps.Client.Mobile.Sp
 {
-       public class RegisterForm : Imps.Client.Mobile.Controls.frmScollingFormBase
+       public class RegisterForm : frmScollingFormBase
     {
         private System.Windows.Forms.Label label1;
         private System.Windows.Forms.MainMenu mainMenu1;

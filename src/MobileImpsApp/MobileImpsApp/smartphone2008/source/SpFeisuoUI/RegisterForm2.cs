@@ -10,7 +10,6 @@ using Imps.Client.Mobile.Controls;
 using Imps.Client.Mobile.Controls.OutputPanel;
 using Imps.Client.Mobile.Utility;
 using Imps.Client.Mobile.Utility.StringTable;
-using Imps.Client.Mobile.Util.ClientHelper;
 using Imps.Client.Mobile.Api;
 using Imps.Client.Mobile.Api.Proc;
 
@@ -47,9 +46,9 @@ namespace Imps.Client.Mobile.Sp
             AddControl(txtNickName);
             AddControl(cmbGender);
             AddControl(lblGender);
-            InitForm();
             cmbGender.Items.Add(StringTable.Contact.Girl);
             cmbGender.Items.Add(StringTable.Contact.Boy);
+            InitForm();
             this.miRegister.Text = StringTable.DialogButton.Register;
             this.miCancel.Text = StringTable.DialogButton.Cancel;
             this.lblNickName.Text = StringTable.Contact.NickName;
@@ -90,6 +89,7 @@ namespace Imps.Client.Mobile.Sp
         private void DeleteHttpEvent()
         {
             Common.GetRegistrationManagerInstance().OnRegstrationStageChanged -= new RegistrationStageEventHandler(RegisterForm2_OnRegstrationStageChanged);
+            Common.GetRegistrationManagerInstance().OnUpdateNotify -= new EventHandler(OnUpdateNotifyHandler);
         }
         private void InitFont()
         {

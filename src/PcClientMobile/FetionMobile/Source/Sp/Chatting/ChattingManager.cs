@@ -424,6 +424,13 @@ namespace Imps.Client.Mobile.Sp.Chatting
             }
         }
 
+        public static void DeleteChattingNodeByMobile(string sMobile)
+        {
+            ChatListItem item = ChattingListControlItems.CheckupExistChatListControlItemByMobileNo(sMobile);
+            if (null != item && null != item.Contact)
+                DeleteChattingNode(item.Contact as ChattingSession);
+        }
+
         public static void DeleteChattingNode(ChattingSession contact)
         {
             bool isDelete = false;

@@ -5,11 +5,6 @@ using Imps.Client.Mobile.Util;
 using Imps.Client.Mobile.Utility;
 using System.Windows.Forms;
 using TabControlEx;
-using Imps.Client.Mobile.Api.FetionApi.Wrap.Fetion2005Mobile.Mobile_Ex;
-using Imps.Client.Mobile.Api.FetionApi.Wrap.Fetion2005Mobile ;
-using Imps.Client.Mobile.Api.FetionApi.Wrap.Fetion2005;
-using Imps.Client.Mobile.Api.FetionApi.Wrap;
-using Imps.Client.Mobile.Api.FetionApi;
 
 
 

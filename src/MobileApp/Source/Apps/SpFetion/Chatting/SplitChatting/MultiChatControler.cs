@@ -134,7 +134,7 @@ namespace Imps.Client.Mobile.Sp.ChatManage
 		private void LogoutMultiChat(IMMessengerEventArgs p_imMessageEventArgs,ChattingSession tag,bool isActiveChatFrm)
 		{
 			string message_string = p_imMessageEventArgs.Message;								//通知内容解析,退出会话消息体格式为:sipuri:0:nickname
-			string[] attrStrings = message_string.Split(':');
+			string[] attrStrings = SplitNotice(message_string);
 			if(attrStrings.Length == 3)					
 			{
 				System.Text.StringBuilder stringbuilder = new System.Text.StringBuilder(15);		
@@ -252,7 +252,7 @@ namespace Imps.Client.Mobile.Sp.ChatManage
 		{
 			ChatTabControl _currentTab = ChatFrmManager.GetChatFrmManagerInstance()._ChatTabControl;
 
-			string[] attrStrings = p_imMessageEventArgs.Message.Split(':');		//这个消息包含昵称跟发消息的人的URI,格式为:SIPURI:昵称:MESSANGE,并且URI不是156格式
+			string[] attrStrings = SplitNotice(p_imMessageEventArgs.Message);		//这个消息包含昵称跟发消息的人的URI,格式为:SIPURI:昵称:MESSANGE,并且URI不是156格式
 			if(attrStrings.Length == 3)
 			{
 				RecordHistoryParticipantFlag(tag,attrStrings[0]);//记录邀请者
@@ -295,6 +295,18 @@ namespace Imps.Client.Mobile.Sp.ChatManage
 					ChatFrmManager.GetChatFrmManagerInstance().AddMessage(StringTable.MessageBox.InfoCaption,attrStrings[2],MessageType.Notice);
 			}
 			if(isActiveChatFrm) SetChatPageImage(_currentTab,tag,attrStrings[0]);
+		}
+
+		/// <summary>
+		/// 拆分通知 uri:昵称:内容（uri 本身含有':'，取最后两个':'）
+		/// </summary>
+		private static string[] SplitNotice(string notice)
+		{
+			int b = notice.LastIndexOf(':');
+			int a = b > 0 ? notice.LastIndexOf(':', b - 1) : -1;
+			if (a < 0)
+				return notice.Split(':');
+			return new string[] { notice.Substring(0, a), notice.Substring(a + 1, b - a - 1), notice.Substring(b + 1) };
 		}
 
 		private void RecordHistoryParticipantFlag(ChattingSession session,string uri)

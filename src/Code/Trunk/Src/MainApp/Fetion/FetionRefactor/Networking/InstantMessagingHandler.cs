@@ -11,10 +11,8 @@ using Imps.Client.Mobile.Utility;
 using Imps.Client.Mobile.Utility.StringTable;
 using Imps.Client.Mobile.Sp.Chatting;
 using Imps.Client.IMCore;
-using Imps.Client.Mobile.Sp.TabPageRefactor;
 using Imps.Client.Mobile.Api.Today;
 using Imps.Client.Mobile.Sp.Refactoring.TabPageRefactor;
-using Imps.Client.Mobile.Api.FasterInput;
 
 namespace Imps.Client.Mobile.Sp.Refactoring.NetCallBackRefactor
 {

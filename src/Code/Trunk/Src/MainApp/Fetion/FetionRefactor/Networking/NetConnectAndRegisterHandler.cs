@@ -13,8 +13,33 @@ namespace Imps.Client.Mobile.Sp.Refactoring.NetCallBackRefactor
 {
     public class NetConnectAndRegisterHandler
     {
+        private static NetConnectAndRegisterHandler _netConnectAndRegisterHandler;
+
         public NetConnectAndRegisterHandler()
         { }
+
+        public static NetConnectAndRegisterHandler GetInstanceNetConnectAndRegisterHandler()
+        {
+            if (_netConnectAndRegisterHandler == null)
+                _netConnectAndRegisterHandler = new NetConnectAndRegisterHandler();
+            return _netConnectAndRegisterHandler;
+        }
+
+        /// <summary>
+        /// AMS窗口显示时转后台重连
+        /// </summary>
+        public void AMSReConnectStart()
+        {
+            Common.GetRegistrationManagerInstance().ReConnect();
+        }
+
+        /// <summary>
+        /// AMS窗口隐藏时由内核重连
+        /// </summary>
+        public void CoreReConnectStart()
+        {
+            Common.GetRegistrationManagerInstance().ReConnect();
+        }
 
         public static void RegstrationStageChanged(object sender, EventArgs e)
         {

@@ -3,6 +3,7 @@ namespace Imps.Client.Mobile.Sp.Refactoring.MenuRefactor
     using Imps.Client.Mobile.Controls;
     using Imps.Client.Mobile.Sp.Chatting;
     using Imps.Client.Mobile.Sp.ChatManage;
+    using Imps.Client.Mobile.Util;
     using Imps.Client.Mobile.Utility;
     using Imps.Client.Mobile.Utility.StringTable;
     using System.Windows.Forms;

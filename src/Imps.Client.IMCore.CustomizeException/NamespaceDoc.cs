@@ -1,0 +1,9 @@
+namespace Imps.Client.IMCore.CustomizeException
+{
+    /// <summary>
+    /// 界面文件引用了这个命名空间，但不使用其中的类型。
+    /// </summary>
+    internal static class NamespaceDoc
+    {
+    }
+}

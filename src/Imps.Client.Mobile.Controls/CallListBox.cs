@@ -1,0 +1,93 @@
+using System;
+using System.Collections;
+using System.Drawing;
+using Imps.Client.Mobile.Api.PhoneLog;
+
+namespace Imps.Client.Mobile.Controls
+{
+    /// <summary>
+    /// 通话记录列表：每行姓名或号码和通话时间
+    /// </summary>
+    public class CallListBox : ControlBase
+    {
+        private ArrayList _items = new ArrayList();
+
+        public CallListBox()
+        {
+        }
+
+        #region Items
+        public void Push_Back(CallListBoxItem item)
+        {
+            this._items.Add(item);
+            this.RefreshRows();
+        }
+
+        public void Remove(CallListBoxItem item)
+        {
+            this._items.Remove(item);
+            this.RefreshRows();
+        }
+
+        public void Clear()
+        {
+            this._items.Clear();
+            this.SelectedRow = -1;
+            this.RefreshRows();
+        }
+
+        public int Count
+        {
+            get { return this._items.Count; }
+        }
+
+        public object GetItem(int index)
+        {
+            if (index < 0 || index >= this._items.Count)
+                return null;
+            return this._items[index];
+        }
+
+        public object SelectedItem
+        {
+            get { return this.GetItem(this.SelectedRow); }
+        }
+
+        public int SelectedIndex
+        {
+            get { return this.SelectedRow; }
+            set { this.SelectedRow = value; }
+        }
+        #endregion
+
+        #region Painting
+        protected override int RowCount
+        {
+            get { return this._items.Count; }
+        }
+
+        protected override int RowHeight
+        {
+            get { return this.Font.Height * 2 + 6; }
+        }
+
+        protected override void DrawEmpty(System.Drawing.Graphics g)
+        {
+            g.DrawString("没有通话记录", this.Font, Brushes.Gray, 4, 4);
+        }
+
+        protected override void DrawRow(Graphics g, int row, Rectangle bounds, bool selected)
+        {
+            CallListBoxItem item = (CallListBoxItem)this._items[row];
+            CallLogEntry entry = item.CallLogEntry;
+            if (entry == null)
+                return;
+            int line = this.Font.Height;
+            string name = entry.Name != null && entry.Name.Length > 0 ? entry.Name : entry.Number;
+            this.DrawRowText(g, name, new Rectangle(bounds.X + 4, bounds.Y + 2, bounds.Width - 8, line + 2), selected, this.ForeColor);
+            this.DrawRowText(g, entry.StartTime.ToString(), new Rectangle(bounds.X + 4, bounds.Y + line + 4, bounds.Width - 8, line + 2), selected, Color.Gray);
+            g.DrawLine(Pens.LightGray, bounds.Left, bounds.Bottom - 1, bounds.Right, bounds.Bottom - 1);
+        }
+        #endregion
+    }
+}

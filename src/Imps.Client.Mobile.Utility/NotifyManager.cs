@@ -1,0 +1,106 @@
+using System;
+using System.IO;
+using System.Media;
+using System.Threading;
+using Imps.Client.Mobile.Api;
+using Imps.Client.Mobile.Sp;
+
+namespace Imps.Client.Mobile.Utility
+{
+    /// <summary>
+    /// 声音和振动提示。声音在后台线程播放，不阻塞调用者；手机上的部分（振动、提示音）记到模拟手机的 device.log。
+    /// </summary>
+    public class NotifyManager
+    {
+        private static NotifyManager _instance;
+        private static readonly object _lock = new object();
+
+        private NotifyManager()
+        {
+        }
+
+        /// <summary>
+        /// 唯一的实例。
+        /// </summary>
+        public static NotifyManager GetNotifyManagerInstance()
+        {
+            lock (_lock)
+            {
+                if (_instance == null)
+                {
+                    _instance = new NotifyManager();
+                }
+                return _instance;
+            }
+        }
+
+        /// <summary>
+        /// 播放一个 .wav 文件。
+        /// </summary>
+        public void PlaySound(string wavPath)
+        {
+            PhoneStore.Record("Sound", "Play", wavPath == null ? string.Empty : wavPath);
+            if (wavPath == null || !File.Exists(wavPath))
+            {
+                return;
+            }
+            ThreadPool.QueueUserWorkItem(new WaitCallback(PlayFile), wavPath);
+        }
+
+        /// <summary>
+        /// 播放默认的新消息提示音。
+        /// </summary>
+        public void PlaySound()
+        {
+            PhoneStore.Record("Sound", "Beep", "new message");
+            ThreadPool.QueueUserWorkItem(new WaitCallback(PlayBeep));
+        }
+
+        /// <summary>
+        /// 振动。
+        /// </summary>
+        public void PlayShake()
+        {
+            PhoneStore.Record("Vibrate", "Shake", "new message");
+        }
+
+        /// <summary>
+        /// 好友上线的提示音（按设置“上线提示”）。
+        /// </summary>
+        public void SoundNotifyByOnline()
+        {
+            if (ToolsUtility._Configure == null)
+            {
+                return;
+            }
+            ChatTabPageManager.SoundNotifyByOnline();
+        }
+
+        private static void PlayFile(object state)
+        {
+            try
+            {
+                using (SoundPlayer player = new SoundPlayer((string)state))
+                {
+                    player.PlaySync();
+                }
+            }
+            catch (Exception ex)
+            {
+                ToolsUtility.LogWriter(ex.Message, "NotifyManager.PlaySound");
+            }
+        }
+
+        private static void PlayBeep(object state)
+        {
+            try
+            {
+                SystemSounds.Beep.Play();
+            }
+            catch (Exception ex)
+            {
+                ToolsUtility.LogWriter(ex.Message, "NotifyManager.PlaySound");
+            }
+        }
+    }
+}
