@@ -44,7 +44,7 @@ namespace Fetion.Tests
         private FetionFixture()
         {
             DataFolder = Path.Combine(Path.GetTempPath(), "fetion-test-" + Guid.NewGuid().ToString("N"));
-            CopyFolder(Path.Combine(FindRepoRoot(), Path.Combine("stubs", Path.Combine("FetionServer", "data"))), DataFolder);
+            CopyFolder(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "serverdata"), DataFolder);
             TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();
             Port = ((IPEndPoint)probe.LocalEndpoint).Port;
@@ -134,14 +134,6 @@ namespace Fetion.Tests
                 using (TcpClient c = new TcpClient("127.0.0.1", Port)) { return true; }
             }
             catch (SocketException) { return false; }
-        }
-
-        private static string FindRepoRoot()
-        {
-            DirectoryInfo d = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
-            while (d != null && !Directory.Exists(Path.Combine(d.FullName, "stubs")))
-                d = d.Parent;
-            return d.FullName;
         }
 
         private static void CopyFolder(string from, string to)
