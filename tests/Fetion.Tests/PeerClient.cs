@@ -20,7 +20,7 @@ namespace Fetion.Tests
         private Hashtable _replies = new Hashtable();
         private ArrayList _pushes = new ArrayList();
 
-        public PeerClient(string account, string password)
+        private PeerClient()
         {
             _client = new TcpClient("127.0.0.1", FetionFixture.Instance.Port);
             _writer = new StreamWriter(_client.GetStream(), new UTF8Encoding(false));
@@ -28,9 +28,24 @@ namespace Fetion.Tests
             Thread reader = new Thread(new ThreadStart(Read));
             reader.IsBackground = true;
             reader.Start();
+        }
+
+        public PeerClient(string account, string password) : this()
+        {
             string[] reply = Send("LOGIN", account, password, "3.3.0", "PC");
             if (reply[0] != "200")
                 throw new Exception("peer login failed: " + string.Join(" ", reply));
+        }
+
+        /// <summary>Creates an account on the server (a fresh user for a test) and logs it in.</summary>
+        public static PeerClient Register(string mobile, string password, string nick)
+        {
+            PeerClient setup = new PeerClient();
+            string[] reply = setup.Send("REGISTER", mobile, password, nick, "1");
+            setup._client.Close();
+            if (reply[0] != "200" && reply[0] != "409")
+                throw new Exception("register failed: " + string.Join(" ", reply));
+            return new PeerClient(mobile, password);
         }
 
         /// <summary>Sends a request and returns the reply: status, then the fields.</summary>
