@@ -17,15 +17,12 @@ namespace Imps.Client.Mobile.Sp.Refactoring
         ///     value:群聊会话对象(ChattingSession)
         /// </summary>
         private static Hashtable _pgGroupSessionList = Hashtable.Synchronized(new Hashtable());
-        static bool bInit = false;
         public PGGroupChatSessionManager()
         {
         }
         public static void InitManager()
         {
-            if (bInit == true)
-                return;
-            bInit = true;
+            // 每次登录（GetList）都建立群会话：重新登录后旧会话已随注销失效
             IDictionaryEnumerator enumerator = PGGroupManager._PGGroup.GetPGGroupHash.GetEnumerator();
             while (enumerator.MoveNext())
             {

@@ -176,7 +176,7 @@ namespace Imps.Client.Mobile.Sp.Refactoring
 
         static void ContactTreeView_DrawCompleted(object sender, EventArgs e)
         {
-            if (TreeNodesManager._IsReInitAddressList)
+            if (TreeNodesManager._IsReInitAddressList && MainFormControlManager.GetContactsTreeView.SelectedNode != null)
             {
                 MainFormControlManager.SelectedTreeNode = MainFormControlManager.GetContactsTreeView.SelectedNode;
                 MenuManager.GetMenuManagerInstance().SwitchContactListMainMenu(MainFormControlManager.SelectedTreeNode.Contact._friendsType);

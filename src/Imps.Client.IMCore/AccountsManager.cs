@@ -13,9 +13,9 @@ namespace Imps.Client.IMCore
         #region 静态数据
 
         /// <summary>
-        /// 自己的资料和常用短语；登录时填入，登录前为 null。
+        /// 自己的资料和常用短语；登录时填入。登录前（如开机直接进入短信模式）是空的资料，状态为短信在线。
         /// </summary>
-        public static UserInfoConfig _MyUserInfoConfig = null;
+        public static UserInfoConfig _MyUserInfoConfig = CreateOfflineConfig();
 
         /// <summary>
         /// 最近发送的消息。
@@ -215,6 +215,30 @@ namespace Imps.Client.IMCore
         #endregion
 
         #region 登录
+
+        /// <summary>
+        /// 未登录时自己的资料：只能收发短信。
+        /// </summary>
+        private static UserInfoConfig CreateOfflineConfig()
+        {
+            UserInfoConfig cfg = new UserInfoConfig();
+            cfg.userInfo.contact._friendsType = FriendsType.Self;
+            cfg.userInfo.contact._statuType = StatusType.SMS;
+            return cfg;
+        }
+
+        /// <summary>
+        /// 登出后（短信模式、退出）自己不再飞信在线，只能收发短信。
+        /// </summary>
+        internal static void SetOwnSmsStatus()
+        {
+            Contact mine = _MyUserInfoConfig.userInfo.contact;
+            if (mine._statuType != StatusType.SMS)
+            {
+                mine.PriviousStatusType = mine._statuType;
+                mine._statuType = StatusType.SMS;
+            }
+        }
 
         /// <summary>
         /// 由 LOGIN 应答填入自己的资料、服务、积分、服务器参数和常用短语；返回 INFO 记录（含新版本信息）。

@@ -256,7 +256,15 @@ namespace Imps.Client.IMCore
                 string[] all = new string[fields.Length + 1];
                 all[0] = this._serverSession;
                 fields.CopyTo(all, 1);
-                this._client.Send(null, "SESSION_ADD", all);
+                this._client.Send(delegate(ServerLine reply)
+                {
+                    // 服务器已不认得这个会话（例如对方重新登录过）：和全体成员重开会话
+                    if (reply.Status == 404)
+                    {
+                        this.ResetIMStatus();
+                        this.InviteIM();
+                    }
+                }, "SESSION_ADD", all);
             });
         }
 
@@ -380,7 +388,7 @@ namespace Imps.Client.IMCore
         /// </summary>
         public void SendFile(string uri, string fileName, string path, long size, int itemId)
         {
-            this.SendFileCore(uri, fileName, path, size, itemId, false);
+            this.SendFileCore(uri, fileName, path, size, itemId, false, false);
         }
 
         /// <summary>
@@ -388,10 +396,13 @@ namespace Imps.Client.IMCore
         /// </summary>
         public void SendFile_VoiceClip(string uri, string toUri, string fileName, string path, long size, int itemId)
         {
-            this.SendFileCore((toUri == null || toUri.Length == 0) ? uri : toUri, fileName, path, size, itemId, true);
+            this.SendFileCore((toUri == null || toUri.Length == 0) ? uri : toUri, fileName, path, size, itemId, true, false);
         }
 
-        private void SendFileCore(string toUri, string fileName, string path, long size, int itemId, bool voiceClip)
+        /// <summary>
+        /// 上传文件或语音片段；服务器已不认得这个会话（404，例如对方重新登录过）时重开会话再发一次，和 Send 一样。
+        /// </summary>
+        private void SendFileCore(string toUri, string fileName, string path, long size, int itemId, bool voiceClip, bool retried)
         {
             byte[] data;
             try
@@ -414,6 +425,12 @@ namespace Imps.Client.IMCore
             {
                 this._client.Send(delegate(ServerLine reply)
                 {
+                    if (reply.Status == 404 && !retried)
+                    {
+                        this.ResetIMStatus();
+                        this.SendFileCore(toUri, fileName, path, size, itemId, voiceClip, true);
+                        return;
+                    }
                     ShareContentEventArgs args = NewShareArgs(toUri, fileName, data.Length, itemId, voiceClip);
                     if (reply.IsSuccess)
                     {

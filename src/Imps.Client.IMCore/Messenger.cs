@@ -33,7 +33,7 @@ namespace Imps.Client.IMCore
         private Hashtable _ivrs = new Hashtable();
 
         /// <summary>
-        /// 传送中的文件地址 → 界面的条目号（取消、超时通知时用）。
+        /// 传送中的文件地址 → { 界面的条目号（收到的邀请：其 ShareContentEventArgs）, URI, 文件名 }（取消、超时通知时用）。
         /// </summary>
         private Hashtable _transfers = new Hashtable();
 
@@ -273,6 +273,25 @@ namespace Imps.Client.IMCore
             }
         }
 
+        /// <summary>
+        /// 重连登录完成后：重新加入飞信群会话（服务器只把群消息发给群会话中的成员；聊天列表中的会话界面也会重新邀请）。
+        /// </summary>
+        internal void ReopenGroupSessions()
+        {
+            ArrayList all = new ArrayList();
+            lock (_messengerList.SyncRoot)
+            {
+                all.AddRange(_messengerList.Values);
+            }
+            foreach (IMManager im in all)
+            {
+                if (im.GroupUri.Length > 0)
+                {
+                    im.InviteIM();
+                }
+            }
+        }
+
         #endregion
 
         #region 推送
@@ -325,7 +344,11 @@ namespace Imps.Client.IMCore
                         args.type = line.NextBool() ? SendItemType.receiveShareVoiceClip : SendItemType.receiveShareFileItem;
                         args.StatusType = ShareContentEventType.downloadinit;
                         args.fileid = 0;
-                        this.RememberTransfer(args.url, 0, args.uri, args.filename);
+                        // 记下这份参数本身：界面收到后才把自己的条目号写进 args.fileid，取消、超时通知时从这里读
+                        lock (this._transfers.SyncRoot)
+                        {
+                            this._transfers[args.url] = new object[] { args, args.uri, args.filename };
+                        }
                         this.RaiseShare(args);
                         break;
                     }
@@ -339,7 +362,8 @@ namespace Imps.Client.IMCore
                             object[] transfer = this._transfers[args.url] as object[];
                             if (transfer != null)
                             {
-                                args.fileid = (int)transfer[0];
+                                ShareContentEventArgs offer = transfer[0] as ShareContentEventArgs;
+                                args.fileid = offer != null ? offer.fileid : (int)transfer[0];
                                 args.uri = (string)transfer[1];
                                 args.filename = (string)transfer[2];
                             }

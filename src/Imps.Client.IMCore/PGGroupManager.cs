@@ -14,6 +14,11 @@ namespace Imps.Client.IMCore
         private NetClient _client;
 
         /// <summary>
+        /// 最近一次 PG_LIST 应答的群记录（登录完成时作为 GetInfo 再发一次）。
+        /// </summary>
+        private ArrayList _listRecords = new ArrayList();
+
+        /// <summary>
         /// 飞信群的事件与请求应答。
         /// </summary>
         public event EventHandler<PGGroupEventArgs> OnPGGroupChanged;
@@ -24,7 +29,7 @@ namespace Imps.Client.IMCore
         }
 
         /// <summary>
-        /// 我的飞信群；第一次 GetList 之前为 null（由界面建立）。
+        /// 我的飞信群；登录完成时清为空表，由界面根据 GetList / Apply 事件填写；登录之前为 null。
         /// </summary>
         public static RspPGGroup _PGGroup
         {
@@ -43,11 +48,20 @@ namespace Imps.Client.IMCore
         }
 
         /// <summary>
-        /// 按分类和关键字搜索（每页 10 个）。
+        /// 按分类和关键字搜索（每页 10 个）。pageNo 从 0 数起（FormGroupSearchResult 的“继续搜索”第一次传 1 = 第二页）；
+        /// firstSearch 为第一页。
         /// </summary>
         public void SVC_PGSearchGroup(string categoryId, string subCategoryId, string keyword, bool firstSearch, int pageNo)
         {
-            this.Search("", categoryId, subCategoryId, keyword, firstSearch ? 1 : pageNo);
+            this.Search("", AnyCategory(categoryId), AnyCategory(subCategoryId), keyword, firstSearch ? 1 : pageNo + 1);
+        }
+
+        /// <summary>
+        /// 分类 "0"（界面的“不限”）即不按分类搜索。
+        /// </summary>
+        private static string AnyCategory(string categoryId)
+        {
+            return categoryId == "0" ? "" : categoryId;
         }
 
         /// <summary>
@@ -78,11 +92,22 @@ namespace Imps.Client.IMCore
             this._client.Send(delegate(ServerLine reply)
             {
                 PGGroupEventArgs args = new PGGroupEventArgs(reply.Status, PGGroupAction.Apply);
+                Hashtable rec = null;
                 if (reply.IsSuccess)
                 {
-                    args.Add(RecordMapper.ToPGGroup(reply.NextRecord()));
+                    rec = reply.NextRecord();
+                    PGGroup group = RecordMapper.ToPGGroup(rec);
+                    group.ThumbCRC = "0";
+                    args.Add(group);
                 }
                 this.Raise(args);
+                if (rec != null)
+                {
+                    // 加入（或申请）之后如同登录时一样再给群信息：名称、人数或“等待验证”、头像
+                    PGGroupEventArgs info = new PGGroupEventArgs(200, PGGroupAction.GetInfo);
+                    info.Add(RecordMapper.ToPGGroup(rec));
+                    this.Raise(info);
+                }
             }, "PG_APPLY", groupUri, myLocalName == null ? "" : myLocalName, description == null ? "" : description);
         }
 
@@ -117,14 +142,37 @@ namespace Imps.Client.IMCore
         internal PGGroupEventArgs ListFromReply(ServerLine reply)
         {
             PGGroupEventArgs args = new PGGroupEventArgs(reply.Status, PGGroupAction.GetList);
+            this._listRecords = new ArrayList();
             if (reply.IsSuccess)
             {
                 foreach (Hashtable rec in reply.NextRecordList())
                 {
-                    args.Add(RecordMapper.ToPGGroup(rec));
+                    PGGroup group = RecordMapper.ToPGGroup(rec);
+                    group.ThumbCRC = "0";
+                    args.Add(group);
+                    this._listRecords.Add(rec);
                 }
             }
             return args;
+        }
+
+        /// <summary>
+        /// GetList 之后的 GetInfo（如同真服务器先给列表再给群信息）：每个群的名称、人数、简介、公告和头像校验码
+        /// （列表中的校验码为 "0"，界面见到不同的校验码就取群头像）。
+        /// </summary>
+        internal void RaiseListInfo()
+        {
+            if (this._listRecords.Count == 0)
+            {
+                return;
+            }
+            PGGroupEventArgs args = new PGGroupEventArgs(200, PGGroupAction.GetInfo);
+            foreach (Hashtable rec in this._listRecords)
+            {
+                args.Add(RecordMapper.ToPGGroup(rec));
+            }
+            this._listRecords = new ArrayList();
+            this.Raise(args);
         }
 
         /// <summary>

@@ -25,10 +25,11 @@ namespace Imps.Client.IMCore
         SubscribeSuccess = Subscribed,
         Approved = Subscribed,
         Invited = Subscribed,
-        NewMessage = Subscribed,
 
-        /// <summary>群主。</summary>
+        /// <summary>群主（也是成员：PGGroupChatSessionManager.InitManager 以 Invited/SubscribeSuccess/NewMessage 选出
+        /// 要开群会话的群，群主的群以 NewMessage 之名在内）。</summary>
         GroupOwner = 4,
-        Fetion_Group_SubscriberIsSupercreator = GroupOwner
+        Fetion_Group_SubscriberIsSupercreator = GroupOwner,
+        NewMessage = GroupOwner
     }
 }

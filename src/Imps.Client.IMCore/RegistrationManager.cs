@@ -172,14 +172,20 @@ namespace Imps.Client.IMCore
             this._reconnecting = false;
             this._client.StartPulse();
             this.RaiseStage(RegistrationManagerEvent.Connected, "");
+            if (reconnect)
+            {
+                this._client.GetMessenger().ReopenGroupSessions();
+            }
             if (!reconnect)
             {
-                PGGroupManager._PGGroup = null;
+                // 空的群表：没有群的用户也要能搜索、加入群（界面读 _PGGroup 而不判空）
+                PGGroupManager._PGGroup = new RspPGGroup();
                 this._client.GetAccountsManager().Raise(0, 200, Event.myinfo, "");
                 this._client.GetContactManager().RaiseBuddyListLoaded();
                 if (groups != null)
                 {
                     this._client.GetPGGroupManager().Raise(groups);
+                    this._client.GetPGGroupManager().RaiseListInfo();
                 }
             }
             this._client.HoldPushes(false);
@@ -259,6 +265,7 @@ namespace Imps.Client.IMCore
             }
             this._client.Disconnect();
             this._client.GetMessenger().Clear();
+            AccountsManager.SetOwnSmsStatus();
         }
 
         #endregion

@@ -101,10 +101,10 @@ namespace Imps.Client.Mobile.Controls.TreeViewEx
             }
         }
 
-        /// <summary>显示的文字，为空时显示联系人的名字</summary>
+        /// <summary>显示的文字，未设时为联系人的名字（分组节点即组名，调用方据此取组名）</summary>
         public string Text
         {
-            get { return this._text; }
+            get { return this.GetDisplayName(); }
             set
             {
                 this._text = value == null ? string.Empty : value;

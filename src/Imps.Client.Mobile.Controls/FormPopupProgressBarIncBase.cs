@@ -78,6 +78,20 @@ namespace Imps.Client.Mobile.Controls
         protected override void OnActivated(EventArgs e)
         {
             base.OnActivated(e);
+            this.LoadEnd();
+        }
+
+        /// <summary>
+        /// 第一次显示出来（没有窗口管理器时不一定有 Activated）
+        /// </summary>
+        protected override void OnShown(EventArgs e)
+        {
+            base.OnShown(e);
+            this.LoadEnd();
+        }
+
+        private void LoadEnd()
+        {
             if (!this._loadEnded)
             {
                 this._loadEnded = true;

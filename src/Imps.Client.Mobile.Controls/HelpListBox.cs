@@ -38,7 +38,7 @@ namespace Imps.Client.Mobile.Controls
         protected override void DrawRow(Graphics g, int row, Rectangle bounds, bool selected)
         {
             HelpListBoxItem item = (HelpListBoxItem)this._items[row];
-            this.DrawRowText(g, (row + 1).ToString() + ". " + item.Text, new Rectangle(bounds.X + 4, bounds.Y, bounds.Width - 8, bounds.Height), selected, this.ForeColor);
+            this.DrawRowText(g, item.Text, new Rectangle(bounds.X + 4, bounds.Y, bounds.Width - 8, bounds.Height), selected, this.ForeColor);
         }
     }
 }

@@ -27,12 +27,12 @@ namespace Imps.Client.Mobile.Utility
         /// <summary>发出的语音留言</summary>
         VoiceClip = 5,
         SharedVoiceClip = VoiceClip,
-        /// <summary>收到的文件</summary>
-        ReceivedFile = 6,
-        /// <summary>收到的语音留言</summary>
-        ReceivedVoiceClip = 7,
+        /// <summary>收到的文件（和发出的文件一样由 OutputPanelManager 按 File 给出菜单）</summary>
+        ReceivedFile = File,
         Voice = 8,
         VoiceAttachment = 9,
+        /// <summary>收到的语音留言（由 OutputPanelManager 按 VoiceAttachment 给出保存/播放/取消菜单）</summary>
+        ReceivedVoiceClip = VoiceAttachment,
         BaseMessage = 10,
         Local = 11
     }

@@ -33,9 +33,10 @@ namespace Imps.Client.Mobile.Utility
         PassiveBlocked = Blocked,
         /// <summary>未申请</summary>
         NoApply = 5,
-        /// <summary>等待我的验证</summary>
-        BeAuthorized = 6,
-        Friend_Alert = 7,
+        /// <summary>已通过群的验证（已加入的飞信群；GroupTreeViewManager 以此名判断群节点，节点设的是 Approved）</summary>
+        BeAuthorized = NormalStatus,
+        /// <summary>已是好友（ContactsMenuLeftMenuItemOperator.SetBuddyAuthEnable 只对这种好友开放个人授权）</summary>
+        Friend_Alert = NormalStatus,
         RELATION_UNDO = 9,
         Left = 10,
         unknow = 11,

@@ -11,14 +11,14 @@ namespace Imps.Client.Mobile.Utility
         /// <summary>保存的已发语音留言</summary>
         memoryShareVoiceClip = 1,
         DownLoadTransferringFile = memoryShareVoiceClip,
-        /// <summary>保存的收到文件</summary>
-        memoryReceiveFileItem = 2,
-        /// <summary>保存的收到语音留言</summary>
-        memoryReceiveVoiceClip = 3,
         /// <summary>收到的文件</summary>
         receiveShareFileItem = 4,
+        /// <summary>保存的收到文件：会话记住的就是收到时的参数，打开会话窗口时按它显示（FileTransferFromMemoryMessage）</summary>
+        memoryReceiveFileItem = receiveShareFileItem,
         /// <summary>收到的语音留言</summary>
         receiveShareVoiceClip = 5,
+        /// <summary>保存的收到语音留言</summary>
+        memoryReceiveVoiceClip = receiveShareVoiceClip,
         /// <summary>发出的文件</summary>
         shareFileItem = 6,
         /// <summary>发出的语音留言</summary>

@@ -30,12 +30,13 @@ namespace Imps.Client.Mobile.Utility
         GroupChat = PGGroupSend,
         PgGroupGroupInvite = PGGroupSend,
         EnterpriseGroupDepartment = PGGroupSend,
+        /// <summary>ChattingManager 以此名认出聊天列表中的群会话（心跳、关闭时放回后台、重连后重新邀请）</summary>
+        P2PConference = PGGroupSend,
         /// <summary>多人会话</summary>
         MultiNeedSave = 6,
         MultiNotSave = MultiNeedSave,
         Multi = MultiNeedSave,
         MultiChat = MultiNeedSave,
-        P2PConference = MultiNeedSave,
         /// <summary>通讯录联系人短信</summary>
         AddressList = 7,
         UnofficialContactSendSMS = AddressList,

@@ -47,8 +47,8 @@ namespace Imps.Client.Mobile.Utility
         public static int _intBasicUIWidth = 240;
         /// <summary>升级包下载到的文件</summary>
         public static string m_sCabFilePath = Path.Combine(FetionDocumentsPath, "Fetion.cab");
-        /// <summary>工程模式日志的文件夹</summary>
-        public static string engineer_mode_FolderPath = EnsureFolder(Path.Combine(FetionDocumentsPath, "EngineerMode"));
+        /// <summary>工程模式的标记文件（FormBase 输入 22884466 时创建或删除，File.Create/File.Delete 用它）</summary>
+        public static string engineer_mode_FolderPath = Path.Combine(FetionDocumentsPath, "EngineerMode.txt");
         /// <summary>旧模块的文字资源</summary>
         public static ResourceManager rm;
         /// <summary>省份：编号（即名称）→ 名称</summary>

@@ -8,7 +8,6 @@ namespace Imps.Client.Mobile.Utility
         /// <summary>传输中</summary>
         None = 0,
         Waiting = None,
-        Processing = None,
         Transfering = None,
         /// <summary>完成</summary>
         Success = 1,
@@ -26,6 +25,8 @@ namespace Imps.Client.Mobile.Utility
         Cancelled = Canceled,
         /// <summary>对方发来，尚未接收</summary>
         Inform = 4,
+        /// <summary>FileTransferControler 把刚收到通知的文件、语音留言行记为 Processing：等用户接收（菜单：接收/拒绝）</summary>
+        Processing = Inform,
         /// <summary>已保存</summary>
         Saved = 5,
         /// <summary>中断</summary>

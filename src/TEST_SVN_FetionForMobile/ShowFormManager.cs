@@ -62,6 +62,13 @@ namespace Imps.Client.Mobile.Sp
                     {
                         ((FormBase)showedForm).OnReConnectProcess(isReConnectedSuccess);
                     }
+                    else if (showedForm is History.frmHistory)
+                    {
+                        if (isReConnectedSuccess)
+                            ((History.frmHistory)showedForm).SetReConnectSuccessControls();
+                        else
+                            ((History.frmHistory)showedForm).SetReConnecttingControls();
+                    }
                    
                 }
             }

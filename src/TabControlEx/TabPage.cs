@@ -94,7 +94,8 @@ namespace TabControlEx
         }
 
         /// <summary>
-        /// 短信模式标记
+        /// 页头是否注明联系人的短信在线状态（联系人页为 true，离线临时模式下建的页为 false）：
+        /// 联系人（自己）状态为短信在线时名字后画“(短信)”
         /// </summary>
         public bool SmsStatus
         {

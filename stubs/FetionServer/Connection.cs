@@ -987,7 +987,7 @@ namespace FetionServer
                 b["uri"] = uri;
                 _data.Table("blacklist").Add(b);
                 Hashtable acc = Me;
-                _server.Push(uri, "PRESENCE", _uri, "0", Wire.Get(acc, "device"), Wire.Get(acc, "impresa"));
+                _server.Push(uri, "PRESENCE", _uri, "0", "", Wire.Get(acc, "impresa"));
             }
             _data.Save("blacklist");
             return R(200, Wire.EncodeRecord(UserOf(first)));
@@ -1319,10 +1319,10 @@ namespace FetionServer
                 {
                     return R(403, "您不是该群成员");
                 }
-                foreach (Hashtable m in _data.FindAll("pgmembers", "group", s.GroupUri))
+                // only to the members in the group's session (who blocked the group left it; offline members miss it)
+                foreach (string u in new ArrayList(s.Members))
                 {
-                    string u = Wire.Get(m, "uri");
-                    if (u != _uri && Wire.Get(m, "status") == "member")
+                    if (u != _uri && IsPgMember(s.GroupUri, u))
                     {
                         _server.Push(u, "MSG", s.Id, _uri, MyNick, text, "1", s.GroupUri, time, "0", "1", s.GroupUri);
                     }

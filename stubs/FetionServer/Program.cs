@@ -14,7 +14,7 @@
 //   Binary data (portraits, files, icons, update package) is one base64 field. Booleans are 0/1.
 //
 // RECORDS
-//   USER   uri sid mobile nick impresa gender(0 unknown,1 male,2 female) status device(PC/Mobile/WAP) portrait(crc)
+//   USER   uri sid mobile nick impresa gender(0 unknown,1 male,2 female) status device(PC/Mobile/WAP; "" offline) portrait(crc)
 //          name province city birthday(yyyy-MM-dd) birthday_valid age blood animal email email_personal email_work
 //          email_other phone_work phone_home phone_other company website job score_level score_value mobile_status
 //          color_ring voiceclip share accept_sms ivr_enabled enable_group provisioning; as seen by the asker also
@@ -80,7 +80,8 @@
 //   SESSION_KEEPALIVE sessionId               ->                    404 unknown session
 //   MSG_SEND sessionId text viaSms            ->                    404 unknown session, 4334 blocked by receiver,
 //                                                                   4335 too long; MSG to the others (offline:
-//                                                                   queued until they log in)
+//                                                                   queued until they log in); in a PG group
+//                                                                   session only to the members who opened it
 //   OPTIONS uri                               -> voiceclip share
 //   FILE_SEND sessionId toUri("" = all) name size voice base64 -> url   480 nobody online; FILE_OFFER to them
 //   FILE_GET url                              -> name base64        404 cancelled/unknown

@@ -129,7 +129,14 @@ namespace FetionServer
 
         public void PushPresenceTo(Hashtable acc, string viewer)
         {
-            Push(viewer, "PRESENCE", Wire.Get(acc, "uri"), StatusFor(acc, viewer), Wire.Get(acc, "device"), Wire.Get(acc, "impresa"));
+            string status = StatusFor(acc, viewer);
+            Push(viewer, "PRESENCE", Wire.Get(acc, "uri"), status, DeviceFor(acc, status), Wire.Get(acc, "impresa"));
+        }
+
+        /// <summary>The device acc is logged in with; "" while viewer sees him offline (the client groups by it).</summary>
+        public string DeviceFor(Hashtable acc, string status)
+        {
+            return status == "0" ? "" : Wire.Get(acc, "device");
         }
 
         /// <summary>Sends INFO_CHANGED (acc's USER as each watcher sees it) to the online watchers.</summary>
@@ -220,6 +227,7 @@ namespace FetionServer
             u["status"] = viewer == uri ? (Wire.Get(acc, "status").Length == 0 ? "400" : Wire.Get(acc, "status")) : StatusFor(acc, viewer);
             if (viewer != uri)
             {
+                u["device"] = DeviceFor(acc, (string)u["status"]);
                 Hashtable auth = AuthOf(uri, viewer);
                 foreach (string[] item in AuthFields)
                 {
@@ -244,7 +252,7 @@ namespace FetionServer
             u["mobile"] = uri.StartsWith("tel:") ? uri.Substring(4) : "";
             u["nick"] = u["mobile"];
             u["status"] = "0";
-            u["device"] = "Mobile";
+            u["device"] = "";
             AddEntry(u, entry == null ? "" : Wire.Get(entry, "owner"), entry);
             return u;
         }

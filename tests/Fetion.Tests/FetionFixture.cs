@@ -14,7 +14,8 @@ using Xunit;
 namespace Fetion.Tests
 {
     /// <summary>
-    /// Starts the server stand-in on a free port of 127.0.0.1 with a copy of its data, points Fetion.config at it,
+    /// Starts the server stand-in on a free port of 127.0.0.1 with a copy of its data, points Fetion.config at it
+    /// (and the phone stand-in at a fresh folder),
     /// then starts the program as Program.Main does (FetionDllProgram.FetionUIMain on its own UI thread) and logs in
     /// through the login dialog as 13800000001. One program per test run: its managers are static.
     /// </summary>
@@ -31,8 +32,8 @@ namespace Fetion.Tests
                 {
                     if (_instance == null)
                         _instance = new FetionFixture();
-                    return _instance;
                 }
+                return _instance;
             }
         }
 
@@ -58,9 +59,14 @@ namespace Fetion.Tests
             server.Start();
             WaitUntil(delegate() { return CanConnect(); }, "server listening");
 
-            string home = Path.Combine(DataFolder, "home");
-            Directory.CreateDirectory(home);
-            Environment.SetEnvironmentVariable("HOME", home);
+            // What earlier runs left of the test account: its history and settings, the block list of group messages
+            // and the system messages (the last two are kept under the program's relative device paths).
+            string documents = fg.GdiHelper.GetMyDocumentFetionPath();
+            if (Directory.Exists(documents + "13800000001"))
+                Directory.Delete(documents + "13800000001", true);
+            File.Delete(documents + "Configure.txt");
+            File.Delete("\\My Documents\\Fetion\\CaCheFile\\GroupMessages_Confing.txt");
+            File.Delete("\\My Documents\\Fetion\\SystemMsg\\systemmessage.txt");
             File.WriteAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Fetion.config"),
                 "ServerHost=127.0.0.1\nServerPort=" + Port + "\nPhoneFolder=" + Path.Combine(DataFolder, "phone") + "\n");
 
@@ -79,6 +85,11 @@ namespace Fetion.Tests
                 login.Menu.MenuItems[0].PerformClick();
             });
             WaitUntil(delegate() { return MainFormControlManager.IsConnecting == false && Common._loginStatu == Imps.Client.Mobile.Util.LoginModel.TcpLogin && MainForm.IsHandleCreated; }, "logged in");
+            WaitUntil(delegate()
+            {
+                return ShowFormManager.CheckUpShowedForm(NewLoginfrm.GetKeyToString()) == null && Imps.Client.Mobile.Utility.ToolsUtility.TreeView != null
+                    && MainFormControlManager.TabPageContainer.TabPages.Contains(MainFormControlManager.GetNewsInfoTabPage);
+            }, "the main window loaded after the login");
         }
 
         public static Form MainForm

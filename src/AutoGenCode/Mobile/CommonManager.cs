@@ -120,7 +120,10 @@ namespace Imps.Client.Mobile.Sp.Refactoring
 		{
 			get
 			{
-				return Path.Combine(ToolsUtility.ApplicationPath2,"GroupPortraits\\Default.jpg");
+				string path = Path.Combine(ToolsUtility.ApplicationPath2,"GroupPortraits\\Default.jpg");
+				if (!File.Exists(path))
+					BitmapFile.SaveToFile(new System.Drawing.Bitmap(48, 48), path, 24); // blank placeholder art, no image files shipped
+				return path;
 			}
 		}
 

@@ -180,9 +180,8 @@ namespace Imps.Client.Mobile.Sp.Refactoring.NetCallBackRefactor
 
             MainFormControlManager.MyMainForm.Capture = true;
             MainFormControlManager.MyMainForm.Capture = false;
-            appcontrol = new Control();
-            Thread showBeAddedConfirmFormThread = new Thread(new ThreadStart(ThreadStart));
-            showBeAddedConfirmFormThread.Start();
+            // 已在界面线程上：无句柄的 new Control() 不能 Invoke，改由主窗体排队显示确认窗口
+            MainFormControlManager.MyMainForm.BeginInvoke(new EventHandler(OwnerIsAddedConfirmForm), new object[] { null, EventArgs.Empty });
         }
 
         private void ThreadStart()

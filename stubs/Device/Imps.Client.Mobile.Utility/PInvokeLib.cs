@@ -190,6 +190,20 @@ namespace Imps.Client.Mobile.Utility
         {
             PhoneStore.Record("app", "exit", "");
             Application.Exit();
+            // On the phone this ends the process. Application.Exit ends only the innermost message loop: a modal
+            // dialog lower on the stack (a MessageBox whose loop ran the exiting handler) would keep the program
+            // running with no window. So Fetion.exe itself (not a test host) ends the process after a grace period.
+            System.Reflection.Assembly entry = System.Reflection.Assembly.GetEntryAssembly();
+            if (entry != null && entry.GetName().Name == "Fetion")
+            {
+                System.Threading.Thread ender = new System.Threading.Thread(delegate()
+                {
+                    System.Threading.Thread.Sleep(3000);
+                    Environment.Exit(0);
+                });
+                ender.IsBackground = true;
+                ender.Start();
+            }
         }
 
         /// <summary>

@@ -857,7 +857,7 @@ namespace Imps.Client.Mobile.Sp.History
                         char[] charArray = new char[] { '\r', '\n' };
                         int nIndex = strItem.IndexOfAny(charArray);
                         strOccurTime[nMsgCountNow] = strItem.Substring(0, nIndex);
-                        strItem = strItem.Substring(nIndex + 2, strItem.Length - nIndex - 4);
+                        strItem = strItem.Substring(nIndex + 2, strItem.Length - nIndex - 2);
                         strOccurContent[nMsgCountNow] = strItem.Substring(0, strItem.IndexOfAny(charArray));
                                                 
                         alInfo.Clear();

@@ -102,7 +102,7 @@ namespace Imps.Client.Mobile.Sp.ChatManage {
                 UpdateMultiPortrait();
             }
             else if(_chattingContact._SendType==SendType.Multi) {
-                _outputPanel.tbInput.Enabled = false;
+                SetInputPanelEnable(false);
                 ChatPageButtonManager.VolidateAllButtonEnable(_outputPanel, _chattingContact);
                 if (_chattingContact._ChatType == ChatType.Single) {
                     if (_chattingContact.GetContact != null) {
@@ -110,6 +110,7 @@ namespace Imps.Client.Mobile.Sp.ChatManage {
                             _ChatTabControl.PortraitImage = _chattingContact.GetContact._userFace;
                         _ChatTabControl.DeviceImage = ToolsUtility.getDeviceImage(_chattingContact.GetContact);
                         _ChatTabControl.StatusImage = ToolsUtility.getStatusImage(_chattingContact.GetContact.GetStatusType, _chattingContact.GetContact._friendsType);
+                        UpdateTipMessage(_chattingContact.GetContact);
                     }
                 }
                 else

@@ -127,7 +127,9 @@ namespace Imps.Client.Mobile.Sp
 
 
             FormGroupSearchResult frm = new FormGroupSearchResult();
+            ShowFormManager.AddShowedForm(frm);
             DialogResult result = frm.ShowDialog();
+            ShowFormManager.CloseShowedForm(frm);
 
 
 

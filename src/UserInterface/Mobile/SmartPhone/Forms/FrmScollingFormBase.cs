@@ -237,7 +237,8 @@ namespace Imps.Client.Mobile.Sp
 			// frmScollingFormBase
 			//  设置窗体为原来可拖动区域的父控件。
 
-			this.ClientSize = new System.Drawing.Size(this.Width, 294);
+			// 不在基类构造中改窗体大小：桌面 WinForms 会立即调用派生窗体的 OnResize，而其控件字段尚未创建（NullReferenceException）
+			//this.ClientSize = new System.Drawing.Size(this.Width, 294);
 			this.Controls.Add(this.pnlContainerPanel);
 			this.Text = "";
 			this.Resize += new EventHandler(frmScollBarTest_Resize);

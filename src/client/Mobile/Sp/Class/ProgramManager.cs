@@ -67,7 +67,7 @@ namespace Imps.Client.Mobile.Sp
         {
             try
             {
-                if (Common._MyLogtouType == LogoutType.Exit)
+                if (Common._MyLogtouType != LogoutType.Update)
                 {
                     StringTable.CommonClass.systemFont.Dispose();
                     ToolsUtility.ReleaseAllResource();

@@ -34,6 +34,7 @@ namespace Imps.Client.Mobile.Sp
 			InitializeComponent();	
 			base.f = StringTable.Windows_Form_Title+"搜索结果";
 			AddControl(lvSearchResult);
+			OnResize(EventArgs.Empty); // AddControl rescaled the list laid out by OnResize to a 240-wide screen
 			_nPageNum = 0;
 		}
 

@@ -27,7 +27,7 @@ namespace Imps.Client.Mobile.Sp.Refactoring.TabPageRefactor
         {
             ContextMenu contextMenu = new ContextMenu();
             int itemCount = 0;
-            if (status == TransmissionStatus.Interrupted || status == TransmissionStatus.Failed)
+            if (status == TransmissionStatus.Interrupted || status == TransmissionStatus.Failed || status == TransmissionStatus.Inform)
             {
                 if (Common._loginStatu == LoginModel.FetionOffline) return;
                 MenuFileTransferContextItemEx save = new MenuFileTransferContextItemEx();

@@ -26,6 +26,12 @@ namespace Imps.Client.Mobile.Sp.Refactoring.NetCallBackRefactor
                     ServiceAgreeIntroduce(myGeneralEventArgEx.MyGeneralInfoArgs);
                 if (myGeneralEventArgEx.MyGeneralInfoArgs.Type == GeneralGetInfoType.GetFeeInfo)
                     ServiceFeeIntroduce(myGeneralEventArgEx.MyGeneralInfoArgs);
+                if (myGeneralEventArgEx.MyGeneralInfoArgs.Type == GeneralGetInfoType.GeneralFeeText)
+                {
+                    Help.HelpListForm myHelpListForm = ShowFormManager.CheckUpShowedForm(Help.HelpListForm.GetKeyToString()) as Help.HelpListForm;
+                    if (myHelpListForm != null)
+                        myHelpListForm.AsyncHelpListFeeText(myGeneralEventArgEx.MyGeneralInfoArgs.values);
+                }
             }
             else
             {

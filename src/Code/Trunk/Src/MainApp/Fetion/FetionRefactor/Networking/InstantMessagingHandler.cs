@@ -129,6 +129,7 @@ namespace Imps.Client.Mobile.Sp.Refactoring.NetCallBackRefactor
             string dirStr = FilceFileName.Substring(0, FilceFileName.LastIndexOf("\\"));
             Directory.CreateDirectory(dirStr);
             StreamWriter srr = new StreamWriter(FilceFileName, true);
+            srr.NewLine = "\r\n";
             srr.WriteLine("#*#*#*#*#*#*#*#*#*#*#*#*#*#*#*#*#*#*#*#*#*#*#*#*#*#*#*#*#*");
             srr.WriteLine(DateTime.Now.ToString("G"));
             srr.WriteLine(p_imMessageEventArgs.Message);
