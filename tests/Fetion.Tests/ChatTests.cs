@@ -332,6 +332,7 @@ namespace Fetion.Tests
         public void SharingAFileSendsItToTheBuddy()
         {
             FetionFixture app = FetionFixture.Instance;
+            app.OnUi(delegate() { ChattingManager.CloseAllChattingSession(); });
             using (PeerClient lisi = new PeerClient("13800000002", "222222"))
             {
                 OpenChatWith(LiSi);
