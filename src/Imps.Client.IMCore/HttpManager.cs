@@ -113,6 +113,8 @@ namespace Imps.Client.IMCore
                     args.filestream = reply.NextBytes();
                     args.size = args.filestream.Length.ToString();
                     args.StatusType = ShareContentEventType.downloadsucess;
+                    args.url = ToolsUtility.DefaultFolderPath + fileName.Substring(fileName.LastIndexOfAny(new char[] { '\\', '/', ':' }) + 1);
+                    File.WriteAllBytes(args.url, args.filestream);
                 }
                 else
                 {

@@ -577,6 +577,33 @@ namespace Fetion.Tests
         }
 
         [Fact]
+        public void AnAcceptedFileIsSavedInTheFilesFolderAndTheTipNamesIt()
+        {
+            FetionFixture app = FetionFixture.Instance;
+            using (PeerClient lisi = new PeerClient("13800000002", "222222"))
+            {
+                OpenChatWith(LiSi);
+                try
+                {
+                    string name = "d9s-" + DateTime.Now.Ticks + ".txt";
+                    byte[] data = Encoding.UTF8.GetBytes("保存的文件 D9");
+                    string[] session = lisi.Send("SESSION_OPEN", "1", "sip:600000001@fetion.com.cn");
+                    Assert.Equal("200", lisi.Send("FILE_SEND", session[1], "", name, data.Length.ToString(), "0", Convert.ToBase64String(data))[0]);
+                    MessageItems row = null;
+                    Wait(delegate() { row = Row(name); return row != null; }, "offered file row");
+                    app.OnUi(delegate() { RowMenu("acceptMenuItem_Click", row); });
+                    string path = ToolsUtility.DefaultFolderPath + name;
+                    Wait(delegate() { return OutputText().Contains("保存在" + path); }, "the tip names the saved file");
+                    Assert.Equal(data, File.ReadAllBytes(path));
+                }
+                finally
+                {
+                    CloseChat();
+                }
+            }
+        }
+
+        [Fact]
         public void AFileOfferedWhileTheWindowIsClosedShowsWhenTheChatOpens()
         {
             FetionFixture app = FetionFixture.Instance;
@@ -627,6 +654,7 @@ namespace Fetion.Tests
                     Assert.Equal(MessageType.VoiceAttachment, row.MsgType);
                     app.OnUi(delegate() { RowMenu("downloadPlayVoiceClip_Click", row); });
                     Wait(delegate() { return DeviceLog().Contains(Path.GetFileNameWithoutExtension(name)); }, "received clip played: " + row.TransferStatus + " " + row.FilePath);
+                    Assert.Equal(new byte[] { 1, 2, 3, 4 }, File.ReadAllBytes(row.FilePath));
 
                     // sent: resend offers it again
                     app.OnUi(delegate() { Item("语音消息").PerformClick(); });
