@@ -301,6 +301,7 @@ namespace Fetion.Tests
                 {
                     return chat._ChatType == ChatType.MULTI && chat._NickName.Contains("王五") && chat._UnReadMessageCount > unread;
                 }, "王五 joined the chat");
+                Assert.Contains("加入了对话", MemoryText(chat));
                 wangwu.WaitForPush("SESSION_INVITED", session);
                 Assert.Equal("200", wangwu.Send("SESSION_BYE", session)[0]);
                 FetionFixture.WaitUntil(delegate() { return chat._ChatType == ChatType.SINGLE && chat._Uri == LiSi; }, "back to a one-to-one chat");

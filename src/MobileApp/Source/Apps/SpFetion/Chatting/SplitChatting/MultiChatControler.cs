@@ -336,7 +336,7 @@ namespace Imps.Client.Mobile.Sp.ChatManage
 		private string GetMultiMessageNotifyInfo(IMMessengerEventArgs p_imMessageEventArgs)
 		{
 			string message_string = p_imMessageEventArgs.Message;
-			string[] attrStrings = message_string.Split(':');		//这个消息包含昵称跟发消息的人的URI,格式为:SIPURI:昵称:MESSANGE,并且URI不是156格式
+			string[] attrStrings = SplitNotice(message_string);		//这个消息包含昵称跟发消息的人的URI,格式为:SIPURI:昵称:MESSANGE,并且URI不是156格式
 			if(attrStrings.Length == 3)
 				return attrStrings[2];
 			else
