@@ -199,6 +199,13 @@ namespace Imps.Client.IMCore
             PGGroupEventArgs args = new PGGroupEventArgs(200, kind);
             args.Add(group);
             this.Raise(args);
+            if (kind == PGGroupAction.ApplyResult)
+            {
+                // 群主决定之后如同申请之后一样再给群信息：批准时的人数
+                PGGroupEventArgs info = new PGGroupEventArgs(200, PGGroupAction.GetInfo);
+                info.Add(group);
+                this.Raise(info);
+            }
         }
 
         internal void Raise(PGGroupEventArgs args)

@@ -251,7 +251,7 @@ namespace Fetion.Tests
         }
 
         [Fact]
-        public void ApplyingToAGroupThatNeedsApprovalShowsItWaitingWithItsMenuOff()
+        public void ApplyingToAGroupThatNeedsApprovalShowsItWaitingWithItsMenuOffThenItsCountsOnceApproved()
         {
             FetionFixture app = FetionFixture.Instance;
             ShowGroupsTab();
@@ -285,6 +285,11 @@ namespace Fetion.Tests
                     Assert.False(Item("屏蔽群消息").Enabled);
                     Assert.False(PGGroupChatSessionManager.CheckPGGroupSession(ApproveGroup));
                 });
+                using (PeerClient owner = new PeerClient("13800000003", "333333"))
+                {
+                    ServerApproves(ApproveGroup, "sip:600000001@fetion.com.cn");
+                    FetionFixture.WaitUntil(delegate() { return GroupNode(ApproveGroup).GroupFriendCountText == "(2/2)"; }, "the approved group's counts: 2 members, 2 online");
+                }
             }
             finally
             {
@@ -323,6 +328,15 @@ namespace Fetion.Tests
         }
 
         #region helpers
+
+        /// <summary>What "pgapprove group uri 1" on the server stand-in's console does: the owner approves.</summary>
+        private static void ServerApproves(string group, string uri)
+        {
+            FetionServer.Server server = (FetionServer.Server)typeof(FetionServer.Program).GetField("_server", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            MethodInfo command = typeof(FetionServer.Program).GetMethod("PgApprove", BindingFlags.NonPublic | BindingFlags.Static);
+            lock (server.Sync)
+                Assert.Equal("done", command.Invoke(null, new object[] { new string[] { group, uri, "1" } }));
+        }
 
         private static void ShowGroupsTab()
         {
