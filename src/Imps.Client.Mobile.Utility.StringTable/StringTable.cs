@@ -352,7 +352,7 @@ namespace Imps.Client.Mobile.Utility.StringTable
             // 删除好友
             public const string DeleteBuddy = "删除好友";
             public const string MoveDeleteBuddy = "移出分组";
-            public const string ConfirmDeleteBuddy = "{0}确定要将“{1}”移出该分组吗？";
+            public const string ConfirmDeleteBuddy = "{0}确定要将该好友移出“{1}”分组吗？";
             public const string ConfirmDeleteBuddy2 = "{0}确定要删除该好友吗？";
             public const string ConfirmDeleteBuddy3 = "确定要删除该好友吗？";
             public const string PreventBuddy = "同时加入黑名单";

@@ -1043,7 +1043,8 @@ namespace FetionServer
                 {
                     continue;
                 }
-                if ((A(5).Length > 0 && Wire.Get(acc, "birthday") != A(5))
+                DateTime born;
+                if ((A(5).Length > 0 && !(DateTime.TryParse(Wire.Get(acc, "birthday"), out born) && born.Month + "/" + born.Day == A(5)))
                     || (A(6).Length > 0 && Wire.Get(acc, "province") != A(6))
                     || (A(7).Length > 0 && Wire.Get(acc, "city") != A(7)))
                 {

@@ -68,7 +68,8 @@
 //   BLOCK uris(list)                          -> USER (first)       PRESENCE 0 to the blocked
 //   UNBLOCK uri                               -> USER               real PRESENCE to him
 //   MATCH pageSize nick startAge endAge gender birthday province city online hasPortrait
-//        (gender 0/""=any; online, hasPortrait 1/0/""=any) -> list of USER; 4019 my friend matching closed
+//        (gender 0/""=any; birthday month/day without leading zeros, e.g. 7/1, ""=any; online, hasPortrait
+//        1/0/""=any) -> list of USER; 4019 my friend matching closed
 //   PERM_GLOBAL_GET version                   -> AUTH
 //   PERM_GLOBAL_SET AUTH                      -> version
 //   PERM_CONTACT_GET uris(list)               -> list of AUTH

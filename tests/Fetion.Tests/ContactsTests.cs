@@ -68,6 +68,7 @@ namespace Fetion.Tests
                 });
                 ClickContactsMenu("移出分组");
                 Form form = WaitForm("DeleteUserFrm");
+                Assert.Equal("确定要将该好友移出“同学”分组吗？", ((Label)Field(form, "lMsg")).Text);
                 Ok(form);
                 FetionFixture.WaitUntil(delegate() { return GroupsOf("周八C11") == "同事;"; }, "left only in 同事");
                 Assert.Contains("groups=2;", ServerLine("buddies.txt", "uri=" + uri));
@@ -304,6 +305,22 @@ namespace Fetion.Tests
         }
 
         [Fact]
+        public void ConditionSearchByBirthdayFindsTheUserBornThatDay()
+        {
+            PeerClient peer = Matchable("13900002024", "生日C20");
+            peer.Send("SET_INFO", "birthday=1990-02-03");
+            try
+            {
+                Form results = SearchByNickname("生日C20", 2, 3);
+                CloseSearch(results);
+            }
+            finally
+            {
+                peer.Dispose();
+            }
+        }
+
+        [Fact]
         public void AddBuddyFromTheSearchResults()
         {
             PeerClient peer = Matchable("13900002021", "匹配C21");
@@ -345,12 +362,20 @@ namespace Fetion.Tests
         /// <summary>好友搜索 with only a nickname; returns the results window once the reply is listed.</summary>
         private static Form SearchByNickname(string nick)
         {
+            return SearchByNickname(nick, 0, 0);
+        }
+
+        /// <summary>好友搜索 with a nickname and (month > 0) a birthday's month and day.</summary>
+        private static Form SearchByNickname(string nick, int month, int day)
+        {
             SelectGroup("同学");
             ClickContactsMenu("好友搜索");
             Form search = WaitForm("ConditionSearchFrm");
             FetionFixture.OnUi(search, delegate()
             {
                 ((TextBox)Field(search, "txtNickName")).Text = nick;
+                ((ComboBox)Field(search, "cmbMonth")).SelectedIndex = month;
+                ((ComboBox)Field(search, "cmbDay")).SelectedIndex = day > 0 ? day - 1 : 0;
                 search.BeginInvoke(new MethodInvoker(delegate() { search.Menu.MenuItems[0].PerformClick(); }));
             });
             Form results = WaitForm("SearchResultFrm");
@@ -438,6 +463,40 @@ namespace Fetion.Tests
                 FetionFixture.WaitUntil(delegate() { return RootNames().Contains("同学;") && FindBuddy("王五") != null; }, "tree back to the groups");
             }
             Assert.Contains("GroupType=0", File.ReadAllText(Path.Combine(fg.GdiHelper.GetMyDocumentFetionPath(), "Configure.txt")));
+        }
+
+        [Fact]
+        public void DisplayByStatusOrDeviceCountsTheOnlineBuddies()
+        {
+            using (PeerClient lisi = new PeerClient("13800000002", "222222"))
+            {
+                SelectGroup("同学");
+                FetionFixture.WaitUntil(delegate() { TreeNodeEx n = FindBuddyByUri("sip:600000002@fetion.com.cn"); return n != null && n.Contact.IsOnline; }, "李四 online");
+                try
+                {
+                    Assert.Matches(@"^(\d+)/\1$", CountsAfter("按在线状态显示", "在线"));
+                    Assert.Matches(@"^(\d+)/\1$", CountsAfter("按登录设备显示", "电脑在线"));
+                }
+                finally
+                {
+                    ClickContactsMenu("按分组显示");
+                    FetionFixture.WaitUntil(delegate() { return RootNames().Contains("同学;"); }, "tree back to the groups");
+                }
+            }
+        }
+
+        /// <summary>Switches the display through the menu; returns "online/all" of that group node once it has buddies.</summary>
+        private static string CountsAfter(string menuItem, string group)
+        {
+            ClickContactsMenu(menuItem);
+            string counts = null;
+            FetionFixture.WaitUntil(delegate()
+            {
+                TreeNodeEx g = FindGroup(group);
+                counts = g == null ? null : g.Contact._onlineCount + "/" + g.TreeNodes.Count;
+                return g != null && g.TreeNodes.Count > 0;
+            }, group + " with buddies");
+            return counts;
         }
 
         private static string RootNames()

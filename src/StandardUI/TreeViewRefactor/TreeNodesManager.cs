@@ -518,6 +518,10 @@ namespace Imps.Client.Mobile.Sp.Refactoring.TreeViewRefactor
                             }
                             tn.Contact = ui.contact;
                             groupNode.TreeNodes.Add(tn);
+                            if (CheckupBuddyOnline(ui))
+                            {
+                                groupNode.Contact._onlineCount++;
+                            }
                         }
                     }
                 }
@@ -551,6 +555,10 @@ namespace Imps.Client.Mobile.Sp.Refactoring.TreeViewRefactor
                             }
                             tn.Contact = ui.contact;
                             groupNode.TreeNodes.Add(tn);
+                            if (CheckupBuddyOnline(ui))
+                            {
+                                groupNode.Contact._onlineCount++;
+                            }
                         }
                     }
                 }
