@@ -166,11 +166,13 @@ namespace Fetion.Tests
             Assert.True(stored.Contains("13911117072") && stored.Contains("01012345678"), stored);
 
             WriteContacts("773\t丙H10\t13911117073\t\t\t\t\t");
-            app.OnUi(delegate() { SelectContact("甲H9"); });
+            ReloadPhoneBook();
+            FetionFixture.WaitUntil(delegate() { return HistoryTests.AddressListNodeText() == "丙H10;"; }, "changed phone book listed");
+            app.OnUi(delegate() { SelectContact("丙H10"); });
             PressLeftItem("通讯录管理", "恢复通讯录");
             Assert.Contains("恢复手机通讯录", HistoryTests.AnswerMessageBox(DialogResult.Yes));
             Assert.Equal("通讯录恢复成功。", HistoryTests.AnswerMessageBox(DialogResult.OK));
-            FetionFixture.WaitUntil(delegate() { return HistoryTests.AddressListNodeText().Contains("乙H9;"); }, "restored contacts listed");
+            FetionFixture.WaitUntil(delegate() { string text = HistoryTests.AddressListNodeText(); return text.Contains("乙H9;") && !text.Contains("丙H10;"); }, "restored contacts listed");
             string phone = HistoryTests.PhoneFile("contacts.txt");
             Assert.True(phone.Contains("01012345678") && !phone.Contains("丙H10"), phone);
         }
