@@ -238,7 +238,7 @@ namespace Imps.Client.IMCore
                 "name", ui.Name,
                 "province", ui.Province,
                 "birthday", ui.BirthDate,
-                "birthday_valid", LineCodec.FromBool(ui.birthday_valid),
+                "birthday_valid", LineCodec.FromBool(ui.BirthDate != null),
                 "age", ui.age,
                 "blood", ui.BloodType,
                 "animal", ui.lunar_animal,

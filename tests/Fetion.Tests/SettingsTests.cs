@@ -121,6 +121,27 @@ namespace Fetion.Tests
         }
 
         [Fact]
+        public void TheBirthdayEnteredInMyProfileIsSavedAsValid()
+        {
+            Ready();
+            try
+            {
+                SaveBirthday("1985", "04", "12");
+                Form frm = OpenProfile();
+                FetionFixture.Instance.OnUi(delegate()
+                {
+                    Assert.Equal("04", Field<TextBox>(frm, "txtMonth").Text);
+                    frm.Menu.MenuItems[0].PerformClick();
+                });
+                FetionFixture.WaitUntil(delegate() { return !frm.Visible; }, "profile closed again");
+            }
+            finally
+            {
+                SaveBirthday("1985", "03", "12");
+            }
+        }
+
+        [Fact]
         public void ChoosingAPortraitInMyProfileUploadsIt()
         {
             FetionFixture app = Ready();
@@ -280,6 +301,19 @@ namespace Fetion.Tests
         {
             ClickLater("选项", "设置", "个人资料");
             return WaitForForm(typeof(NewOwnerDetailInfo));
+        }
+
+        private static void SaveBirthday(string year, string month, string day)
+        {
+            Form frm = OpenProfile();
+            FetionFixture.Instance.OnUi(delegate()
+            {
+                Field<TextBox>(frm, "txtYear").Text = year;
+                Field<TextBox>(frm, "txtMonth").Text = month;
+                Field<TextBox>(frm, "txtDay").Text = day;
+                SoftKey(frm, "选项", "确认").PerformClick();
+            });
+            FetionFixture.WaitUntil(delegate() { return !frm.Visible && AccountsManager._MyUserInfoConfig.userInfo.BirthDate == year + "-" + month + "-" + day; }, "birthday saved");
         }
 
         internal static T Field<T>(object owner, string name)
