@@ -271,26 +271,27 @@ namespace Fetion.Tests
         public void TypingTheEngineerCodeTogglesEngineerModeAndItsMarkerFile()
         {
             FetionFixture app = Ready();
-            ClickLater("选项", "帮助", "关于飞信");
-            Form about = WaitForForm(typeof(HelpAboutFrm));
+            ClickLater("选项", "帮助", "资费说明");
+            Form fee = WaitForForm(typeof(HelpFeeInfoFrm));
+            TextBox text = Field<TextBox>(fee, "txtFeeInfo");
             string marker = ToolsUtility.engineer_mode_FolderPath;
             try
             {
-                FetionFixture.Instance.OnUi(delegate() { TypeKeys(about, "22884466"); });
+                FetionFixture.Instance.OnUi(delegate() { TypeKeys(text, "22884466"); });
                 Assert.True(ToolsUtility._AppConfig.IsEngineerMode);
                 Assert.True(File.Exists(marker), marker);
-                Assert.Equal("工程模式", about.Text);
-                FetionFixture.Instance.OnUi(delegate() { TypeKeys(about, "22884466"); });
+                Assert.Equal("工程模式", fee.Text);
+                FetionFixture.Instance.OnUi(delegate() { TypeKeys(text, "22884466"); });
                 Assert.False(ToolsUtility._AppConfig.IsEngineerMode);
                 Assert.False(File.Exists(marker));
-                Assert.Equal("飞信", about.Text);
+                Assert.Equal("飞信", fee.Text);
             }
             finally
             {
                 FetionFixture.Instance.OnUi(delegate()
                 {
                     ToolsUtility._AppConfig.IsEngineerMode = false;
-                    about.Menu.MenuItems[0].PerformClick();
+                    fee.Menu.MenuItems[0].PerformClick();
                 });
             }
         }
@@ -344,12 +345,12 @@ namespace Fetion.Tests
             return (MenuItem)m;
         }
 
-        /// <summary>Key presses as the form receives them.</summary>
-        internal static void TypeKeys(Form form, string keys)
+        /// <summary>Key presses (WM_CHAR) as the focused control receives them.</summary>
+        internal static void TypeKeys(Control focused, string keys)
         {
-            MethodInfo press = typeof(Control).GetMethod("OnKeyPress", BindingFlags.Instance | BindingFlags.NonPublic);
+            MethodInfo process = typeof(Control).GetMethod("ProcessKeyMessage", BindingFlags.Instance | BindingFlags.NonPublic);
             foreach (char c in keys)
-                press.Invoke(form, new object[] { new KeyPressEventArgs(c) });
+                process.Invoke(focused, new object[] { Message.Create(focused.Handle, 0x0102, (IntPtr)c, IntPtr.Zero) });
         }
 
         /// <summary>Waits for a message box, answers OK and returns its text.</summary>

@@ -175,6 +175,7 @@ namespace Imps.Client.Mobile.Sp
         StringBuilder sKeyBuild = new StringBuilder(14);
         public FormBase()
         {
+            KeyPreview = true;
             KeyPress += new KeyPressEventHandler(FormEx_KeyPress);
             Load += delegate(object sender, EventArgs e) { OnLoadBegin(); };
         }
