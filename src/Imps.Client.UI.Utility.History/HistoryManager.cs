@@ -17,16 +17,16 @@ namespace Imps.Client.UI.Utility.History
     /// 对方 URI、已读标志（1/0）。
     /// frmViewHistoryInfo 往前翻页时从文件末尾倒着读，只取分隔行后的前 6 行；往后翻页时正着按行计数，
     /// 每条记录要数满 9 个非空行才会回到下一个分隔行，所以每一行都不能为空（空值写成一个空格）。
-    /// 系统消息写在固定文件 \My Documents\Fetion\SystemMsg\systemmessage.txt（InstantMessagingHandler 负责写）。
+    /// 系统消息写在 &lt;文档&gt;/Fetion/SystemMsg/systemmessage.txt（手机上的 \My Documents\Fetion\SystemMsg\systemmessage.txt，InstantMessagingHandler 负责写）。
     /// </summary>
     public class HistoryManager
     {
         #region Constants
 
         /// <summary>
-        /// 系统消息文件（第一版代码中的固定路径）
+        /// 系统消息文件（第一版代码中的固定路径 \My Documents\Fetion\SystemMsg\systemmessage.txt，在飞信文档目录下）
         /// </summary>
-        public const string SystemMessageFile = "\\My Documents\\Fetion\\SystemMsg\\systemmessage.txt";
+        public static readonly string SystemMessageFile = Path.Combine(Path.Combine(fg.GdiHelper.GetMyDocumentFetionPath(), "SystemMsg"), "systemmessage.txt");
 
         private const string HistoryFolderName = "History";
         private const string FileExtension = ".txt";

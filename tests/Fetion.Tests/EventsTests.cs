@@ -141,7 +141,7 @@ namespace Fetion.Tests
             }
         }
 
-        /// <summary>J5: a system notice is appended to the system-message file.</summary>
+        /// <summary>J5, I5: a system notice is appended to the system-message file in the user's data folder.</summary>
         [Fact]
         public void SystemNoticeIsWrittenToTheSystemMessageFile()
         {
@@ -527,7 +527,8 @@ namespace Fetion.Tests
             }
         }
 
-        private const string HistoryFile = "\\My Documents\\Fetion\\SystemMsg\\systemmessage.txt";
+        /// <summary>In the data folder that closing the Fetion service (I5) deletes.</summary>
+        private static readonly string HistoryFile = Path.Combine(Path.Combine(fg.GdiHelper.GetMyDocumentFetionPath(), "SystemMsg"), "systemmessage.txt");
 
         /// <summary>
         /// The fixture may go on before MainForm's LoadMainForm is past the login: until then the login dialog is still

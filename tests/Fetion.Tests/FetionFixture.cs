@@ -60,13 +60,13 @@ namespace Fetion.Tests
             WaitUntil(delegate() { return CanConnect(); }, "server listening");
 
             // What earlier runs left of the test account: its history and settings, the block list of group messages
-            // and the system messages (the last two are kept under the program's relative device paths).
+            // and the system messages.
             string documents = fg.GdiHelper.GetMyDocumentFetionPath();
             if (Directory.Exists(documents + "13800000001"))
                 Directory.Delete(documents + "13800000001", true);
             File.Delete(documents + "Configure.txt");
-            File.Delete("\\My Documents\\Fetion\\CaCheFile\\GroupMessages_Confing.txt");
-            File.Delete("\\My Documents\\Fetion\\SystemMsg\\systemmessage.txt");
+            File.Delete(Path.Combine(Path.Combine(documents, "CaCheFile"), "GroupMessages_Confing.txt"));
+            File.Delete(Path.Combine(Path.Combine(documents, "SystemMsg"), "systemmessage.txt"));
             File.WriteAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Fetion.config"),
                 "ServerHost=127.0.0.1\nServerPort=" + Port + "\nPhoneFolder=" + Path.Combine(DataFolder, "phone") + "\n");
 

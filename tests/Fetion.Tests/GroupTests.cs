@@ -137,7 +137,7 @@ namespace Fetion.Tests
             FetionFixture app = FetionFixture.Instance;
             ShowGroupsTab();
             FetionFixture.WaitUntil(delegate() { return PGGroupsManager.GetGroupInviteStatus(TestGroup); }, "group session open");
-            string config = Path.Combine(Environment.CurrentDirectory, @"\My Documents\Fetion\CaCheFile\GroupMessages_Confing.txt");
+            string config = Path.Combine(Path.Combine(fg.GdiHelper.GetMyDocumentFetionPath(), "CaCheFile"), "GroupMessages_Confing.txt");
             try
             {
                 app.OnUi(delegate()

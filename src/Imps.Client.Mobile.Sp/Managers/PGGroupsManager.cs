@@ -155,6 +155,7 @@ namespace Imps.Client.Mobile.Sp.Managers
             string configString = configStringBuilder.ToString();
             if (configString != null && configString.Length > 0)
             {
+                Directory.CreateDirectory(Path.GetDirectoryName(_FetionGroupMessageConfigPath));
                 var sr = new StreamWriter(_FetionGroupMessageConfigPath, false);
                 sr.Write(configString);
                 sr.Close();
@@ -182,7 +183,7 @@ namespace Imps.Client.Mobile.Sp.Managers
             sb.Append("\r\n");
         }
 
-        private static string _FetionGroupMessageConfigPath = @"\My Documents\Fetion\CaCheFile\GroupMessages_Confing.txt";
+        private static string _FetionGroupMessageConfigPath = Path.Combine(Path.Combine(fg.GdiHelper.GetMyDocumentFetionPath(), "CaCheFile"), "GroupMessages_Confing.txt");
         private static FileStream _ConfigFile = null; //Document file
         private static long _lConfigFileOffset = 0; //Document file offset 
         private static string _sStatusValue = string.Empty;

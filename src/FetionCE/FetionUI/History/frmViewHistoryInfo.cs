@@ -24,7 +24,7 @@ namespace Imps.Client.Mobile.Sp.History
 	/// </summary>
 	public class frmViewHistoryInfo : FormEx
 	{
-        public const string _strFile = "\\My Documents\\Fetion\\SystemMsg\\systemmessage.txt";
+        public static readonly string _strFile = HistoryManager.SystemMessageFile;
 
         private const int _nMsgMaxLine = 10;
 

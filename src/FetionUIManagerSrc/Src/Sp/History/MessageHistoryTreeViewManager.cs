@@ -111,7 +111,7 @@ namespace Imps.Client.Mobile.Sp.History
             _messageHistoryTreeView.TreeNodes.Add(CreateGroupNode(
                 StringTable.HistoryText.Message_History_Fetion_Message_Text, 
                 "0",SaveMessageType.FetionMessage));
-            if (File.Exists(@"\My Documents\Fetion\SystemMsg\systemmessage.txt"))
+            if (File.Exists(HistoryManager.SystemMessageFile))
             {
                 HistoryTreeViewData data = new HistoryTreeViewData();
                 data._NickName = "";

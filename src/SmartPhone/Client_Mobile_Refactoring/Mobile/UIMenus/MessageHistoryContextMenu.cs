@@ -170,7 +170,7 @@ namespace Imps.Client.Mobile.Sp.Refactoring.MenuRefactor
                 if (historyData._saveMessageType == SaveMessageType.FileTransferMsg)
                 {
                     //系统消息文件如果不存在则删除该节点
-                    if (!File.Exists("\\My Documents\\Fetion\\SystemMsg\\systemmessage.txt"))
+                    if (!File.Exists(HistoryManager.SystemMessageFile))
                     {
                         TreeViewEx messageHistoryTreeView = MessageHistoryTreeViewManager.GetHistoryTreeViewManagerInstance()._messageHistoryTreeView;
 

@@ -122,11 +122,9 @@ namespace Imps.Client.Mobile.Sp.Refactoring.NetCallBackRefactor
             //username
             string username = p_imMessageEventArgs.endpoints;
             //文件夹
-            string DirFile = "\\My Documents\\Fetion\\SystemMsg";
-            string msgFileName = "systemmessage.txt";
-            string FilceFileName = DirFile + "\\" + msgFileName;
+            string FilceFileName = Imps.Client.UI.Utility.History.HistoryManager.SystemMessageFile;
 
-            string dirStr = FilceFileName.Substring(0, FilceFileName.LastIndexOf("\\"));
+            string dirStr = Path.GetDirectoryName(FilceFileName);
             Directory.CreateDirectory(dirStr);
             StreamWriter srr = new StreamWriter(FilceFileName, true);
             srr.NewLine = "\r\n";

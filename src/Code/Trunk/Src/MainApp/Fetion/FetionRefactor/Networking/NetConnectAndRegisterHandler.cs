@@ -122,7 +122,7 @@ namespace Imps.Client.Mobile.Sp.Refactoring.NetCallBackRefactor
             Common._MyLogtouType = LogoutType.ForceOffline;
             CommonLogicLayerMethod.ClearResource();
 
-            Directory.Delete("\\My Documents\\Fetion", true);
+            Directory.Delete(fg.GdiHelper.GetMyDocumentFetionPath(), true);
         }
 
         private static void CloseFemooUnKnowSuccess()
