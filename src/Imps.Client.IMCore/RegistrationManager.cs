@@ -346,7 +346,7 @@ namespace Imps.Client.IMCore
         }
 
         /// <summary>
-        /// KICKED：同一帐号在别处登录，本连接被关闭，不再重连。
+        /// KICKED：同一帐号在别处登录，本连接被关闭，不再重连；以 Error 告诉界面服务器给的原因（界面提示后退出）。
         /// </summary>
         internal void HandlePush(ServerLine line)
         {
@@ -360,8 +360,7 @@ namespace Imps.Client.IMCore
             this._reconnecting = false;
             this._client.StopPulse();
             this._client.Disconnect();
-            this.RaiseStage(RegistrationManagerEvent.OtherLogin, text.Length > 0 ? text : CoreTexts.OtherLogin);
-            this.RaiseStage(RegistrationManagerEvent.Disconnected, text.Length > 0 ? text : CoreTexts.OtherLogin);
+            this.RaiseStage(RegistrationManagerEvent.Error, text.Length > 0 ? text : CoreTexts.OtherLogin);
         }
 
         #endregion

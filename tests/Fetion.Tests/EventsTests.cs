@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.IO;
 using System.Reflection;
 using System.Threading;
@@ -274,6 +275,38 @@ namespace Fetion.Tests
                     ChattingSession chat = ChattingListControlItems.CheckupExistChattingItemByUri(LiSi);
                     return chat != null && MemoryText(chat).Contains("J2 离线留言");
                 }, "the message sent while away in the chat with 李四");
+            }
+        }
+
+        /// <summary>
+        /// J1: a second login of my account pushes me out: IMCore raises Error with the server's reason, whose branch
+        /// shows it and ends the program (checked by hand). Here the UI's handler is held off and the program logs in again.
+        /// </summary>
+        [Fact]
+        public void ASecondLoginOfMyAccountRaisesTheServersReasonAsError()
+        {
+            FetionFixture app = FetionFixture.Instance;
+            WaitLoginFinished();
+            RegistrationManager core = Imps.Client.Mobile.Sp.Common.GetRegistrationManagerInstance();
+            RegistrationStageEventHandler ui = (RegistrationStageEventHandler)Delegate.CreateDelegate(typeof(RegistrationStageEventHandler),
+                ((MainForm)FetionFixture.MainForm).NetEventRegisterManager, "RegistrationManager_OnRegstrationStageChanged");
+            ArrayList stages = ArrayList.Synchronized(new ArrayList());
+            RegistrationStageEventHandler seen = delegate(object sender, RegistrationStageEventArgs e) { stages.Add(e.RegEvent + " " + e.EventCode); };
+            core.OnRegstrationStageChanged -= ui;
+            core.OnRegstrationStageChanged += seen;
+            try
+            {
+                using (PeerClient again = new PeerClient("13800000001", "111111"))
+                    FetionFixture.WaitUntil(delegate() { return stages.Count > 0; }, "pushed out");
+                Thread.Sleep(500);
+                Assert.Equal(new object[] { "Error 您的帐号已在其他地方登录" }, stages.ToArray());
+            }
+            finally
+            {
+                core.OnRegstrationStageChanged += ui;
+                core.Login("13800000001", "111111");
+                FetionFixture.WaitUntil(delegate() { return stages.Contains("Connected "); }, "logged in again");
+                core.OnRegstrationStageChanged -= seen;
             }
         }
 
