@@ -1,4 +1,5 @@
 using System;
+using System.Drawing;
 using System.IO;
 using System.Reflection;
 using System.Windows.Forms;
@@ -38,6 +39,38 @@ namespace Fetion.Tests
                 Assert.True(FetionFixture.MainForm.Visible);
                 Assert.True(MainFormControlManager.GetContactPage.Controls.Contains(MainFormControlManager.GetContactsTreeView));
             });
+        }
+
+        /// <summary>A1: a custom background (CustomBg.png, set at the start) is drawn behind the contacts tree.</summary>
+        [Fact]
+        public void TheCustomBackgroundIsDrawnBehindTheContactsTree()
+        {
+            FetionFixture app = MainWindowTests.Ready();
+            string file = Path.Combine(Path.GetTempPath(), "CustomBg-" + Guid.NewGuid().ToString("N") + ".png");
+            using (Bitmap red = new Bitmap(1200, 1200))
+            {
+                using (Graphics g = Graphics.FromImage(red))
+                    g.Clear(Color.Red);
+                red.Save(file, System.Drawing.Imaging.ImageFormat.Png);
+            }
+            try
+            {
+                app.OnUi(delegate()
+                {
+                    fg.GdiGraphics.SetBackGroundImage(file);
+                    Control tree = MainFormControlManager.GetContactsTreeView;
+                    using (Bitmap shot = new Bitmap(tree.Width, tree.Height))
+                    {
+                        tree.DrawToBitmap(shot, new Rectangle(0, 0, tree.Width, tree.Height));
+                        Assert.Equal(Color.Red.ToArgb(), shot.GetPixel(tree.Width / 2, tree.Height - 2).ToArgb());
+                    }
+                });
+            }
+            finally
+            {
+                app.OnUi(delegate() { fg.GdiGraphics.SetDefaultBackGroundImage(); });
+                File.Delete(file);
+            }
         }
 
         /// <summary>A2: after the login at start the Groups and News tabs follow the Contacts tab, the header shows me online.</summary>
