@@ -211,12 +211,16 @@ namespace Fetion.Tests
             }
         }
 
-        /// <summary>B7: a buddy coming online sounds; a new message sounds and vibrates (settings on, as by default).</summary>
+        /// <summary>B7: a buddy coming online sounds; a new message plays Sounds\NewMessage.wav beside the program and
+        /// vibrates (settings on, as by default).</summary>
         [Fact]
         public void BuddyOnlineSoundsAndANewMessageSoundsAndVibrates()
         {
             FetionFixture app = Ready();
             int mark = DeviceLog().Length;
+            string wav = Path.Combine(Path.Combine(ToolsUtility.ApplicationPath, "Sounds"), "NewMessage.wav");
+            Directory.CreateDirectory(Path.GetDirectoryName(wav));
+            File.WriteAllBytes(wav, new byte[44]);
             using (PeerClient lisi = new PeerClient("13800000002", "222222"))
             {
                 FetionFixture.WaitUntil(delegate() { return DeviceLog().Substring(mark).Contains("\tSound\t"); }, "online sound");
@@ -226,10 +230,11 @@ namespace Fetion.Tests
                 FetionFixture.WaitUntil(delegate()
                 {
                     string log = DeviceLog().Substring(mark);
-                    return log.Contains("\tSound\t") && log.Contains("\tVibrate\tShake");
+                    return log.Contains("\tSound\tPlay\t" + wav) && log.Contains("\tVibrate\tShake");
                 }, "message sound and vibration");
                 app.OnUi(delegate() { ChattingManager.DeleteChattingNode(ChattingListControlItems.CheckupExistChattingItemByUri(LiSi)); });
             }
+            File.Delete(wav);
         }
 
         /// <summary>

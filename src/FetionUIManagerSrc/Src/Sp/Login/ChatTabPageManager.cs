@@ -9,8 +9,8 @@ namespace Imps.Client.Mobile.Sp
         #region 成员
 
         
-        private static String _NewMessageFilePath = ToolsUtility.ApplicationPath2 + @"Sounds\NewMessage.wav";
-        private static String _OnlineFilePath = ToolsUtility.ApplicationPath2 + @"Sounds\online.wav";
+        private static String _NewMessageFilePath = ToolsUtility.GetApplicationPath(@"Sounds\NewMessage.wav");
+        private static String _OnlineFilePath = ToolsUtility.GetApplicationPath(@"Sounds\online.wav");
         #endregion
         #region 构造
         public ChatTabPageManager()
