@@ -6,7 +6,7 @@ namespace Imps.Client.Mobile.Controls.ListControl
     /// <summary>
     /// 会话列表的一行：会话图标、名字和未读消息数
     /// </summary>
-    public class ChatListItem
+    public class ChatListItem : Imps.Client.Mobile.ControlsEx.MyChatingListBoxItem
     {
         #region Fields
         private object _contact;
@@ -27,6 +27,14 @@ namespace Imps.Client.Mobile.Controls.ListControl
         {
             get { return this._contact; }
             set { this._contact = value; }
+        }
+
+        /// <summary>
+        /// 会话（同 Contact）
+        /// </summary>
+        public override object ChatingInfo
+        {
+            get { return this._contact; }
         }
 
         /// <summary>

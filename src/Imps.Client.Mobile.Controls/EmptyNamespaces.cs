@@ -52,3 +52,43 @@ namespace Fetion.Lib.Smartphone.SmartphoneControl
 namespace Imps.Client.Mobile.Sp.Refactoring.ControlRefactor.SipcControlRefactor
 {
 }
+
+namespace Imps.Client.Mobile.Sp.FSPMessageService
+{
+}
+
+namespace Imps.Client.Mobile.Sp.HeartBeatService
+{
+}
+
+namespace Imps.Client.Mobile.Sp.Settings
+{
+}
+
+namespace Imps.Client.Mobile.Sp.Workflows
+{
+}
+
+namespace ImpsInterface
+{
+}
+
+namespace Imps.Client.Mobile.AppLogic.Setting
+{
+}
+
+namespace Imps.Client.Mobile.AppLogic.PersonalInfo
+{
+}
+
+namespace Imps.Client.Mobile.LoginService.IMPSApplication
+{
+}
+
+namespace Imps.Client.Mobile.Sp.Configuration
+{
+}
+
+namespace Imps.Client.Mobile.Sp.Smi
+{
+}

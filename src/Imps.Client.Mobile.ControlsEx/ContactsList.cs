@@ -28,10 +28,10 @@ namespace Imps.Client.Mobile.ControlsEx
         #endregion
 
         #region Fields
-        private ArrayList _groups = new ArrayList();
+        protected ArrayList _groups = new ArrayList();
 
         /// <summary>可见行：GroupItem 或 ContactsItem</summary>
-        private ArrayList _rows = new ArrayList();
+        protected ArrayList _rows = new ArrayList();
         #endregion
 
         public ContactsList()

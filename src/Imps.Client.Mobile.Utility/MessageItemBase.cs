@@ -25,5 +25,32 @@ namespace Imps.Client.Mobile.Utility
         public MessageItemBase()
         {
         }
+
+        /// <summary>自己发的消息</summary>
+        public bool m_bSelf
+        {
+            get { return this._MessageType == MessageType.Common; }
+        }
+
+        /// <summary>在聊天面板（ChatPanel）中的种类</summary>
+        public ChatMsgItemType m_MsgItemType
+        {
+            get
+            {
+                switch (this._MessageType)
+                {
+                    case MessageType.SystemTip:
+                    case MessageType.SystemMessage:
+                        return ChatMsgItemType.SYSTEM_TYPE;
+                    case MessageType.File:
+                        return ChatMsgItemType.NORMAL_FILE_MESSAGE_NEW_TYPE;
+                    case MessageType.VoiceClip:
+                    case MessageType.VoiceAttachment:
+                        return ChatMsgItemType.NORMAL_VOICECLIP_MESSAGE_NEW_TYPE;
+                    default:
+                        return ChatMsgItemType.NORMAL_TYPE;
+                }
+            }
+        }
     }
 }

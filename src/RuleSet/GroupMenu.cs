@@ -29,6 +29,23 @@ namespace Imps.Client.Mobile.Sp.Refactoring.MenuRefactor
             _myRightMenuItem.Popup += new EventHandler(_myLeftMenuItem_Popup);
         }
 
+        public GroupMenu(bool isPopupMenu)
+            : this()
+        {
+        }
+
+        public static string GroupLeftMenuStr()
+        {
+            return StringTable.S_OpenGroupMenuText;
+        }
+
+        //群菜单放进弹出菜单
+        public void GetPgGroupMenu(Imps.Client.Mobile.Controls.Win32PopupMenu popup)
+        {
+            CreateMainMenu(null);
+            AppendPopupMenuItems(popup, _myRightMenuItem.MenuItems);
+        }
+
         public override MainMenu GetMainMenu()
         {
             CreateMainMenu(null);

@@ -185,6 +185,15 @@ namespace Imps.Client.Mobile.Sp.Refactoring
 				return nickName;
 		}
 
+		public static string GetMessageNickName(string nickName,ChattingSessionBase chattingSession)
+		{
+			ChattingSession session = chattingSession as ChattingSession;
+			if (session != null)
+				return GetMessageNickName(nickName,session);
+			else
+				return nickName;
+		}
+
 		/// <summary>
 		/// Wm6.5 更新对话框布局.
 		/// </summary>

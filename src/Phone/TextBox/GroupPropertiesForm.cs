@@ -249,6 +249,18 @@ namespace Imps.Client.Mobile.Sp
             }
         }
 
+        public System.Drawing.Image GetptbThumbImage
+        {
+            get
+            {
+                return this.ptbThumb.Image;
+            }
+            set
+            {
+                this.ptbThumb.Image = value;
+            }
+        }
+
         #endregion
 
         #region SluggishForm处理方法

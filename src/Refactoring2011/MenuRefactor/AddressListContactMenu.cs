@@ -28,6 +28,23 @@ namespace Imps.Client.Mobile.Sp.Refactoring.MenuRefactor
             _myRightMenuItem.Popup += new EventHandler(_myRightMenuItem_Popup);
         }
 
+        public AddressListContactMenu(bool isPopupMenu)
+            : this()
+        {
+        }
+
+        public static string GetLeftMenuStr()
+        {
+            return StringTable.MainForm.miBuddyOperator;
+        }
+
+        //手机通讯录左键菜单放进弹出菜单
+        public void GetAddressListContactMenu(Imps.Client.Mobile.Controls.Win32PopupMenu popup)
+        {
+            CreateMainMenu(null);
+            AppendPopupMenuItems(popup, _myLeftMenuItem.MenuItems);
+        }
+
         void _myRightMenuItem_Popup(object sender, EventArgs e)
         {
             SetFriendMatchMenuItemProperties();

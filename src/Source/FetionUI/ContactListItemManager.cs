@@ -462,13 +462,13 @@ namespace Imps.Client.Mobile.Sp.Refactoring.ContactListRefactor
         /// <returns></returns>
         public static EmbodyContactNode CheckupUserExistInGroupNode(int groupNodeIndex, string buddyUri)
         {
-            if (MainFormControlManager.GetContactsTreeView.GroupCount() == 0)
+            if (MainFormControlManager.GetContactsList.GroupCount() == 0)
                 return null;
-            for (int i = MainFormControlManager.GetContactsTreeView.GetGroup(groupNodeIndex).ContactsCount() - 1; i >= 0; i--)
+            for (int i = MainFormControlManager.GetContactsList.GetGroup(groupNodeIndex).ContactsCount() - 1; i >= 0; i--)
             {
-                if (((EmbodyContactNode)MainFormControlManager.GetContactsTreeView.GetGroup(groupNodeIndex).GetContacts(i)).contact._Uri == buddyUri)
+                if (((EmbodyContactNode)MainFormControlManager.GetContactsList.GetGroup(groupNodeIndex).GetContacts(i)).contact._Uri == buddyUri)
                 {
-                    return (EmbodyContactNode)MainFormControlManager.GetContactsTreeView.GetGroup(groupNodeIndex).GetContacts(i);
+                    return (EmbodyContactNode)MainFormControlManager.GetContactsList.GetGroup(groupNodeIndex).GetContacts(i);
                 }
             }
             return null;
@@ -506,10 +506,10 @@ namespace Imps.Client.Mobile.Sp.Refactoring.ContactListRefactor
                 return;
 
             DerivedGroupNode gn = null;
-            for (int i = MainFormControlManager.GetContactsTreeView.GroupCount() - 1; i >= 0; i--)
+            for (int i = MainFormControlManager.GetContactsList.GroupCount() - 1; i >= 0; i--)
             {
                 int count = 0;
-                gn = (DerivedGroupNode)MainFormControlManager.GetContactsTreeView.GetGroup(i);
+                gn = (DerivedGroupNode)MainFormControlManager.GetContactsList.GetGroup(i);
                 if (gn.ContactsCount() != 0)
                 {
                     for (int j = gn.ContactsCount() - 1; j >= 0; j--)
@@ -519,11 +519,11 @@ namespace Imps.Client.Mobile.Sp.Refactoring.ContactListRefactor
                             gn.owner.RemoveContacts(gn.GetContacts(j));
                             if (gn.contact._Uri == "-1" && gn.ContactsCount() == 0)
                             {
-                                MainFormControlManager.GetContactsTreeView.RemoveGroup(gn);
+                                MainFormControlManager.GetContactsList.RemoveGroup(gn);
                             }
                             if (gn.contact._Uri == ToolsUtility._NotInGroupIdentity && gn.ContactsCount() == 0)
                             {
-                                MainFormControlManager.GetContactsTreeView.RemoveGroup(gn);
+                                MainFormControlManager.GetContactsList.RemoveGroup(gn);
                             }
                         }
                         else if (((EmbodyContactNode)gn.GetContacts(j)).contact._statuType == StatusType.Online || ((EmbodyContactNode)gn.GetContacts(j)).contact._statuType == StatusType.Invisible ||
@@ -539,7 +539,7 @@ namespace Imps.Client.Mobile.Sp.Refactoring.ContactListRefactor
                 gn.contact._onlineCount = count;
             }
 
-            RefreshTreeView(MainFormControlManager.GetContactsTreeView, true);
+            RefreshTreeView(MainFormControlManager.GetContactsList, true);
         }
 
         #region 联系人列表排序,分线程
@@ -637,7 +637,7 @@ namespace Imps.Client.Mobile.Sp.Refactoring.ContactListRefactor
 
         public static void RefreshTreeView()
         {
-            RefreshTreeView(MainFormControlManager.GetContactsTreeView, true);
+            RefreshTreeView(MainFormControlManager.GetContactsList, true);
         }
 
 

@@ -402,6 +402,61 @@ namespace Imps.Client.Mobile.Sp.Refactoring
 		}
 		#endregion
 
+		#region 其他版本的联系人列表、飞信群列表和手机通讯录列表
+		private static Imps.Client.Mobile.ControlsEx.ContactTabPage _contactsListTabPage;
+		private static object _selectedContactsItem;
+		private static Imps.Client.Mobile.ControlsEx.GroupTabPage _groupListBoxTabPage;
+		private static Imps.Client.Mobile.ControlsEx.AddressListPage _addressListTabPage;
+
+		public static Imps.Client.Mobile.ControlsEx.DerivedContactsList GetContactsList
+		{
+			get
+			{
+				if (_contactsListTabPage == null)
+				{
+					_contactsListTabPage = new Imps.Client.Mobile.ControlsEx.ContactTabPage();
+				}
+				return _contactsListTabPage.m_contactlist;
+			}
+		}
+
+		public static object SelectedContactsItem
+		{
+			get
+			{
+				return _selectedContactsItem;
+			}
+			set
+			{
+				_selectedContactsItem = value;
+			}
+		}
+
+		public static Imps.Client.Mobile.ControlsEx.GroupTabPage GetGroupListBoxPage
+		{
+			get
+			{
+				if (_groupListBoxTabPage == null)
+				{
+					_groupListBoxTabPage = new Imps.Client.Mobile.ControlsEx.GroupTabPage();
+				}
+				return _groupListBoxTabPage;
+			}
+		}
+
+		public static Imps.Client.Mobile.ControlsEx.AddressListPage GetAddressListTabPage
+		{
+			get
+			{
+				if (_addressListTabPage == null)
+				{
+					_addressListTabPage = new Imps.Client.Mobile.ControlsEx.AddressListPage();
+				}
+				return _addressListTabPage;
+			}
+		}
+		#endregion
+
 		#region 获取飞信会话的Menu
 		public static GroupChatMenu GetChatMenuInstance
 		{

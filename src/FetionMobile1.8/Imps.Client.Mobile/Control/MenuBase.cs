@@ -42,6 +42,41 @@ namespace Imps.Client.Mobile.Sp.Refactoring.MenuRefactor
 		{
 			return _myContextMenu;
 		}
+
+		//弹出菜单（Win32PopupMenu）的命令编号（从1起）对应的菜单项
+		protected System.Collections.Hashtable _popupMenuItems = new System.Collections.Hashtable();
+
+		//把菜单项（及其子菜单）放进弹出菜单
+		protected void AppendPopupMenuItems(Imps.Client.Mobile.Controls.Win32PopupMenu popup, Menu.MenuItemCollection items)
+		{
+			foreach (MenuItem item in items)
+			{
+				if (item.Text == "-" || !item.Visible)
+					continue;
+				int id = _popupMenuItems.Count + 1;
+				_popupMenuItems[id] = item;
+				if (item.MenuItems.Count > 0)
+				{
+					Imps.Client.Mobile.Controls.Win32PopupMenu subMenu = new Imps.Client.Mobile.Controls.Win32PopupMenu();
+					AppendPopupMenuItems(subMenu, item.MenuItems);
+					popup.AppendSubMenu(id, subMenu, item.Text);
+				}
+				else
+				{
+					popup.Append(id, item.Text);
+				}
+				if (!item.Enabled)
+					popup.GrayedItem(id);
+			}
+		}
+
+		//执行弹出菜单中选中的命令
+		public void menuSelect(int cmd)
+		{
+			MenuItem item = _popupMenuItems[cmd] as MenuItem;
+			if (item != null)
+				item.PerformClick();
+		}
 	}
 	#endregion
 }

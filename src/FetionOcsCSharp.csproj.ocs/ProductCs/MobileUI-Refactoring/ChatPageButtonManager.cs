@@ -36,6 +36,31 @@ namespace Imps.Client.Mobile.Sp.Refactoring.TabPageRefactor
             op.AddButton(myButtonItem.CreateButton());
         }
 
+        //初始化ChatPanel的按钮行
+        public static void CreateChatButtonBar(Imps.Client.Mobile.ControlsEx.ChatPanel chatPanel, ChattingSessionBase chatSession)
+        {
+            ChattingSession tag = chatSession as ChattingSession;
+            ChatPageButtonBase[] buttons = new ChatPageButtonBase[] { new FaceButton(tag), new FileBrowserButton(tag), new CamerButton(tag),
+                new DirectCallButton(tag), new InviteCallButton(tag), new InviteAddBuddyButton(tag), new VoiceClipButton(tag) };
+            foreach (ChatPageButtonBase button in buttons)
+            {
+                chatPanel.AddButton(button.CreateButton());
+            }
+        }
+
+        //断开连接（短信方式）时ChatPanel只留直拨按钮
+        public static void SetDisconnModeButtonEnable(Imps.Client.Mobile.ControlsEx.ChatPanel chatPanel)
+        {
+            foreach (ButtonItem myBi in chatPanel.ButtonItems)
+            {
+                if (myBi.Id != 3)
+                {
+                    SetButtonItemEnable(false, "outputb2" + (myBi.Id + 1).ToString(), myBi);
+                }
+            }
+            chatPanel.Invalidate();
+        }
+
         public static void CheckupInviteAddBuddyMultiChat(OutputPanel op, ChattingSession tag, int key)
         {
             ButtonItem myButtonItem = GetButtonItem(op, key);

@@ -46,6 +46,28 @@ namespace Imps.Client.Mobile.Sp.Refactoring.MenuRefactor
             _myRightMenuItem.Popup += new EventHandler(_myRightMenuItem_Popup);
         }
 
+
+        public ContactsMenu(bool isPopupMenu)
+            : this()
+        {
+        }
+
+        public static string GetLeftMenuStr()
+        {
+            return StringTable.MainForm.miBuddyOperator;
+        }
+
+        //联系人的上下文菜单放进弹出菜单
+        public void getContextMenu(Imps.Client.Mobile.Controls.Win32PopupMenu popup, Contact contact)
+        {
+            CreateContextMenu(contact);
+            AppendPopupMenuItems(popup, _myContextMenu.MenuItems);
+        }
+
+        public void menuSelect(int cmd, string text)
+        {
+            menuSelect(cmd);
+        }
         #endregion
 
         #region Create by Tab Method

@@ -19,6 +19,7 @@ namespace Imps.Client.Mobile.Sp.ChatManage {
         private OutputPanelManager _outputPanelManager;
         public ChatFrm _chatFrm;
         public MultiLineLabel lblTip;
+        public Imps.Client.Mobile.ControlsEx.ChatPanel m_ChatPanel;
         public static ChatFrmManager GetChatFrmManagerInstance() {
             if (_chatFrmManager == null)
                 _chatFrmManager = new ChatFrmManager();

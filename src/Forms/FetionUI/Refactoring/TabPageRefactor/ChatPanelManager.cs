@@ -7,6 +7,7 @@ using Imps.Client.IMCore;
 using Imps.Client.Mobile.Sp.Refactoring.MenuRefactor;
 using Imps.Client.Mobile.Sp.CoreInterface;
 using Imps.Client.Mobile.Sp.ChatManage;
+using Imps.Client.Mobile.Util;
 
 namespace Imps.Client.Mobile.Sp.Refactoring.TabPageRefactor
 {

@@ -22,6 +22,16 @@ namespace Imps.Client.Mobile.Sp
         public ContactsManager()
         {
         }
+
+        /// <summary>联系人数和在线联系人数（联系人列表初始化时记下）</summary>
+        public static int _totalContactCount;
+        public static int _onlineContactCount;
+
+        public static void AssignContactCount(int totalCount, int onlineCount)
+        {
+            _totalContactCount = totalCount;
+            _onlineContactCount = onlineCount;
+        }
         /// <summary>
         /// 是否只有一个组,可以用来隐藏组节点
         /// </summary>

@@ -248,6 +248,11 @@ namespace Imps.Client.Mobile.Sp
 
 		#region 加入群地回调
 
+		public void JoinPGGroupResult(PGGroupValidateType pgGroupValidateType, string groupName)
+		{
+			JoinPGGroupResult(pgGroupValidateType);
+		}
+
 		public void JoinPGGroupResult(PGGroupValidateType pgGroupValidateType)
 		{
 			DialogResult dr;

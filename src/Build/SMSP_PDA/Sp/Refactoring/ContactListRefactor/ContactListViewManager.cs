@@ -122,19 +122,19 @@ namespace Imps.Client.Mobile.Sp.Refactoring.ContactListRefactor
             {
                 return;
             }
-            for (int i = MainFormControlManager.GetContactsTreeView.GroupCount() - 1; i >= 0; i--)
+            for (int i = MainFormControlManager.GetContactsList.GroupCount() - 1; i >= 0; i--)
             {
-                if (!(((DerivedGroupNode)MainFormControlManager.GetContactsTreeView.GetGroup(i)).contact._Uri == "-1"))
+                if (!(((DerivedGroupNode)MainFormControlManager.GetContactsList.GetGroup(i)).contact._Uri == "-1"))
                 {
-                    if (_GroupCollection.Contains(((DerivedGroupNode)MainFormControlManager.GetContactsTreeView.GetGroup(i)).contact._Uri))
+                    if (_GroupCollection.Contains(((DerivedGroupNode)MainFormControlManager.GetContactsList.GetGroup(i)).contact._Uri))
                     {
                         if (ContactListItemManager.CheckupUserExistInGroupNode(i, ui.contact._Uri) == null)
                         {
-                            EmbodyContactNode bddyDisplayNode = ContactListItemManager.CreateBuddyNode(ui.contact._Uri, (DerivedGroupNode)MainFormControlManager.GetContactsTreeView.GetGroup(i));
-                            ((GroupItem)(DerivedGroupNode)MainFormControlManager.GetContactsTreeView.GetGroup(i)).AddContacts(bddyDisplayNode);
+                            EmbodyContactNode bddyDisplayNode = ContactListItemManager.CreateBuddyNode(ui.contact._Uri, (DerivedGroupNode)MainFormControlManager.GetContactsList.GetGroup(i));
+                            ((GroupItem)(DerivedGroupNode)MainFormControlManager.GetContactsList.GetGroup(i)).AddContacts(bddyDisplayNode);
                             if (ContactListItemManager.CheckupBuddyOnline(bddyDisplayNode.contact))
                             {
-                                ((EmbodyGroupNode)(DerivedGroupNode)MainFormControlManager.GetContactsTreeView.GetGroup(i)).contact._onlineCount++;
+                                ((EmbodyGroupNode)(DerivedGroupNode)MainFormControlManager.GetContactsList.GetGroup(i)).contact._onlineCount++;
                             }
                         }
                     }
@@ -145,13 +145,13 @@ namespace Imps.Client.Mobile.Sp.Refactoring.ContactListRefactor
                         {
                             if (ContactListItemManager.CheckupBuddyOnline(bddyDisplayNode.contact))
                             {
-                                ((EmbodyGroupNode)(DerivedGroupNode)MainFormControlManager.GetContactsTreeView.GetGroup(i)).contact._onlineCount--;
+                                ((EmbodyGroupNode)(DerivedGroupNode)MainFormControlManager.GetContactsList.GetGroup(i)).contact._onlineCount--;
                             }
-                            MainFormControlManager.GetContactsTreeView.RemoveContacts(bddyDisplayNode);
-                            if ((((EmbodyGroupNode)(DerivedGroupNode)MainFormControlManager.GetContactsTreeView.GetGroup(i)).contact._Uri == ToolsUtility._NotInGroupIdentity)
-                                && ((GroupItem)(DerivedGroupNode)MainFormControlManager.GetContactsTreeView.GetGroup(i)).ContactsCount() == 0)
+                            MainFormControlManager.GetContactsList.RemoveContacts(bddyDisplayNode);
+                            if ((((EmbodyGroupNode)(DerivedGroupNode)MainFormControlManager.GetContactsList.GetGroup(i)).contact._Uri == ToolsUtility._NotInGroupIdentity)
+                                && ((GroupItem)(DerivedGroupNode)MainFormControlManager.GetContactsList.GetGroup(i)).ContactsCount() == 0)
                             {
-                                MainFormControlManager.GetContactsTreeView.RemoveGroup(MainFormControlManager.GetContactsTreeView.GetGroup(i));
+                                MainFormControlManager.GetContactsList.RemoveGroup(MainFormControlManager.GetContactsList.GetGroup(i));
                                 
                             }
 
@@ -161,7 +161,7 @@ namespace Imps.Client.Mobile.Sp.Refactoring.ContactListRefactor
 
             }
 
-            ContactListItemManager.RefreshTreeView(MainFormControlManager.GetContactsTreeView, true);
+            ContactListItemManager.RefreshTreeView(MainFormControlManager.GetContactsList, true);
             
         }
         public static void ModifyGroupName(Group group)
@@ -170,17 +170,17 @@ namespace Imps.Client.Mobile.Sp.Refactoring.ContactListRefactor
             {
                 return;
             }
-            for (int i = 0; i < MainFormControlManager.GetContactsTreeView.GroupCount(); i++)
+            for (int i = 0; i < MainFormControlManager.GetContactsList.GroupCount(); i++)
             {
-                DerivedGroupNode oriGroupNode = (DerivedGroupNode)MainFormControlManager.GetContactsTreeView.GetGroup(i);
+                DerivedGroupNode oriGroupNode = (DerivedGroupNode)MainFormControlManager.GetContactsList.GetGroup(i);
                 if (oriGroupNode.contact._Uri == group.id)
                 {
                     oriGroupNode.contact._locationName = group.name;
                     break;
                 }
             }
-            MainFormControlManager.GetContactsTreeView.GroupSort(new DerivedGroupNodeCompare());
-            ContactListItemManager.RefreshTreeView(MainFormControlManager.GetContactsTreeView, true);
+            MainFormControlManager.GetContactsList.GroupSort(new DerivedGroupNodeCompare());
+            ContactListItemManager.RefreshTreeView(MainFormControlManager.GetContactsList, true);
         }
         public static void AddNewGroup(Group gs)
         {
@@ -191,9 +191,9 @@ namespace Imps.Client.Mobile.Sp.Refactoring.ContactListRefactor
             if (ToolsUtility.MyFetionConfigure._groupType == GroupType.ByContacts)
             {
                 DerivedGroupNode addNewGroupNode = ContactListItemManager.CreateGroupNodeByContacts(gs.name, gs.type, GroupType.ByContacts, gs.id);
-                ((GroupItem)addNewGroupNode).owner = MainFormControlManager.GetContactsTreeView;
-                MainFormControlManager.GetContactsTreeView.BinaryInsert(addNewGroupNode, new DerivedGroupNodeCompare());
-                ContactListItemManager.RefreshTreeView(MainFormControlManager.GetContactsTreeView, true);
+                ((GroupItem)addNewGroupNode).owner = MainFormControlManager.GetContactsList;
+                MainFormControlManager.GetContactsList.BinaryInsert(addNewGroupNode, new DerivedGroupNodeCompare());
+                ContactListItemManager.RefreshTreeView(MainFormControlManager.GetContactsList, true);
             }
         }
         public static void DeleteGroup(Group group)
@@ -202,14 +202,14 @@ namespace Imps.Client.Mobile.Sp.Refactoring.ContactListRefactor
             {
                 return;
             }
-            if (MainFormControlManager.GetContactsTreeView.GroupCount() > 0)
+            if (MainFormControlManager.GetContactsList.GroupCount() > 0)
             {
-                for (int i = MainFormControlManager.GetContactsTreeView.GroupCount() - 1; i >= 0; i--)
+                for (int i = MainFormControlManager.GetContactsList.GroupCount() - 1; i >= 0; i--)
                 {
-                    if (group.id == ((DerivedGroupNode)MainFormControlManager.GetContactsTreeView.GetGroup(i)).contact._Uri)
+                    if (group.id == ((DerivedGroupNode)MainFormControlManager.GetContactsList.GetGroup(i)).contact._Uri)
                     {
-                        MainFormControlManager.GetContactsTreeView.RemoveGroup(MainFormControlManager.GetContactsTreeView.GetGroup(i));
-                        ContactListItemManager.RefreshTreeView(MainFormControlManager.GetContactsTreeView, true);
+                        MainFormControlManager.GetContactsList.RemoveGroup(MainFormControlManager.GetContactsList.GetGroup(i));
+                        ContactListItemManager.RefreshTreeView(MainFormControlManager.GetContactsList, true);
                         break;
                     }
                 }
@@ -231,14 +231,14 @@ namespace Imps.Client.Mobile.Sp.Refactoring.ContactListRefactor
                         ArrayList _GroupCollection = GetGroupCollByParentId(ui.contact._parentContactListId);
                         if (_GroupCollection.Count == 0)
                             return;
-                        for (int i = MainFormControlManager.GetContactsTreeView.GroupCount() - 1; i >= 0; i--)
+                        for (int i = MainFormControlManager.GetContactsList.GroupCount() - 1; i >= 0; i--)
                         {
-                            if (_GroupCollection.Contains(((DerivedGroupNode)MainFormControlManager.GetContactsTreeView.GetGroup(i)).contact._Uri))
+                            if (_GroupCollection.Contains(((DerivedGroupNode)MainFormControlManager.GetContactsList.GetGroup(i)).contact._Uri))
                             {
                                 if (ContactListItemManager.CheckupUserExistInGroupNode(i, ui.contact._Uri) == null)
                                 {
-                                    EmbodyContactNode bddyDisplayNode = ContactListItemManager.CreateBuddyNode(ui.contact, (DerivedGroupNode)MainFormControlManager.GetContactsTreeView.GetGroup(i));
-                                    ((GroupItem)(DerivedGroupNode)MainFormControlManager.GetContactsTreeView.GetGroup(i)).AddContacts(bddyDisplayNode);
+                                    EmbodyContactNode bddyDisplayNode = ContactListItemManager.CreateBuddyNode(ui.contact, (DerivedGroupNode)MainFormControlManager.GetContactsList.GetGroup(i));
+                                    ((GroupItem)(DerivedGroupNode)MainFormControlManager.GetContactsList.GetGroup(i)).AddContacts(bddyDisplayNode);
                                 }
                             }
                             else
@@ -246,11 +246,11 @@ namespace Imps.Client.Mobile.Sp.Refactoring.ContactListRefactor
                                 EmbodyContactNode bddyDisplayNode = ContactListItemManager.CheckupUserExistInGroupNode(i, ui.contact._Uri);
                                 if (bddyDisplayNode != null)
                                 {
-                                    MainFormControlManager.GetContactsTreeView.RemoveContacts(bddyDisplayNode);
-                                    if ((((EmbodyGroupNode)(DerivedGroupNode)MainFormControlManager.GetContactsTreeView.GetGroup(i)).contact._Uri == ToolsUtility._NotInGroupIdentity)
-                                        && ((GroupItem)(DerivedGroupNode)MainFormControlManager.GetContactsTreeView.GetGroup(i)).ContactsCount() == 0)
+                                    MainFormControlManager.GetContactsList.RemoveContacts(bddyDisplayNode);
+                                    if ((((EmbodyGroupNode)(DerivedGroupNode)MainFormControlManager.GetContactsList.GetGroup(i)).contact._Uri == ToolsUtility._NotInGroupIdentity)
+                                        && ((GroupItem)(DerivedGroupNode)MainFormControlManager.GetContactsList.GetGroup(i)).ContactsCount() == 0)
                                     {
-                                        MainFormControlManager.GetContactsTreeView.RemoveGroup(MainFormControlManager.GetContactsTreeView.GetGroup(i));
+                                        MainFormControlManager.GetContactsList.RemoveGroup(MainFormControlManager.GetContactsList.GetGroup(i));
 
                                     }
 
@@ -260,19 +260,19 @@ namespace Imps.Client.Mobile.Sp.Refactoring.ContactListRefactor
                     }
                     else
                     {
-                        ContactListItemManager.CreateChatGroupNode(MainFormControlManager.GetContactsTreeView, ui.contact);
+                        ContactListItemManager.CreateChatGroupNode(MainFormControlManager.GetContactsList, ui.contact);
                     }
 
                 }
                 else
                 {
-                    ContactListItemManager.CreateUnGroupingNode(MainFormControlManager.GetContactsTreeView, ui.contact);
+                    ContactListItemManager.CreateUnGroupingNode(MainFormControlManager.GetContactsList, ui.contact);
                 }
             }
             else if (ToolsUtility.MyFetionConfigure._groupType == GroupType.ByDeviceType)
             {
                 UILoginDeviceType baddyDivicetype = ContactListItemManager.GetUIDeviceType(ui.contact);
-                DerivedGroupNode tmpNode = GetNodeTyDeviceType(MainFormControlManager.GetContactsTreeView, baddyDivicetype);
+                DerivedGroupNode tmpNode = GetNodeTyDeviceType(MainFormControlManager.GetContactsList, baddyDivicetype);
                 if (tmpNode != null)
                 {
                     if (ContactListItemManager.GetNodeByUri(ui.contact._Uri, tmpNode) == null)
@@ -295,17 +295,17 @@ namespace Imps.Client.Mobile.Sp.Refactoring.ContactListRefactor
                 DerivedGroupNode tmpNode = null;
                 if (ui.contact.IsOffline)
                 {
-                    tmpNode = ContactsListPresenceChangeManager.gatOwner.GetNodeByStatus(MainFormControlManager.GetContactsTreeView, StatusType.Offline);
+                    tmpNode = ContactsListPresenceChangeManager.gatOwner.GetNodeByStatus(MainFormControlManager.GetContactsList, StatusType.Offline);
                 }
                 else
                 {
                     if (ContactsListPresenceChangeManager.IsSmsStatus(ui, true))
                     {
-                        tmpNode = ContactsListPresenceChangeManager.gatOwner.GetNodeByStatus(MainFormControlManager.GetContactsTreeView, StatusType.SmsReceive);
+                        tmpNode = ContactsListPresenceChangeManager.gatOwner.GetNodeByStatus(MainFormControlManager.GetContactsList, StatusType.SmsReceive);
                     }
                     else
                     {
-                        tmpNode = ContactsListPresenceChangeManager.gatOwner.GetNodeByStatus(MainFormControlManager.GetContactsTreeView, StatusType.OnlineSmsReceive);
+                        tmpNode = ContactsListPresenceChangeManager.gatOwner.GetNodeByStatus(MainFormControlManager.GetContactsList, StatusType.OnlineSmsReceive);
                     }
                 }
                 if (tmpNode != null)
@@ -325,7 +325,7 @@ namespace Imps.Client.Mobile.Sp.Refactoring.ContactListRefactor
                     return;
                 }
             }
-            ContactListItemManager.RefreshTreeView(MainFormControlManager.GetContactsTreeView, true);
+            ContactListItemManager.RefreshTreeView(MainFormControlManager.GetContactsList, true);
         }
         public static DerivedGroupNode GetNodeTyDeviceType(DerivedContactsList tvContactInfo, UILoginDeviceType type)
         {
@@ -382,8 +382,8 @@ namespace Imps.Client.Mobile.Sp.Refactoring.ContactListRefactor
 
         private static bool CheckupContactTreeViewNodes()
         {
-            if (MainFormControlManager.GetContactsTreeView == null ||
-                MainFormControlManager.GetContactsTreeView.GroupCount() == 0)
+            if (MainFormControlManager.GetContactsList == null ||
+                MainFormControlManager.GetContactsList.GroupCount() == 0)
             {
                 return false;
             }

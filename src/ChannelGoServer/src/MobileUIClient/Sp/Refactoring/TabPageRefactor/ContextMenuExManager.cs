@@ -467,6 +467,61 @@ namespace Imps.Client.Mobile.Sp.Refactoring.TabPageRefactor
             }
         }
 
+        #region ChatPanel消息行的ContextMenu
+        public void InitContextMenu(Imps.Client.Mobile.ControlsEx.ChatListBoxItem item)
+        {
+            if (item == null)
+                return;
+            MessageItems msgItem = new MessageItems();
+            msgItem.ID = item.m_nID;
+            msgItem.FilePath = item.m_sSendFilePath;
+            msgItem.ShareEventArgs = item.Tag;
+            msgItem.Text = item.ToString();
+            switch (item.MsgItem.m_ItemStatusType)
+            {
+                case ChatMsgItemType.NORMAL_FILE_MESSAGE_SEND_TYPE:
+                case ChatMsgItemType.NORMAL_FILE_MESSAGE_SEND_TYPE_GROUP:
+                    InitTransferContextMenu2(msgItem, true);
+                    break;
+                case ChatMsgItemType.NORMAL_FILE_MESSAGE_SENDED_TYPE:
+                case ChatMsgItemType.NORMAL_FILE_MESSAGE_SENDED_TYPE_GROUP:
+                    InitTransferContextMenu2(msgItem, false);
+                    break;
+                case ChatMsgItemType.NORMAL_FILE_MESSAGE_NEW_TYPE:
+                    InitDownloadContectMenu2(msgItem, fileDownloadStatus.Notified);
+                    break;
+                case ChatMsgItemType.NORMAL_FILE_MESSAGE_DOWNLOAD_TYPE:
+                case ChatMsgItemType.NORMAL_FILE_MESSAGE_DOWNLOAD_TYPE_GROUP:
+                    InitDownloadContectMenu2(msgItem, fileDownloadStatus.Cancel);
+                    break;
+                case ChatMsgItemType.NORMAL_FILE_MESSAGE_DOWNLOADED_TYPE:
+                case ChatMsgItemType.NORMAL_FILE_MESSAGE_DOWNLOADED_TYPE_GROUP:
+                    InitDownloadContectMenu2(msgItem, fileDownloadStatus.Completed);
+                    break;
+                case ChatMsgItemType.NORMAL_VOICECLIP_MESSAGE_NEW_TYPE:
+                case ChatMsgItemType.GROUP_VOICECLIP_MESSAGE_NEW_TYPE:
+                    InitDownVoiceClipContextMenu(msgItem, TransmissionStatus.Inform);
+                    break;
+                case ChatMsgItemType.NORMAL_VOICECLIP_MESSAGE_RECVING_TYPE:
+                case ChatMsgItemType.GROUP_VOICECLIP_MESSAGE_RECVING_TYPE:
+                    InitDownVoiceClipContextMenu(msgItem, TransmissionStatus.Waiting);
+                    break;
+                case ChatMsgItemType.NORMAL_VOICECLIP_MESSAGE_RECVED_TYPE:
+                case ChatMsgItemType.GROUP_VOICECLIP_MESSAGE_RECVED_TYPE:
+                    InitDownVoiceClipContextMenu(msgItem, TransmissionStatus.Success);
+                    break;
+                case ChatMsgItemType.NORMAL_VOICECLIP_MESSAGE_SENDING_TYPE:
+                case ChatMsgItemType.GROUP_VOICECLIP_MESSAGE_SENDING_TYPE:
+                    InitVoiceClipContextMenu2(msgItem, TransmissionStatus.Waiting);
+                    break;
+                case ChatMsgItemType.NORMAL_VOICECLIP_MESSAGE_SENDED_TYPE:
+                case ChatMsgItemType.GROUP_VOICECLIP_MESSAGE_SENDED_TYPE:
+                    InitVoiceClipContextMenu2(msgItem, TransmissionStatus.Success);
+                    break;
+            }
+        }
+        #endregion
+
         #region 设置上下文菜单显示的位置
 
         private Point SetContextMenuLocation(MessageItems item, int count)

@@ -48,8 +48,8 @@ namespace Imps.Client.Mobile.Sp.Refactoring
             _ContactsTreeView.SelectContacts += new ContactsList.OnSelectContactsHandler(ContactTreeView_AfterSelect);
             _ContactsTreeView.GestureEvent += new ControlBase.GestureHandler(ContactTreeView_GestureEvent);
             _ContactsTreeView.ListLeaveReturn += new DerivedContactsList.OnListLeaveReturnHandler(_ContactsTreeView_ListLeaveReturn);
-            ((ContactsList)((ContactTabPage)(MainFormControlManager.GetContactsTreeView.Parent)).m_searchlist).SelectContacts += new ContactsList.OnSelectContactsHandler(ContactTreeView_AfterSelect);
-            ((ContactsList)((ContactTabPage)(MainFormControlManager.GetContactsTreeView.Parent)).m_searchlist).GestureEvent += new ControlBase.GestureHandler(ContactTreeView_GestureEvent);
+            ((ContactsList)((ContactTabPage)(MainFormControlManager.GetContactsList.Parent)).m_searchlist).SelectContacts += new ContactsList.OnSelectContactsHandler(ContactTreeView_AfterSelect);
+            ((ContactsList)((ContactTabPage)(MainFormControlManager.GetContactsList.Parent)).m_searchlist).GestureEvent += new ControlBase.GestureHandler(ContactTreeView_GestureEvent);
         }
         /// <summary>
         /// 绍People列熙諾
@@ -91,14 +91,14 @@ namespace Imps.Client.Mobile.Sp.Refactoring
         {
             Contact con;
             
-            if (((ContactTabPage)(MainFormControlManager.GetContactsTreeView.Parent)).m_text!="")
+            if (((ContactTabPage)(MainFormControlManager.GetContactsList.Parent)).m_text!="")
             {
-                EmbodyContactNode name = ((ContactsList)((ContactTabPage)(MainFormControlManager.GetContactsTreeView.Parent)).m_searchlist).GetSelectedItem()as EmbodyContactNode;
+                EmbodyContactNode name = ((ContactsList)((ContactTabPage)(MainFormControlManager.GetContactsList.Parent)).m_searchlist).GetSelectedItem()as EmbodyContactNode;
                 con = name.contact;
             }
             else
             {
-                con = ContactListRefactor.ContactListItemManager.getSelectContact(MainFormControlManager.GetContactsTreeView);
+                con = ContactListRefactor.ContactListItemManager.getSelectContact(MainFormControlManager.GetContactsList);
             }
             if (MainFormManager.CheckupSessionPossibilityByFriendType(con))
             {
@@ -118,14 +118,14 @@ namespace Imps.Client.Mobile.Sp.Refactoring
             }
             Contact contact;
 
-            if (((ContactTabPage)(MainFormControlManager.GetContactsTreeView.Parent)).m_text!="")
+            if (((ContactTabPage)(MainFormControlManager.GetContactsList.Parent)).m_text!="")
             {
-                EmbodyContactNode name = ((ContactsList)((ContactTabPage)(MainFormControlManager.GetContactsTreeView.Parent)).m_searchlist).GetSelectedItem()as EmbodyContactNode;
+                EmbodyContactNode name = ((ContactsList)((ContactTabPage)(MainFormControlManager.GetContactsList.Parent)).m_searchlist).GetSelectedItem()as EmbodyContactNode;
                 contact = name.contact;
             }
             else if (!((ContactsList)_ContactsTreeView).GetSelectedIndex().IsGroup())
             {
-                contact = ContactListRefactor.ContactListItemManager.getSelectContact(MainFormControlManager.GetContactsTreeView);
+                contact = ContactListRefactor.ContactListItemManager.getSelectContact(MainFormControlManager.GetContactsList);
             }
             else
                 return;
@@ -144,7 +144,7 @@ namespace Imps.Client.Mobile.Sp.Refactoring
         /// </summary>
         public static void AdjustSelectedNode()
         {
-            MainFormControlManager.SelectedTreeNode = ((ContactsList)(MainFormControlManager.GetContactsTreeView)).GetSelectedItem();
+            MainFormControlManager.SelectedContactsItem = ((ContactsList)(MainFormControlManager.GetContactsList)).GetSelectedItem();
         }
 
     }

@@ -10,6 +10,7 @@ using Imps.Client.Mobile.Sp.Refactoring.ContactListRefactor;
 using System.Runtime.CompilerServices;
 using Imps.Client.Mobile.Sp.Workflows;
 using Imps.Client.Mobile.Sp.Refactoring;
+using ContactListRefactor = Imps.Client.Mobile.Sp.Refactoring.ContactListRefactor;
 
 namespace Imps.Client.Mobile.Sp
 { 
@@ -19,7 +20,7 @@ namespace Imps.Client.Mobile.Sp
         static ContactsListPresenceChangeManager _owner;
         private ContactsListPresenceChangeManager()
         {
-            _tvContact = MainFormControlManager.GetContactsTreeView;
+            _tvContact = MainFormControlManager.GetContactsList;
         }
 
         public static ContactsListPresenceChangeManager gatOwner

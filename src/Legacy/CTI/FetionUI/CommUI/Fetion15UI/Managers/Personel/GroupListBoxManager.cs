@@ -11,6 +11,7 @@ namespace Imps.Client.Mobile.Sp.Refactoring
     using Imps.Client.Mobile.Sp.Managers;
     using Imps.Client.Mobile.Sp.Refactoring.MenuRefactor;
     using Imps.Client.Mobile.Sp.Settings;
+    using Imps.Client.Mobile.Util;
     using Imps.Client.Mobile.Utility;
     using Imps.Client.Mobile.Utility.StringTable;
     using System;
@@ -25,17 +26,17 @@ namespace Imps.Client.Mobile.Sp.Refactoring
         {
             if ((e != null) && (e.PGGroupArr.Count != 0))
             {
-                ClearListBoxItem(MainFormControlManager.GetGroupTabPage.GroupListBox);
+                ClearListBoxItem(MainFormControlManager.GetGroupListBoxPage.GroupListBox);
                 ListBoxItemManager.InitGroupListBoxItem(false);
                 PGGroupsManager._ReadGroupMessageConfigFile();
                 PGGroupChatSessionManager.InitManager();
                 SetPGGroupMenuEnabled(true);
             }
-            RefreshListBox(MainFormControlManager.GetGroupTabPage.GroupListBox);
-            MainFormControlManager.GetGroupTabPage.GroupListBox.SelectedChangedEvent -= new MyListBoxBase.SelectedChangedHandler(GroupListBoxManager.GroupListBox_SelectedChangedEvent);
-            MainFormControlManager.GetGroupTabPage.GroupListBox.SelectedChangedEvent += new MyListBoxBase.SelectedChangedHandler(GroupListBoxManager.GroupListBox_SelectedChangedEvent);
-            MainFormControlManager.GetGroupTabPage.GroupListBox.GestureEvent -= new ControlBase.GestureHandler(GroupListBoxManager.GroupListBox_GestureEvent);
-            MainFormControlManager.GetGroupTabPage.GroupListBox.GestureEvent += new ControlBase.GestureHandler(GroupListBoxManager.GroupListBox_GestureEvent);
+            RefreshListBox(MainFormControlManager.GetGroupListBoxPage.GroupListBox);
+            MainFormControlManager.GetGroupListBoxPage.GroupListBox.SelectedChangedEvent -= new MyListBoxBase.SelectedChangedHandler(GroupListBoxManager.GroupListBox_SelectedChangedEvent);
+            MainFormControlManager.GetGroupListBoxPage.GroupListBox.SelectedChangedEvent += new MyListBoxBase.SelectedChangedHandler(GroupListBoxManager.GroupListBox_SelectedChangedEvent);
+            MainFormControlManager.GetGroupListBoxPage.GroupListBox.GestureEvent -= new ControlBase.GestureHandler(GroupListBoxManager.GroupListBox_GestureEvent);
+            MainFormControlManager.GetGroupListBoxPage.GroupListBox.GestureEvent += new ControlBase.GestureHandler(GroupListBoxManager.GroupListBox_GestureEvent);
         }
 
         private static void RefreshListBox(MyGroupListBox lbExGroupInfo)
@@ -88,7 +89,7 @@ namespace Imps.Client.Mobile.Sp.Refactoring
                 else
                 {
                     MainFormControlManager.GetMainformMainMenu.MenuItems[0].Enabled = true;
-                    if (MainFormControlManager.GetGroupTabPage.GroupListBox.Count == 0)
+                    if (MainFormControlManager.GetGroupListBoxPage.GroupListBox.Count == 0)
                     {
                         MainFormControlManager.GetMainformMainMenu.MenuItems[0].Enabled = false;
                     }
@@ -113,7 +114,7 @@ namespace Imps.Client.Mobile.Sp.Refactoring
             IDictionaryEnumerator enumerator = pgGroupArr.GetEnumerator();
             if (enumerator.MoveNext())
             {
-                RefreshListBox(MainFormControlManager.GetGroupTabPage.GroupListBox);
+                RefreshListBox(MainFormControlManager.GetGroupListBoxPage.GroupListBox);
                 SetPGGroupMenuEnabled(true);
                 PGGroup group = enumerator.Value as PGGroup;
                 group.LargeThumbNail = BmpManager.Other.GroupDefaultPortraitBmp;
@@ -129,8 +130,8 @@ namespace Imps.Client.Mobile.Sp.Refactoring
                 {
                     PGGroupManager._PGGroup.AddPGGroup(group);
                     MyGroupListBoxItem item = ListBoxItemManager.CreatePGGroupNode(group);
-                    MainFormControlManager.GetGroupTabPage.GroupListBox.Push_Back(item);
-                    RefreshListBox(MainFormControlManager.GetGroupTabPage.GroupListBox);
+                    MainFormControlManager.GetGroupListBoxPage.GroupListBox.Push_Back(item);
+                    RefreshListBox(MainFormControlManager.GetGroupListBoxPage.GroupListBox);
                     if (showForm != null)
                     {
                         showForm.JoinPGGroupResult(group.ValidateType, group.Name);
@@ -163,20 +164,20 @@ namespace Imps.Client.Mobile.Sp.Refactoring
         {
             if ((groupInfo != null) && ((groupInfo.Uri != null) && (groupInfo.Uri != string.Empty)))
             {
-                for (int i = 0; i < MainFormControlManager.GetGroupTabPage.GroupListBox.Count; i++)
+                for (int i = 0; i < MainFormControlManager.GetGroupListBoxPage.GroupListBox.Count; i++)
                 {
-                    MyGroupListBoxItem item = (MyGroupListBoxItem) MainFormControlManager.GetGroupTabPage.GroupListBox.GetItem(i);
+                    MyGroupListBoxItem item = (MyGroupListBoxItem) MainFormControlManager.GetGroupListBoxPage.GroupListBox.GetItem(i);
                     if (item.PgGroupInfo.Uri == groupInfo.Uri)
                     {
-                        if (MainFormControlManager.GetGroupTabPage.GroupListBox.Contains(item))
+                        if (MainFormControlManager.GetGroupListBoxPage.GroupListBox.Contains(item))
                         {
-                            MainFormControlManager.GetGroupTabPage.GroupListBox.Remove(item);
+                            MainFormControlManager.GetGroupListBoxPage.GroupListBox.Remove(item);
                             PGGroupManager._PGGroup.DelePGGroup(groupInfo.Uri);
                             break;
                         }
                     }
                 }
-                RefreshListBox(MainFormControlManager.GetGroupTabPage.GroupListBox);
+                RefreshListBox(MainFormControlManager.GetGroupListBoxPage.GroupListBox);
                 if (PGGroupManager._PGGroup.GetPGGroupCount == 0)
                 {
                     SetPGGroupMenuEnabled(false);

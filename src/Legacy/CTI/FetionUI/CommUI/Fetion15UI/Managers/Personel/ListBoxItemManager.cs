@@ -23,34 +23,34 @@ namespace Imps.Client.Mobile.Sp.Refactoring
             group.Uri = pgGroup.Uri;
             group.LargeThumbNail = pgGroup.LargeThumbNail;
             MyGroupListBoxItem item = new MyGroupListBoxItem(group);
-            MainFormControlManager.GetGroupTabPage.GroupListBox.Refresh();
+            MainFormControlManager.GetGroupListBoxPage.GroupListBox.Refresh();
             return item;
         }
 
         public static void InitGroupListBoxItem(bool bRefresh)
         {
-            MainFormControlManager.GetGroupTabPage.GroupListBox.BeginLayout();
+            MainFormControlManager.GetGroupListBoxPage.GroupListBox.BeginLayout();
             foreach (DictionaryEntry entry in PGGroupManager._PGGroup.GetPGGroupHash)
             {
                 PGGroup value = entry.Value as PGGroup;
                 if (value != null)
                 {
                     MyGroupListBoxItem item = new MyGroupListBoxItem(value);
-                    MainFormControlManager.GetGroupTabPage.GroupListBox.Push_Back(item);
+                    MainFormControlManager.GetGroupListBoxPage.GroupListBox.Push_Back(item);
                     if (bRefresh)
                     {
                         UpdateGroupListBoxInfoByPGGroupInfo(value);
                     }
                 }
             }
-            MainFormControlManager.GetGroupTabPage.GroupListBox.Sort();
-            MainFormControlManager.GetGroupTabPage.GroupListBox.EndLayout();
+            MainFormControlManager.GetGroupListBoxPage.GroupListBox.Sort();
+            MainFormControlManager.GetGroupListBoxPage.GroupListBox.EndLayout();
         }
 
         public static void UpdateGroupListBoxInfoByPGGroupInfo(HybridDictionary pgGroupHash)
         {
             IDictionaryEnumerator enumerator = pgGroupHash.GetEnumerator();
-            MyGroupListBox groupListBox = MainFormControlManager.GetGroupTabPage.GroupListBox;
+            MyGroupListBox groupListBox = MainFormControlManager.GetGroupListBoxPage.GroupListBox;
             GroupPropertiesForm form = (GroupPropertiesForm) ShowFormManager.CheckUpShowedForm(GroupPropertiesForm.GetKeyToString());
             while (enumerator.MoveNext())
             {
@@ -105,7 +105,7 @@ namespace Imps.Client.Mobile.Sp.Refactoring
 
         private static void UpdateGroupListBoxInfoByPGGroupInfo(PGGroup pgGroup)
         {
-            MyGroupListBoxItem item = FindListBoxItemByGroupID(MainFormControlManager.GetGroupTabPage.GroupListBox, pgGroup.Sid);
+            MyGroupListBoxItem item = FindListBoxItemByGroupID(MainFormControlManager.GetGroupListBoxPage.GroupListBox, pgGroup.Sid);
             if (item != null)
             {
                 if (pgGroup.Introduction != null)
@@ -151,13 +151,13 @@ namespace Imps.Client.Mobile.Sp.Refactoring
         {
             PGGroup pgGroup = PGGroupManager._PGGroup.GetPGGroup(sUri);
             UpdateGroupListBoxInfoByPGGroupInfo(pgGroup);
-            MainFormControlManager.GetGroupTabPage.GroupListBox.Refresh();
+            MainFormControlManager.GetGroupListBoxPage.GroupListBox.Refresh();
         }
 
         public static void UpdatePGGroupListItemPortrait(string sUri)
         {
             PGGroup pGGroup = PGGroupManager._PGGroup.GetPGGroup(sUri);
-            MyGroupListBoxItem item = FindListBoxItemByGroupID(MainFormControlManager.GetGroupTabPage.GroupListBox, pGGroup.Sid);
+            MyGroupListBoxItem item = FindListBoxItemByGroupID(MainFormControlManager.GetGroupListBoxPage.GroupListBox, pGGroup.Sid);
             if (item != null)
             {
                 item.PgGroupInfo.LargeThumbNail = pGGroup.LargeThumbNail;
@@ -166,7 +166,7 @@ namespace Imps.Client.Mobile.Sp.Refactoring
                 {
                     form.GetptbThumbImage = pGGroup.LargeThumbNail;
                 }
-                MainFormControlManager.GetGroupTabPage.GroupListBox.Refresh();
+                MainFormControlManager.GetGroupListBoxPage.GroupListBox.Refresh();
             }
         }
 
@@ -177,7 +177,7 @@ namespace Imps.Client.Mobile.Sp.Refactoring
             {
                 pGGroup.SubscriptionStatus = pgGroup.SubscriptionStatus;
                 UpdateGroupListBoxInfoByPGGroupInfo(pGGroup);
-                MainFormControlManager.GetGroupTabPage.GroupListBox.Refresh();
+                MainFormControlManager.GetGroupListBoxPage.GroupListBox.Refresh();
             }
         }
 
@@ -186,7 +186,7 @@ namespace Imps.Client.Mobile.Sp.Refactoring
             int count = lbExGroupInfo.Count;
             for (int i = 0; i < count; i++)
             {
-                MyGroupListBoxItem item = (MyGroupListBoxItem)MainFormControlManager.GetGroupTabPage.GroupListBox.GetItem(i);
+                MyGroupListBoxItem item = (MyGroupListBoxItem)MainFormControlManager.GetGroupListBoxPage.GroupListBox.GetItem(i);
                 if (item.PgGroupInfo.Sid == sSID)
                 {
                     return item;
