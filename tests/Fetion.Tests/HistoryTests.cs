@@ -14,6 +14,7 @@ using Imps.Client.Mobile.Utility;
 using Imps.Client.UI.Utility.History;
 using Imps.Client.Mobile.Sp;
 using Imps.Client.Mobile.Sp.History;
+using Imps.Client.Mobile.Sp.PhoneHistory;
 using Imps.Client.Mobile.Sp.Refactoring;
 using Xunit;
 
@@ -259,6 +260,43 @@ namespace Fetion.Tests
             {
                 CloseHistory(history);
                 CloseChatWindow();
+            }
+        }
+
+        [Fact]
+        public void K1_PhoneHistorySavesAMissedCallToThePhoneBook()
+        {
+            FetionFixture app = FetionFixture.Instance;
+            WriteCallLog("21\t13911110021\t\tU\t2026-01-03 12:00:00\t2026-01-03 12:00:00\t0");
+            FetionFixture.MainForm.BeginInvoke(new MethodInvoker(delegate() { PhoneUIHistoryManager.GetHistoryManagerInstance().AmsRefersPhone(); }));
+            Form phoneHistory = null;
+            FetionFixture.WaitUntil(delegate() { return (phoneHistory = OpenForm(typeof(frmPhoneHistory))) != null; }, "call history window");
+            try
+            {
+                phoneHistory.BeginInvoke(new MethodInvoker(delegate() { phoneHistory.Menu.MenuItems[1].PerformClick(); }));
+                Form popup = null;
+                FetionFixture.WaitUntil(delegate()
+                {
+                    foreach (Form f in Application.OpenForms)
+                        if (f.GetType().Name == "PopupForm" && f.Visible)
+                            popup = f;
+                    return popup != null;
+                }, "options popup");
+                FetionFixture.OnUi(popup, delegate()
+                {
+                    ListBox list = (ListBox)popup.Controls[0];
+                    for (int i = 0; i < list.Items.Count; i++)
+                        if (list.Items[i].GetType().GetField("Text").GetValue(list.Items[i]).Equals("保存到通讯录"))
+                            list.SelectedIndex = i;
+                    typeof(Control).GetMethod("OnKeyDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(popup, new object[] { new KeyEventArgs(Keys.Enter) });
+                });
+                AnswerMessageBox(DialogResult.OK);
+                FetionFixture.WaitUntil(delegate() { return PhoneFile("contacts.txt").Contains("13911110021"); }, "number saved in the phone book");
+                app.OnUi(delegate() { Assert.Contains("13911110021", MainFormControlManager.GetAddressListTabPage.AddressList.GetItem(MainFormControlManager.GetAddressListTabPage.AddressList.Count - 1).ToString()); });
+            }
+            finally
+            {
+                FetionFixture.OnUi(phoneHistory, delegate() { phoneHistory.Close(); });
             }
         }
 

@@ -6,9 +6,10 @@ using System.Windows.Forms;
 using Imps.Client.Mobile.Api.PhoneLog;
 using Imps.Client.Mobile.Controls;
 using Imps.Client.Mobile.Poom;
+using Imps.Client.Mobile.Sp.Configuration;
 using Imps.Client.Mobile.Sp.CoreInterface;
 using Imps.Client.Mobile.Sp.Refactoring;
-using Imps.Client.Mobile.Sp.Refactoring.TreeViewRefactor;
+using Imps.Client.Mobile.Sp.Smi;
 using Imps.Client.Mobile.Utility.StringTable;
 using Imps.Client.Mobile.Utility;
 using Imps.Client.Mobile.Api.Call;
@@ -325,10 +326,10 @@ namespace Imps.Client.Mobile.Sp.PhoneHistory
             CallLogEntry currentdata = this.GetCallLogEntry();
             if (currentdata != null)
             {
-                CFetionContact item = PoomLogic.GetPoomLogicInstance().AddContactToAddressList(currentdata.Name, currentdata.Number);
+                AddressBookInfo item = PoomLogic.GetPoomLogicInstance().AddAddressListBook(currentdata.Name, currentdata.Number);
                 if (item != null)
                 {
-                    TreeNodesManager.AddNewContactNode(item);
+                    AddressBookItemManager.AddNewAddressBookItem(item);
                     currentdata.Name = item.FullName;
                     PhoneHistoryControlManager.GetPhoneHistoryControlManagerInstance().UpdateNodeInfo(currentdata);
                 }
