@@ -5,6 +5,8 @@ using System.Text;
 using System.Windows.Forms;
 using Imps.Client.Mobile.Api;
 using Imps.Client.Mobile.Controls.TreeViewEx;
+using Imps.Client.Mobile.Sp;
+using Imps.Client.Mobile.Sp.ChatManage;
 using Imps.Client.Mobile.Sp.Refactoring;
 using Imps.Client.Mobile.Sp.Refactoring.TreeViewRefactor;
 using Imps.Client.Mobile.Utility;
@@ -39,7 +41,7 @@ namespace Fetion.Tests
         }
 
         [Fact]
-        public void H2_SmsToAPhoneBookContactPicksTheNumberAndOpensTheSmsChat()
+        public void H2_SmsToAPhoneBookContactGoesToThePickedNumber()
         {
             FetionFixture app = FetionFixture.Instance;
             WriteContacts("711\t甲H2\t13911117011\t\t\t01088887777\t\t", "712\t乙H2\t\t\t\t\t\t");
@@ -52,7 +54,13 @@ namespace Fetion.Tests
             PressLeftItem("发送短信");
             Form select = WaitForPhoneSelect();
             app.OnUi(delegate() { select.Menu.MenuItems[0].PerformClick(); });
-            FetionFixture.WaitUntil(delegate() { return ChatWith("13911117011"); }, "SMS chat with the mobile number");
+            FetionFixture.WaitUntil(delegate() { return ChatWith("13911117011") && ShowFormManager.CheckUpShowedForm(ChatFrm.GetKeyToString()) != null; }, "SMS chat with the mobile number");
+            app.OnUi(delegate()
+            {
+                ChatFrmManager.GetChatFrmManagerInstance()._outputPanel.tbInput.Text = "短信 H2";
+                ShowFormManager.CheckUpShowedForm(ChatFrm.GetKeyToString()).Menu.MenuItems[0].PerformClick();
+            });
+            FetionFixture.WaitUntil(delegate() { return HistoryTests.PhoneFile("sms_sent.txt").Contains("\t13911117011\tgsm\t短信 H2"); }, "SMS sent to the number");
             HistoryTests.CloseChatWindow();
         }
 

@@ -610,7 +610,7 @@ namespace Imps.Client.Mobile.Sp.Refactoring
                 {
                     OnlineSendMessage(msg, tag);
                 }
-                else if (tag._SendType == SendType.Sms)
+                else if (tag._SendType == SendType.Sms || tag._SendType == SendType.AddressList)
                 {
                     SmsSendMessage(msg, tag);
                 }
@@ -698,7 +698,7 @@ namespace Imps.Client.Mobile.Sp.Refactoring
         {
             if (tag._ChatType == ChatType.P2P || tag._ChatType == ChatType.Sms)
             {
-                if (tag._SendType == SendType.Sms)
+                if (tag._SendType == SendType.Sms || tag._SendType == SendType.AddressList)
                 {
                     if (SmsPhoneUtil.IsSendSmsByUnicode(tag._MobileNumber))
                     {
