@@ -5,9 +5,11 @@ using System.Text;
 using System.Windows.Forms;
 using Imps.Client.Mobile.Controls.TreeViewEx;
 using Imps.Client.Mobile.Sp;
+using Imps.Client.Mobile.Sp.ChatManage;
 using Imps.Client.Mobile.Sp.Refactoring;
 using Xunit;
 using FriendsType = Imps.Client.Mobile.Utility.FriendsType;
+using Contact = Imps.Client.Mobile.Utility.Contact;
 
 namespace Fetion.Tests
 {
@@ -414,10 +416,55 @@ namespace Fetion.Tests
             }
             finally
             {
+                HistoryTests.CloseChatWindow();
                 FetionFixture.Instance.OnUi(delegate() { Imps.Client.Mobile.Sp.Chatting.ChattingManager.CloseAllChattingSession(); });
                 Forget(first);
                 Forget(second);
             }
+        }
+
+        [Fact]
+        public void GroupSmsAndVoiceChatOfTheMultiPickReachTheirSessions()
+        {
+            using (PeerClient lisi = new PeerClient("13800000002", "222222"))
+            using (new PeerClient("13800000003", "333333"))
+            {
+                try
+                {
+                    PickLiSiAndWangWu("群发短信");
+                    FetionFixture.Instance.OnUi(delegate() { Assert.True(ChatFrmManager.GetChatFrmManagerInstance()._chattingContact._IsSendSms); });
+                    HistoryTests.CloseChatWindow();
+                    PickLiSiAndWangWu("手机语聊");
+                    lisi.WaitForPush("IVR_INVITED", Me);
+                }
+                finally
+                {
+                    HistoryTests.CloseChatWindow();
+                    FetionFixture.Instance.OnUi(delegate() { Imps.Client.Mobile.Sp.Chatting.ChattingManager.CloseAllChattingSession(); });
+                }
+            }
+        }
+
+        /// <summary>Checks 李四 and 王五 in the pick of 群发 › item, presses 确定 and waits for the chat window.</summary>
+        private static void PickLiSiAndWangWu(string item)
+        {
+            SelectGroup("同学");
+            ClickContactsMenu("群发", item);
+            Form form = WaitForm("MultiOperatorFrm");
+            FetionFixture.OnUi(form, delegate()
+            {
+                System.Windows.Forms.TreeView tv = (System.Windows.Forms.TreeView)Field(form, "tvMultiOperator");
+                MethodInfo keyDown = form.GetType().GetMethod("tvMultiOperator_KeyDown", BindingFlags.Instance | BindingFlags.NonPublic);
+                foreach (System.Windows.Forms.TreeNode g in tv.Nodes)
+                    foreach (System.Windows.Forms.TreeNode n in g.Nodes)
+                        if (n.Tag is Contact && (((Contact)n.Tag)._Uri == "sip:600000002@fetion.com.cn" || ((Contact)n.Tag)._Uri == "sip:600000003@fetion.com.cn"))
+                        {
+                            tv.SelectedNode = n;
+                            keyDown.Invoke(form, new object[] { tv, new KeyEventArgs(Keys.Enter) });
+                        }
+            });
+            form.BeginInvoke(new MethodInvoker(delegate() { form.Menu.MenuItems[0].PerformClick(); }));
+            FetionFixture.WaitUntil(delegate() { return ShowFormManager.CheckUpShowedForm(ChatFrm.GetKeyToString()) != null; }, "chat window");
         }
 
         [Fact]

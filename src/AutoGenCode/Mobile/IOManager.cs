@@ -198,6 +198,12 @@ namespace Imps.Client.Mobile.Sp.Refactoring
                     case MultiOperatorType.ExternalContactInviteChat:
                         sendType = SendType.ExternalContact;
                         break;
+					case MultiOperatorType.Sms:
+						sendType = SendType.Sms;
+						break;
+					case MultiOperatorType.IVR:
+						sendType = SendType.IVR;
+						break;
 					case MultiOperatorType.MultiChatSearch:
 						sendType = SendType.OnlineMulti;
                         Common._IsIVREndInvited = false;
