@@ -163,8 +163,10 @@ namespace Imps.Client.Mobile.Sp.ChatManage
                 {
                     chatFrmManager.Dispose();
                 }
-                // 会话菜单由 MainFormControlManager 共用，不随窗口释放
+                // 会话菜单属于这个窗口（Mono 的菜单只跟踪它第一次所在的窗口）：随窗口放下，下一个会话窗口由 MenuFactory 重建
                 this.Menu = null;
+                MainFormControlManager.GetChatMainMenu = null;
+                MainFormControlManager.GetPGGroupChatMainMenu = null;
             }
             base.Dispose(disposing);
         }

@@ -85,6 +85,35 @@ namespace Fetion.Tests
 
 
         [Fact]
+        public void ASecondChatWindowSendsThroughItsOwnMenu()
+        {
+            FetionFixture app = FetionFixture.Instance;
+            using (PeerClient lisi = new PeerClient("13800000002", "222222"))
+            {
+                OpenChatWith(LiSi);
+                CloseChat();
+                ChatFrm frm = OpenChatWith(LiSi);
+                try
+                {
+                    string text = "第二个窗口 " + DateTime.Now.Ticks;
+                    app.OnUi(delegate()
+                    {
+                        // the mouse moving over the soft keys: Mono's menu tracker looks at the window it belongs to
+                        Message move = Message.Create(frm.Handle, 0xA0, IntPtr.Zero, IntPtr.Zero);
+                        typeof(Form).GetMethod("WndProc", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(frm, new object[] { move });
+                        ChatFrmManager.GetChatFrmManagerInstance()._outputPanel.tbInput.Text = text;
+                        frm.Menu.MenuItems[0].PerformClick();
+                    });
+                    lisi.WaitForPush("MSG", text);
+                }
+                finally
+                {
+                    CloseChat();
+                }
+            }
+        }
+
+        [Fact]
         public void OfflineBuddyShowsTheTipLineAndStoredMessagesShowWhenTheChatOpens()
         {
             FetionFixture app = FetionFixture.Instance;

@@ -143,6 +143,10 @@ namespace Imps.Client.Mobile.Sp.Refactoring
 				}
 				return _chatMainMenu;
 			}	
+			set
+			{
+				_chatMainMenu = value;
+			}
 		}
 
 		public static void SetChatMenuRightBaseMenuItem(bool isNormalDisplay)
@@ -204,6 +208,10 @@ namespace Imps.Client.Mobile.Sp.Refactoring
 				}
 				return _pgGroupMainMenu;
 			}	
+			set
+			{
+				_pgGroupMainMenu = value;
+			}
 		}
 
 		public static MainMenu GetAddressListMainMenu
