@@ -31,12 +31,7 @@ namespace Imps.Client.Mobile.Sp.ChatManage
             this._session = session;
             this.InitializeComponent();
 
-            ChatCommonMethod.IsCloseChatFrm = false;
-
-            ChatFrmManager chatFrmManager = ChatFrmManager.GetChatFrmManagerInstance();
-            chatFrmManager.SetChatFrm = this;
-            chatFrmManager.CreateChatTabControl(this, session);
-
+            // 先放上菜单、建好窗口（Mono 这时才从客户区扣掉菜单的高度），会话页再按客户区排布
             if (IsPGGroupSession(session))
             {
                 this.Menu = MainFormControlManager.GetPGGroupChatMainMenu;
@@ -45,6 +40,14 @@ namespace Imps.Client.Mobile.Sp.ChatManage
             {
                 this.Menu = MainFormControlManager.GetChatMainMenu;
             }
+
+            this.CreateHandle();
+
+            ChatCommonMethod.IsCloseChatFrm = false;
+
+            ChatFrmManager chatFrmManager = ChatFrmManager.GetChatFrmManagerInstance();
+            chatFrmManager.SetChatFrm = this;
+            chatFrmManager.CreateChatTabControl(this, session);
         }
 
         #endregion
@@ -59,6 +62,23 @@ namespace Imps.Client.Mobile.Sp.ChatManage
         public override string ToString()
         {
             return _keyString;
+        }
+
+        #endregion
+
+        #region 大小
+
+        /// <summary>
+        /// 手机上会话窗口占满屏幕、没有边框，软键也不在窗口里：宽、高就是客户区的宽、高（Mono 的 Width/Height 含边框和菜单）
+        /// </summary>
+        public new int Width
+        {
+            get { return this.ClientSize.Width; }
+        }
+
+        public new int Height
+        {
+            get { return this.ClientSize.Height; }
         }
 
         #endregion

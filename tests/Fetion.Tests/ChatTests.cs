@@ -114,6 +114,28 @@ namespace Fetion.Tests
         }
 
         [Fact]
+        public void TheChatPageFillsTheClientAreaWithTheInputBoxInside()
+        {
+            FetionFixture app = FetionFixture.Instance;
+            ChatFrm frm = OpenChatWith(LiSi);
+            try
+            {
+                app.OnUi(delegate()
+                {
+                    ChatFrmManager m = ChatFrmManager.GetChatFrmManagerInstance();
+                    Assert.Equal(frm.ClientSize, m._ChatTabControl.Size);
+                    Control tb = m._outputPanel.tbInput;
+                    System.Drawing.Rectangle box = frm.RectangleToClient(tb.RectangleToScreen(tb.ClientRectangle));
+                    Assert.True(box.Bottom <= frm.ClientSize.Height, "input box " + box + " in " + frm.ClientSize);
+                });
+            }
+            finally
+            {
+                CloseChat();
+            }
+        }
+
+        [Fact]
         public void OfflineBuddyShowsTheTipLineAndStoredMessagesShowWhenTheChatOpens()
         {
             FetionFixture app = FetionFixture.Instance;
