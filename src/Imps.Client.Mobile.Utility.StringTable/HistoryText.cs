@@ -19,7 +19,7 @@ namespace Imps.Client.Mobile.Utility.StringTable
         public const string Message_Head_Split = "#*#*#*#*#*#*#*#*#*#*#*#*#*#*#*#*#*#*#*#*#*#*#*#*#*#*#*#*#*";
 
         public const string Message_History_Manager_Text = "消息记录";
-        public const string History_Message_Title_Text = "系统消息";
+        public const string History_Message_Title_Text = "历史消息";
         public const string Message_History_Fetion_Message_Text = "飞信消息";
         public const string Message_History_AddressList_Sms_Text = "通讯录短信";
         public const string Message_History_Other_Sms_Text = "其他短信";

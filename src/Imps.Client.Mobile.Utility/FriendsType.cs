@@ -20,6 +20,7 @@ namespace Imps.Client.Mobile.Utility
         FetionBuddy = Buddy,
         Contact = Buddy,
         ContactList = Buddy,
+        Online = Buddy,
         /// <summary>手机好友（只能收短信）</summary>
         Mobile = 2,
         MobileFriend = Mobile,
@@ -100,7 +101,6 @@ namespace Imps.Client.Mobile.Utility
         ImpsMobileNo_RepeatDredge = 40,
         LocalBuddy = 41,
         MobileStranger = 42,
-        Online = 43,
         OutFriendsChat = 44,
         TemporaryState = 45,
         OfflineContact = 46,

@@ -488,7 +488,10 @@ namespace Fetion.Tests
         public void HistoryItemShowsThisBuddysHistory()
         {
             FetionFixture app = FetionFixture.Instance;
-            OpenChatWith(LiSi);
+            string text = "D19 " + DateTime.Now.Ticks;
+            HistoryTests.ReceiveAndCloseChat(text);
+            SelectBuddy(LiSi);
+            OpenChatBy(delegate() { MainFormControlManager.GetContactsTreeView.TreeViewKeyDown(new KeyEventArgs(Keys.Enter)); });
             try
             {
                 Click("历史消息");
@@ -500,8 +503,16 @@ namespace Fetion.Tests
                             history = f;
                     return history != null;
                 }, "history window");
-                FetionFixture.OnUi(history, delegate() { history.Close(); });
+                string title = null, page = null;
+                FetionFixture.OnUi(history, delegate()
+                {
+                    title = history.Text;
+                    page = HistoryTests.PanelText(history);
+                    history.Close();
+                });
                 Wait(delegate() { return history.IsDisposed || !history.Visible; }, "history closed");
+                Assert.Equal("历史消息", title);
+                Assert.Contains(text, page);
             }
             finally
             {
