@@ -85,6 +85,57 @@ namespace Fetion.Tests
 
 
         [Fact]
+        public void ASecondChatWindowSendsThroughItsOwnMenu()
+        {
+            FetionFixture app = FetionFixture.Instance;
+            using (PeerClient lisi = new PeerClient("13800000002", "222222"))
+            {
+                OpenChatWith(LiSi);
+                CloseChat();
+                ChatFrm frm = OpenChatWith(LiSi);
+                try
+                {
+                    string text = "第二个窗口 " + DateTime.Now.Ticks;
+                    app.OnUi(delegate()
+                    {
+                        // the mouse moving over the soft keys: Mono's menu tracker looks at the window it belongs to
+                        Message move = Message.Create(frm.Handle, 0xA0, IntPtr.Zero, IntPtr.Zero);
+                        typeof(Form).GetMethod("WndProc", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(frm, new object[] { move });
+                        ChatFrmManager.GetChatFrmManagerInstance()._outputPanel.tbInput.Text = text;
+                        frm.Menu.MenuItems[0].PerformClick();
+                    });
+                    lisi.WaitForPush("MSG", text);
+                }
+                finally
+                {
+                    CloseChat();
+                }
+            }
+        }
+
+        [Fact]
+        public void TheChatPageFillsTheClientAreaWithTheInputBoxInside()
+        {
+            FetionFixture app = FetionFixture.Instance;
+            ChatFrm frm = OpenChatWith(LiSi);
+            try
+            {
+                app.OnUi(delegate()
+                {
+                    ChatFrmManager m = ChatFrmManager.GetChatFrmManagerInstance();
+                    Assert.Equal(frm.ClientSize, m._ChatTabControl.Size);
+                    Control tb = m._outputPanel.tbInput;
+                    System.Drawing.Rectangle box = frm.RectangleToClient(tb.RectangleToScreen(tb.ClientRectangle));
+                    Assert.True(box.Bottom <= frm.ClientSize.Height, "input box " + box + " in " + frm.ClientSize);
+                });
+            }
+            finally
+            {
+                CloseChat();
+            }
+        }
+
+        [Fact]
         public void OfflineBuddyShowsTheTipLineAndStoredMessagesShowWhenTheChatOpens()
         {
             FetionFixture app = FetionFixture.Instance;
@@ -437,7 +488,10 @@ namespace Fetion.Tests
         public void HistoryItemShowsThisBuddysHistory()
         {
             FetionFixture app = FetionFixture.Instance;
-            OpenChatWith(LiSi);
+            string text = "D19 " + DateTime.Now.Ticks;
+            HistoryTests.ReceiveAndCloseChat(text);
+            SelectBuddy(LiSi);
+            OpenChatBy(delegate() { MainFormControlManager.GetContactsTreeView.TreeViewKeyDown(new KeyEventArgs(Keys.Enter)); });
             try
             {
                 Click("历史消息");
@@ -449,8 +503,16 @@ namespace Fetion.Tests
                             history = f;
                     return history != null;
                 }, "history window");
-                FetionFixture.OnUi(history, delegate() { history.Close(); });
+                string title = null, page = null;
+                FetionFixture.OnUi(history, delegate()
+                {
+                    title = history.Text;
+                    page = HistoryTests.PanelText(history);
+                    history.Close();
+                });
                 Wait(delegate() { return history.IsDisposed || !history.Visible; }, "history closed");
+                Assert.Equal("历史消息", title);
+                Assert.Contains(text, page);
             }
             finally
             {
