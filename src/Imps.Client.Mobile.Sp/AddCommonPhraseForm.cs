@@ -27,6 +27,7 @@ namespace Imps.Client.Mobile.Sp
 
         public AddCommonPhraseForm()
         {
+            _fltBasicUIWidth = 240f;
             InitializeComponent();
             AddControl(lMsg); //for reconnecting 
             AddControl(txtPhrase);

@@ -59,9 +59,10 @@ namespace Imps.Client.Mobile.Utility.StringTable
         public static class CommonClass
         {
             /// <summary>
-            /// 界面统一使用的字体（程序退出时释放）
+            /// 界面统一使用的字体（程序退出时释放）。对话框给一行字留 15 像素（手机上 9 磅宋体一行 12 像素），
+            /// 这里代替宋体的字体 9 磅一行要 16 像素、放不下就不画，8 磅一行 15 像素
             /// </summary>
-            public static readonly Font systemFont = new Font("宋体", 9F, FontStyle.Regular);
+            public static readonly Font systemFont = new Font("宋体", 8F, FontStyle.Regular);
 
             /// <summary>
             /// 会话尚未得到 CallId 时的标志（服务器分配的 CallId 从 1 开始）

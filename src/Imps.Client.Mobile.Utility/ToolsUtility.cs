@@ -44,7 +44,7 @@ namespace Imps.Client.Mobile.Utility
         /// <summary>是否 QVGA 屏幕</summary>
         public static bool _IsQvgaModel;
         /// <summary>窗体设计时的宽度</summary>
-        public static int _intBasicUIWidth = 240;
+        public static int _intBasicUIWidth = 176;
         /// <summary>升级包下载到的文件</summary>
         public static string m_sCabFilePath = Path.Combine(FetionDocumentsPath, "Fetion.cab");
         /// <summary>工程模式的标记文件（FormBase 输入 22884466 时创建或删除，File.Create/File.Delete 用它）</summary>

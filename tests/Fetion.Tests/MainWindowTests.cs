@@ -143,7 +143,7 @@ namespace Fetion.Tests
                     ToolsUtility.ipanel.Enabled = true;
                     try
                     {
-                        Assert.Equal(profile.Height - ToolsUtility.ipanel.Bounds.Height, container.Height);
+                        Assert.Equal(profile.ClientSize.Height - ToolsUtility.ipanel.Bounds.Height, container.Height);
                         Assert.True(container.Height < full);
                     }
                     finally

@@ -86,6 +86,25 @@ namespace Fetion.Tests
             }
         }
 
+        [Fact]
+        public void SystemSettingsCheckBoxesAreTallEnoughToDrawTheirTexts()
+        {
+            Ready();
+            ConfigureInfoForm frm = OpenSystemSettings();
+            string tooLow = null;
+            FetionFixture.Instance.OnUi(delegate()
+            {
+                foreach (string text in new string[] { "消息到来时声音提示", "消息到来时震动提示", "单人聊天时显示昵称", "聊天时显示发送时间", "好友上线声音提示", "不接收飞信短信", "保存消息历史" })
+                {
+                    CheckBox box = CheckBoxWithText(frm, text);
+                    if (box.Height < TextRenderer.MeasureText(text, box.Font).Height)
+                        tooLow = text + ": " + box.Height + " px high";
+                }
+                frm.Menu.MenuItems[1].PerformClick();
+            });
+            FetionFixture.WaitUntil(delegate() { return !frm.Visible; }, "settings cancelled");
+            Assert.Null(tooLow);
+        }
 
         [Fact]
         public void MyProfileShowsMyDataAndConfirmSendsTheChangedMood()

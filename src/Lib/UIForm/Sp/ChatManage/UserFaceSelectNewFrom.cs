@@ -67,6 +67,7 @@ namespace Imps.Client.Mobile.Sp.ChatManage
 
         public UserFaceSelectNewFrom()
         {
+            _fltBasicUIWidth = 240f;
             #region 角标控件创建，mainemnu 重定义
 
             this.InitializeComponent();

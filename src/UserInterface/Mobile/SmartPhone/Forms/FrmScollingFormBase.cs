@@ -316,15 +316,16 @@ namespace Imps.Client.Mobile.Sp
 		/// <param name="e"></param>
 		private void frmScollBarTest_Resize(object sender, EventArgs e)
 		{
+			// 容器按客户区大小：手机上窗体大小就是客户区，桌面上 Width/Height 还含边框、标题栏和菜单
 			if (objInputPanel != null && objInputPanel.Enabled)
 			{
-				pnlContainerPanel.Width = this.Width;
-				pnlContainerPanel.Height = this.Height - objInputPanel.Bounds.Height;
+				pnlContainerPanel.Width = this.ClientSize.Width;
+				pnlContainerPanel.Height = this.ClientSize.Height - objInputPanel.Bounds.Height;
 			}
 			else
 			{
-				pnlContainerPanel.Width = this.Width;
-				pnlContainerPanel.Height = this.Height;
+				pnlContainerPanel.Width = this.ClientSize.Width;
+				pnlContainerPanel.Height = this.ClientSize.Height;
 			}
 		}
 
@@ -338,9 +339,9 @@ namespace Imps.Client.Mobile.Sp
 			if (_blnInputPanelAffected)
 			{
 				if (objInputPanel != null && objInputPanel.Enabled)
-					pnlContainerPanel.Height = this.Height - objInputPanel.Bounds.Height;
+					pnlContainerPanel.Height = this.ClientSize.Height - objInputPanel.Bounds.Height;
 				else
-					pnlContainerPanel.Height = this.Height;
+					pnlContainerPanel.Height = this.ClientSize.Height;
 			}
 		}
 
@@ -353,8 +354,8 @@ namespace Imps.Client.Mobile.Sp
 		{
 			if (_blnInputPanelAffected && objInputPanel != null && objInputPanel.Enabled)
 			{
-				if (pnlContainerPanel.Height + objInputPanel.Bounds.Height != this.Height)
-					pnlContainerPanel.Height = this.Height - objInputPanel.Bounds.Height;
+				if (pnlContainerPanel.Height + objInputPanel.Bounds.Height != this.ClientSize.Height)
+					pnlContainerPanel.Height = this.ClientSize.Height - objInputPanel.Bounds.Height;
 			}
 		}
 

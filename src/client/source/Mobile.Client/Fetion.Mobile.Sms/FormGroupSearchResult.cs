@@ -34,7 +34,7 @@ namespace Imps.Client.Mobile.Sp
 			InitializeComponent();	
 			base.f = StringTable.Windows_Form_Title+"搜索结果";
 			AddControl(lvSearchResult);
-			OnResize(EventArgs.Empty); // AddControl rescaled the list laid out by OnResize to a 240-wide screen
+			OnResize(EventArgs.Empty); // AddControl rescaled the list laid out by OnResize
 			_nPageNum = 0;
 		}
 
@@ -117,7 +117,7 @@ namespace Imps.Client.Mobile.Sp
 		{
 			base.OnResize (e);
 			this.lvSearchResult.Location = new Point(1,1);
-			this.lvSearchResult.Size = new Size(this.Width-2,this.Height-2);
+			this.lvSearchResult.Size = new Size(this.ClientSize.Width-2,this.ClientSize.Height-2);
 			this.colGroupSID.Width = this.Width/4 -1;
 			this.colGroupValid.Width = this.Width /4 -1;
 			this.colGroupName.Width = this.Width/2 -4;

@@ -490,7 +490,7 @@ namespace Imps.Client.Mobile.Sp
         {
             base.OnResize(e);
             lPhraseInfo.Bounds = new Rectangle(3, 2, 152, 30);
-            lbPhrase.Bounds = new Rectangle(2, 36, base.Width - 8, base.Height - 36);
+            lbPhrase.Bounds = new Rectangle(2, 36, base.ClientSize.Width - 8, base.ClientSize.Height - 36);
         }
         #endregion
 
