@@ -1,14 +1,11 @@
 using System;
-using System.IO;
-using System.Media;
-using System.Threading;
 using Imps.Client.Mobile.Api;
 using Imps.Client.Mobile.Sp;
 
 namespace Imps.Client.Mobile.Utility
 {
     /// <summary>
-    /// 声音和振动提示。声音在后台线程播放，不阻塞调用者；手机上的部分（振动、提示音）记到模拟手机的 device.log。
+    /// 声音和振动提示。手机上的部分（提示音、振动）记到模拟手机的 device.log：Mono 在没有声卡的机器上播放 .wav 时一直空转，不返回。
     /// </summary>
     public class NotifyManager
     {
@@ -40,11 +37,6 @@ namespace Imps.Client.Mobile.Utility
         public void PlaySound(string wavPath)
         {
             PhoneStore.Record("Sound", "Play", wavPath == null ? string.Empty : wavPath);
-            if (wavPath == null || !File.Exists(wavPath))
-            {
-                return;
-            }
-            ThreadPool.QueueUserWorkItem(new WaitCallback(PlayFile), wavPath);
         }
 
         /// <summary>
@@ -53,7 +45,6 @@ namespace Imps.Client.Mobile.Utility
         public void PlaySound()
         {
             PhoneStore.Record("Sound", "Beep", "new message");
-            ThreadPool.QueueUserWorkItem(new WaitCallback(PlayBeep));
         }
 
         /// <summary>
@@ -74,33 +65,6 @@ namespace Imps.Client.Mobile.Utility
                 return;
             }
             ChatTabPageManager.SoundNotifyByOnline();
-        }
-
-        private static void PlayFile(object state)
-        {
-            try
-            {
-                using (SoundPlayer player = new SoundPlayer((string)state))
-                {
-                    player.PlaySync();
-                }
-            }
-            catch (Exception ex)
-            {
-                ToolsUtility.LogWriter(ex.Message, "NotifyManager.PlaySound");
-            }
-        }
-
-        private static void PlayBeep(object state)
-        {
-            try
-            {
-                SystemSounds.Beep.Play();
-            }
-            catch (Exception ex)
-            {
-                ToolsUtility.LogWriter(ex.Message, "NotifyManager.PlaySound");
-            }
         }
     }
 }

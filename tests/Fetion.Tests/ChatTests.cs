@@ -609,7 +609,7 @@ namespace Fetion.Tests
             }
         }
 
-        [Fact(Skip = "hangs or fails after other tests in the full run; passes alone")]
+        [Fact]
         public void AnOfferedFileIsAcceptedDownloadedAndOpened()
         {
             FetionFixture app = FetionFixture.Instance;
@@ -626,37 +626,11 @@ namespace Fetion.Tests
                     Wait(delegate() { row = Row(name); return row != null; }, "offered file row: " + OutputText());
                     Assert.Equal(TransmissionStatus.Inform, row.TransferStatus);
                     app.OnUi(delegate() { RowMenu("acceptMenuItem_Click", row); });
-                    Wait(delegate() { return row.TransferStatus == TransmissionStatus.Success; }, "file downloaded");
-                    app.OnUi(delegate() { RowMenu("openMenuItem_Click", row); });
                     string path = ToolsUtility.DefaultFolderPath + name;
-                    Assert.Equal("收到的文件 D9", File.ReadAllText(path));
-                }
-                finally
-                {
-                    CloseChat();
-                }
-            }
-        }
-
-        [Fact]
-        public void AnAcceptedFileIsSavedInTheFilesFolderAndTheTipNamesIt()
-        {
-            FetionFixture app = FetionFixture.Instance;
-            using (PeerClient lisi = new PeerClient("13800000002", "222222"))
-            {
-                OpenChatWith(LiSi);
-                try
-                {
-                    string name = "d9s-" + DateTime.Now.Ticks + ".txt";
-                    byte[] data = Encoding.UTF8.GetBytes("保存的文件 D9");
-                    string[] session = lisi.Send("SESSION_OPEN", "1", "sip:600000001@fetion.com.cn");
-                    Assert.Equal("200", lisi.Send("FILE_SEND", session[1], "", name, data.Length.ToString(), "0", Convert.ToBase64String(data))[0]);
-                    MessageItems row = null;
-                    Wait(delegate() { row = Row(name); return row != null; }, "offered file row");
-                    app.OnUi(delegate() { RowMenu("acceptMenuItem_Click", row); });
-                    string path = ToolsUtility.DefaultFolderPath + name;
-                    Wait(delegate() { return OutputText().Contains("保存在" + path); }, "the tip names the saved file");
+                    Wait(delegate() { return row.TransferStatus == TransmissionStatus.Success && OutputText().Contains("保存在" + path); }, "file downloaded, the tip names the saved file");
                     Assert.Equal(data, File.ReadAllBytes(path));
+                    app.OnUi(delegate() { RowMenu("openMenuItem_Click", row); });
+                    Assert.Equal("收到的文件 D9", File.ReadAllText(path));
                 }
                 finally
                 {

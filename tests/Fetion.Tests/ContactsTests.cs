@@ -133,7 +133,7 @@ namespace Fetion.Tests
                 string uri = BuddyUri("冯一C14");
                 SelectBuddy("冯一C14");
                 ClickContactsMenu("加入黑名单");
-                FetionFixture.WaitUntil(delegate() { return ServerLine("blacklist.txt", uri) != ""; }, "blocked on the server");
+                FetionFixture.WaitUntil(delegate() { return ServerLine("blacklist.txt", uri) != "" && FindBuddy("冯一C14").Contact._friendsType == FriendsType.Blocked; }, "blocked on the server and in the tree");
                 ClickContactsMenu("黑名单管理");
                 Form form = WaitForm("ManageBlockFrm");
                 string listed = "";

@@ -63,6 +63,7 @@ namespace Fetion.Tests
                 }
                 finally
                 {
+                    lisi.Send("SET_PRESENCE", "400", "0");
                     CloseChat(chat);
                 }
             }
@@ -209,7 +210,7 @@ namespace Fetion.Tests
 
         /// <summary>J17: an SMS arriving on the phone while I am on the Today screen opens an SMS chat with an unread
         /// mark, is listed on the Today item and in a bubble; tapping the Today item opens that chat.</summary>
-        [Fact(Skip = "hangs or fails after other tests in the full run; passes alone")]
+        [Fact]
         public void SmsOnThePhoneOpensAnSmsChatThatTheTodayItemOpens()
         {
             FetionFixture app = FetionFixture.Instance;
@@ -244,7 +245,11 @@ namespace Fetion.Tests
             {
                 CloseChat(chat);
                 tap.Join(15000);
-                app.OnUi(delegate() { FetionApiCallBackManager._IsFetionActive = wasActive; });
+                app.OnUi(delegate()
+                {
+                    FetionApiCallBackManager._IsFetionActive = wasActive;
+                    ChattingManager.DeleteChattingNode(sms);
+                });
             }
         }
 
@@ -401,7 +406,7 @@ namespace Fetion.Tests
         }
 
         /// <summary>J4: my reply to someone who has blocked me fails: the open chat shows the error line.</summary>
-        [Fact(Skip = "fails after other tests in the full run; passes alone")]
+        [Fact]
         public void SendErrorIsShownInTheOpenChat()
         {
             FetionFixture app = FetionFixture.Instance;

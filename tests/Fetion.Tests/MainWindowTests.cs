@@ -161,7 +161,7 @@ namespace Fetion.Tests
         }
 
         /// <summary>B6: while Fetion is in the background a message goes to the Today item; tapping it opens that chat; the bubble opens the Chatting tab.</summary>
-        [Fact(Skip = "fails after other tests in the full run; passes alone")]
+        [Fact]
         public void TodayItemOpensTheChatAndTheBubbleTheChattingTab()
         {
             FetionFixture app = Ready();
