@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 using System.Drawing;
 using Imps.Client.Mobile.Api.PhoneLog;
 
@@ -8,64 +7,13 @@ namespace Imps.Client.Mobile.Controls
     /// <summary>
     /// 通话记录列表：每行姓名或号码和通话时间
     /// </summary>
-    public class CallListBox : ControlBase
+    public class CallListBox : Imps.Client.Mobile.ControlsEx.MyListBoxBase
     {
-        private ArrayList _items = new ArrayList();
-
         public CallListBox()
         {
         }
 
-        #region Items
-        public void Push_Back(CallListBoxItem item)
-        {
-            this._items.Add(item);
-            this.RefreshRows();
-        }
-
-        public void Remove(CallListBoxItem item)
-        {
-            this._items.Remove(item);
-            this.RefreshRows();
-        }
-
-        public void Clear()
-        {
-            this._items.Clear();
-            this.SelectedRow = -1;
-            this.RefreshRows();
-        }
-
-        public int Count
-        {
-            get { return this._items.Count; }
-        }
-
-        public object GetItem(int index)
-        {
-            if (index < 0 || index >= this._items.Count)
-                return null;
-            return this._items[index];
-        }
-
-        public object SelectedItem
-        {
-            get { return this.GetItem(this.SelectedRow); }
-        }
-
-        public int SelectedIndex
-        {
-            get { return this.SelectedRow; }
-            set { this.SelectedRow = value; }
-        }
-        #endregion
-
         #region Painting
-        protected override int RowCount
-        {
-            get { return this._items.Count; }
-        }
-
         protected override int RowHeight
         {
             get { return this.Font.Height * 2 + 6; }
@@ -78,7 +26,7 @@ namespace Imps.Client.Mobile.Controls
 
         protected override void DrawRow(Graphics g, int row, Rectangle bounds, bool selected)
         {
-            CallListBoxItem item = (CallListBoxItem)this._items[row];
+            CallListBoxItem item = (CallListBoxItem)this.GetItem(row);
             CallLogEntry entry = item.CallLogEntry;
             if (entry == null)
                 return;
