@@ -452,12 +452,27 @@ namespace Fetion.Tests
         public void GroupSmsAndVoiceChatOfTheMultiPickReachTheirSessions()
         {
             using (PeerClient lisi = new PeerClient("13800000002", "222222"))
-            using (new PeerClient("13800000003", "333333"))
+            using (PeerClient wangwu = new PeerClient("13800000003", "333333"))
             {
                 try
                 {
+                    // the batch-SMS chat: 发送短信 ticked and greyed; an empty text goes nowhere, a text once to each as SMS
                     PickLiSiAndWangWu("群发短信");
-                    FetionFixture.Instance.OnUi(delegate() { Assert.True(ChatFrmManager.GetChatFrmManagerInstance()._chattingContact._IsSendSms); });
+                    Form chat = ShowFormManager.CheckUpShowedForm(ChatFrm.GetKeyToString());
+                    FetionFixture.OnUi(chat, delegate()
+                    {
+                        typeof(MenuItem).GetMethod("OnPopup", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(chat.Menu.MenuItems[1], new object[] { EventArgs.Empty });
+                        foreach (MenuItem mi in chat.Menu.MenuItems[1].MenuItems)
+                            if (mi.Text == "发送短信")
+                                Assert.True(mi.Checked && !mi.Enabled);
+                        chat.Menu.MenuItems[0].PerformClick();
+                        ChatFrmManager.GetChatFrmManagerInstance()._outputPanel.tbInput.Text = "群发短信 C22";
+                        chat.Menu.MenuItems[0].PerformClick();
+                    });
+                    string[] sms = lisi.WaitForPush("MSG", Me);
+                    Assert.Equal("群发短信 C22", sms[4]);
+                    Assert.Equal("1", sms[8]);
+                    wangwu.WaitForPush("MSG", "群发短信 C22");
                     HistoryTests.CloseChatWindow();
                     PickLiSiAndWangWu("手机语聊");
                     lisi.WaitForPush("IVR_INVITED", Me);

@@ -199,7 +199,10 @@ namespace Imps.Client.Mobile.Sp.Refactoring
                         sendType = SendType.ExternalContact;
                         break;
 					case MultiOperatorType.Sms:
-						sendType = SendType.Sms;
+						if (frmMultiOperator.SelectedUris.Count == 1)
+							sendType = SendType.Sms;
+						else
+							sendType = SendType.GroupSms;
 						break;
 					case MultiOperatorType.IVR:
 						sendType = SendType.IVR;

@@ -45,7 +45,7 @@ namespace Imps.Client.Mobile.Sp.Refactoring.TabPageRefactor
 				string[] uris = multiChatUriColl.ToArray(typeof (string)) as string[];
 				tag._MessageInstance = CreateMultiChatChattingConatctMessageInstanceByUris(uris, sendType);
 				tag._CallId = GetCallIdByIMMessager(tag._MessageInstance._IMSendManager);
-				if (sendType == SendType.Sms)
+				if (sendType == SendType.Sms || sendType == SendType.GroupSms)
 					tag._IsSendSms = true;
 				else if(sendType ==SendType.IVR)//IVR语音转发器
 				{

@@ -307,7 +307,7 @@ namespace Imps.Client.Mobile.Sp.Refactoring.MenuRefactor
 
         private bool IsDisableAllMenuItem(ChattingSession session)
         {
-            if (session._FriendType != FriendsType.MobileStranger && session._FriendType != FriendsType.TemporaryState
+            if (session._ChatType != ChatType.MultiChat && session._FriendType != FriendsType.MobileStranger && session._FriendType != FriendsType.TemporaryState
                 && session._SendType != SendType.TemporarySms && session._SendType != SendType.TemporarySmsState
                 && session._SendType != SendType.TemporaryState && session._SendType != SendType.Temporary)
             {

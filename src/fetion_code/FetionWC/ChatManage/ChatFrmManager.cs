@@ -102,7 +102,7 @@ namespace Imps.Client.Mobile.Sp.ChatManage {
                     SetLabelTipMessage(StringTable.Send_Sms_To_Buddy_Text);
                 UpdateMultiPortrait();
             }
-            else if(_chattingContact._SendType==SendType.Multi) {
+            else if(_chattingContact._SendType==SendType.Multi || _chattingContact._SendType==SendType.GroupSms) {
                 SetInputPanelEnable(false);
                 ChatPageButtonManager.VolidateAllButtonEnable(_outputPanel, _chattingContact);
                 if (_chattingContact._ChatType == ChatType.Single) {
