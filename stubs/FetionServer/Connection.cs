@@ -1279,9 +1279,9 @@ namespace FetionServer
                 string nick = acc == null ? c : Wire.Get(acc, "nick");
                 foreach (string m in s.Members)
                 {
-                    if (m != _uri && !added.Contains(m))
+                    if (!added.Contains(m))
                     {
-                        _server.Push(m, "SESSION_JOINED", s.Id, c, nick, "加入了对话");
+                        _server.Push(m, "SESSION_JOINED", s.Id, c, nick, nick + "加入了对话");
                     }
                 }
                 PushInvited(c, s);
@@ -1296,7 +1296,7 @@ namespace FetionServer
             {
                 return R(404, "会话不存在");
             }
-            _server.LeaveSession(s, _uri, "离开了对话");
+            _server.LeaveSession(s, _uri, MyNick + "离开了对话");
             return R(200);
         }
 

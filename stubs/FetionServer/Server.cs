@@ -395,7 +395,7 @@ namespace FetionServer
             {
                 if (s.Members.Contains(uri))
                 {
-                    LeaveSession(s, uri, "离开了对话");
+                    LeaveSession(s, uri, Wire.Get(acc, "nick") + "离开了对话");
                 }
             }
             foreach (IvrCall call in new ArrayList(IvrCalls.Values))

@@ -316,7 +316,7 @@ namespace Fetion.Tests
         }
 
         /// <summary>J6: a buddy invites a third person into our chat: the chat becomes multi-party with his name; when
-        /// the third leaves it is a one-to-one chat again.</summary>
+        /// the third leaves it is a one-to-one chat again. Both notices name him.</summary>
         [Fact]
         public void SomeoneJoinsAndLeavesAChat()
         {
@@ -339,10 +339,13 @@ namespace Fetion.Tests
                 {
                     return chat._ChatType == ChatType.MULTI && chat._NickName.Contains("王五") && chat._UnReadMessageCount > unread;
                 }, "王五 joined the chat");
-                Assert.Contains("加入了对话", MemoryText(chat));
+                Assert.Contains("王五加入了对话", MemoryText(chat));
                 wangwu.WaitForPush("SESSION_INVITED", session);
                 Assert.Equal("200", wangwu.Send("SESSION_BYE", session)[0]);
-                FetionFixture.WaitUntil(delegate() { return chat._ChatType == ChatType.SINGLE && chat._Uri == LiSi; }, "back to a one-to-one chat");
+                FetionFixture.WaitUntil(delegate()
+                {
+                    return chat._ChatType == ChatType.SINGLE && chat._Uri == LiSi && MemoryText(chat).Contains("王五离开了对话");
+                }, "back to a one-to-one chat, told who left");
             }
         }
 
