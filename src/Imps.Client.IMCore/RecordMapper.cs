@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Globalization;
 using Imps.Client.Mobile.Util;
 using Imps.Client.Mobile.Utility;
 
@@ -181,6 +182,7 @@ namespace Imps.Client.IMCore
             if (rec.ContainsKey("blood")) ui.BloodType = (string)rec["blood"];
             if (rec.ContainsKey("animal")) ui.lunar_animal = (string)rec["animal"];
             if (rec.ContainsKey("email")) ui.primary_email = (string)rec["email"];
+            if (LineCodec.Get(rec, "primary_email", "").Length > 0) ui.primary_email = (string)rec["primary_email"];
             if (rec.ContainsKey("email_personal")) ui.personal_email = (string)rec["email_personal"];
             if (rec.ContainsKey("email_work")) ui.work_email = (string)rec["email_work"];
             if (rec.ContainsKey("email_other")) ui.other_email = (string)rec["email_other"];
@@ -237,12 +239,12 @@ namespace Imps.Client.IMCore
                 "gender", FromGender(c._genderType),
                 "name", ui.Name,
                 "province", ui.Province,
-                "birthday", ui.BirthDate,
+                "birthday", FromDate(ui.BirthDate),
                 "birthday_valid", LineCodec.FromBool(ui.BirthDate != null),
                 "age", ui.age,
                 "blood", ui.BloodType,
                 "animal", ui.lunar_animal,
-                "email", ui.primary_email,
+                "primary_email", ui.primary_email,
                 "email_personal", ui.personal_email,
                 "email_work", ui.work_email,
                 "email_other", ui.other_email,
@@ -252,6 +254,19 @@ namespace Imps.Client.IMCore
                 "company", ui.Company,
                 "website", ui.Company_website,
                 "job", ui.job_title);
+        }
+
+        /// <summary>
+        /// 日期 "yyyy-M-d" → 服务器的格式 yyyy-MM-dd；认不出的原样返回。
+        /// </summary>
+        private static string FromDate(string date)
+        {
+            DateTime value;
+            if (DateTime.TryParseExact(date, "yyyy-M-d", CultureInfo.InvariantCulture, DateTimeStyles.None, out value))
+            {
+                return value.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture);
+            }
+            return date;
         }
 
         /// <summary>

@@ -14,9 +14,9 @@ namespace Imps.Client.IMCore
         #region 常量
 
         /// <summary>
-        /// 客户端版本（LOGIN 时告诉服务器）。
+        /// 客户端版本（LOGIN 时告诉服务器）：本程序的版本，即关于飞信所示的版本。
         /// </summary>
-        private const string ClientVersion = "3.3.0";
+        private static readonly string ClientVersion = typeof(RegistrationManager).Assembly.GetName().Version.ToString();
 
         /// <summary>
         /// 本客户端所在的设备种类。

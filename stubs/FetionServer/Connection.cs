@@ -359,12 +359,13 @@ namespace FetionServer
             _uri = uri;
             _server.Online[uri] = this;
             acc["device"] = A(3).Length > 0 ? A(3) : "Mobile";
+            acc["client_version"] = A(2);
             if (Wire.Get(acc, "status").Length == 0 || (Wire.Get(acc, "status") == "0" && Wire.Get(acc, "hidden") != "1"))
             {
                 acc["status"] = "400";
             }
             _data.Save("accounts");
-            Console.WriteLine("online: " + uri);
+            Console.WriteLine("online: " + uri + " " + A(2));
 
             Hashtable info = new Hashtable();
             info["friend_matching"] = Wire.Get(acc, "friend_matching") == "1" ? "1" : "0";
@@ -388,7 +389,7 @@ namespace FetionServer
                     config[key] = Wire.Get(c, "value");
                 }
             }
-            ArrayList r = R(200, Wire.EncodeRecord(_server.UserFor(acc, uri, null)), Wire.EncodeRecord(info),
+            ArrayList r = R(200, Wire.EncodeRecord(OwnUser(acc)), Wire.EncodeRecord(info),
                 Wire.EncodeRecord(config), Wire.Get(acc, "phrases_version"));
             AddList(r, SplitLines(Wire.Get(acc, "phrases")));
 
@@ -544,7 +545,7 @@ namespace FetionServer
         private static readonly string[] EditableFields = new string[]
         {
             "nick", "impresa", "gender", "name", "province", "city", "birthday", "birthday_valid", "age", "blood",
-            "animal", "email", "email_personal", "email_work", "email_other", "phone_work", "phone_home",
+            "animal", "email", "primary_email", "email_personal", "email_work", "email_other", "phone_work", "phone_home",
             "phone_other", "company", "website", "job", "color_ring", "voiceclip", "share", "ivr_enabled"
         };
 
@@ -561,7 +562,15 @@ namespace FetionServer
             }
             _data.Save("accounts");
             _server.PushInfoChanged(acc);
-            return R(200, Wire.EncodeRecord(_server.UserFor(acc, _uri, null)));
+            return R(200, Wire.EncodeRecord(OwnUser(acc)));
+        }
+
+        /// <summary>My own USER record: as others see it, plus the default mailbox (primary_email) only I see.</summary>
+        private Hashtable OwnUser(Hashtable acc)
+        {
+            Hashtable u = _server.UserFor(acc, _uri, null);
+            u["primary_email"] = Wire.Get(acc, "primary_email");
+            return u;
         }
 
         private ArrayList SetConfig()

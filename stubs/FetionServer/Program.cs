@@ -20,7 +20,8 @@
 //          color_ring voiceclip share accept_sms ivr_enabled enable_group provisioning; as seen by the asker also
 //          local_name groups(space-separated ids) relation(buddy/pending/refused/mobile) friend_type(the
 //          relation; "self" for the own record, "blocked" when in my blacklist, "stranger" when not in my list)
-//          changed_uri (the tel: entry this sip: buddy replaced).
+//          changed_uri (the tel: entry this sip: buddy replaced); in the own record also primary_email (the
+//          default mailbox: 1 personal, 2 work, 3 other).
 //          Fields the owner's AUTH rejects for the asker are "".
 //   status (presence) = the int of StatusType: 400 online, 0 offline, 100 away, 600 busy, 500 on the phone, ...
 //   GROUP  id name
@@ -33,6 +34,7 @@
 //
 // REQUESTS (fields after the callId -> reply fields after the status)
 //   LOGIN account password version [device]  -> USER(own) INFO CONFIG phrasesVersion phrases(list)
+//        The client's version is kept in the account as client_version.
 //        INFO record: friend_matching address_book score_level score_value update_url update_force
 //        CONFIG record: the server parameters of data/config.txt (max_msg_length, max_sms_length, max_buddies,
 //        max_buddy_list, max_blacklist, batch_sms_max_receivers, max_ivr_participants,

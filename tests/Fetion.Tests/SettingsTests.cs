@@ -121,17 +121,21 @@ namespace Fetion.Tests
                     Assert.Equal("600000001", Field<Label>(frm, "label1").Text);
                     Assert.Equal(oldMood, Field<TextBox>(frm, "txtImpresa").Text);
                     Field<TextBox>(frm, "txtImpresa").Text = newMood;
+                    Field<ComboBox>(frm, "cmbDefaultMail").SelectedItem = "工作邮件";
                     SoftKey(frm, "选项", "确认").PerformClick();
                 });
                 FetionFixture.WaitUntil(delegate() { return !frm.Visible; }, "profile closed");
                 li.WaitForPush("INFO_CHANGED", "impresa=" + newMood);
                 FetionFixture.WaitUntil(delegate() { return AccountsManager._MyUserInfoConfig.userInfo.contact._presence == newMood; }, "own mood updated");
+                Assert.Contains("email=13800000001@139.com;", AccountLine("600000001"));
 
                 frm = OpenProfile();
                 FetionFixture.Instance.OnUi(delegate()
                 {
                     Assert.Equal(newMood, Field<TextBox>(frm, "txtImpresa").Text);
+                    Assert.Equal("工作邮件", Field<ComboBox>(frm, "cmbDefaultMail").SelectedItem);
                     Field<TextBox>(frm, "txtImpresa").Text = oldMood;
+                    Field<ComboBox>(frm, "cmbDefaultMail").SelectedItem = "个人邮件";
                     SoftKey(frm, "选项", "确认").PerformClick();
                 });
                 FetionFixture.WaitUntil(delegate() { return !frm.Visible; }, "profile closed again");
@@ -145,11 +149,12 @@ namespace Fetion.Tests
             Ready();
             try
             {
-                SaveBirthday("1985", "04", "12");
+                SaveBirthday("1990", "6", "7");
+                Assert.Contains("birthday=1990-06-07;", AccountLine("600000001"));
                 Form frm = OpenProfile();
                 FetionFixture.Instance.OnUi(delegate()
                 {
-                    Assert.Equal("04", Field<TextBox>(frm, "txtMonth").Text);
+                    Assert.Equal("1990/06/07", Field<TextBox>(frm, "txtYear").Text + "/" + Field<TextBox>(frm, "txtMonth").Text + "/" + Field<TextBox>(frm, "txtDay").Text);
                     frm.Menu.MenuItems[0].PerformClick();
                 });
                 FetionFixture.WaitUntil(delegate() { return !frm.Visible; }, "profile closed again");
@@ -333,7 +338,7 @@ namespace Fetion.Tests
                 Field<TextBox>(frm, "txtDay").Text = day;
                 SoftKey(frm, "选项", "确认").PerformClick();
             });
-            FetionFixture.WaitUntil(delegate() { return !frm.Visible && AccountsManager._MyUserInfoConfig.userInfo.BirthDate == year + "-" + month + "-" + day; }, "birthday saved");
+            FetionFixture.WaitUntil(delegate() { return !frm.Visible && AccountsManager._MyUserInfoConfig.userInfo.BirthDate == year + "-" + month.PadLeft(2, '0') + "-" + day.PadLeft(2, '0'); }, "birthday saved");
         }
 
         internal static T Field<T>(object owner, string name)

@@ -73,7 +73,7 @@ namespace Fetion.Tests
             }
         }
 
-        /// <summary>A2: after the login at start the Groups and News tabs follow the Contacts tab, the header shows me online.</summary>
+        /// <summary>A2: after the login at start the Groups and News tabs follow the Contacts tab, the header shows me online; the login told the server the program's own version.</summary>
         [Fact]
         public void LoginAtStartAddsTheTabsAndShowsMeOnline()
         {
@@ -89,6 +89,7 @@ namespace Fetion.Tests
                 Assert.True(MainFormControlManager.GetContactPage.contact.IsOnline);
             });
             Assert.Contains("sms\tlisten", File.ReadAllText(Path.Combine(PhoneStore.Folder, "device.log")));
+            Assert.Contains("client_version=3.0.0.0;", SettingsTests.AccountLine("600000001"));
         }
 
         /// <summary>
