@@ -91,6 +91,9 @@ namespace Imps.Client.Mobile.Sp
         /// </summary>
         private void SetConfigure()
         {
+            if (ToolsUtility._Configure == null)
+                return;
+
             if (this.ckbDisplayNickName.Checked)
                 ToolsUtility._Configure.SingleNick = true;
             else
