@@ -231,6 +231,8 @@ namespace Imps.Client.Mobile.Sp.Refactoring.TabPageRefactor
             MessageItems item = this.GetMessageItems(sender);
             if (item == null)
                 return;
+            if (!System.IO.File.Exists(item.FilePath))
+                return;
             ChatFrmManager.GetChatFrmManagerInstance()._outputPanel.FielTransferContinuePrecessing(item);
             ChatFrmManager.GetChatFrmManagerInstance()._outputPanel.Invalidate();
             System.IO.FileInfo finfo = new System.IO.FileInfo(item.FilePath);
