@@ -413,10 +413,13 @@ namespace Fetion.Tests
             PeerClient second = AddBuddy("13900002023", "蒋二C22", "同学");
             try
             {
+                MoveOrCopy("卫一C22", "复制到分组", "同事");
+                FetionFixture.WaitUntil(delegate() { return GroupsOf("卫一C22") == "同事;同学;"; }, "in both groups");
                 SelectGroup("同学");
                 ClickContactsMenu("群发", "群发消息");
                 Form form = WaitForm("MultiOperatorFrm");
                 string listed = "";
+                string copies = "";
                 FetionFixture.OnUi(form, delegate()
                 {
                     System.Windows.Forms.TreeView tv = (System.Windows.Forms.TreeView)Field(form, "tvMultiOperator");
@@ -425,14 +428,19 @@ namespace Fetion.Tests
                         foreach (System.Windows.Forms.TreeNode n in g.Nodes)
                         {
                             listed += n.Text + ";";
-                            if (n.Text.Contains("C22"))
+                            if (n.Text.Contains("C22") && g.Text.StartsWith("同学"))
                             {
                                 tv.SelectedNode = n;
                                 keyDown.Invoke(form, new object[] { tv, new KeyEventArgs(Keys.Enter) });
                             }
                         }
+                    foreach (System.Windows.Forms.TreeNode g in tv.Nodes)
+                        foreach (System.Windows.Forms.TreeNode n in g.Nodes)
+                            if (n.Text.Contains("卫一C22"))
+                                copies += n.Checked + ";";
                 });
                 Assert.Contains("卫一C22-PC 在线;", listed);
+                Assert.Equal("True;True;", copies);
                 Assert.Equal(2, ((System.Collections.ArrayList)Field(form, "_selectedUris")).Count);
                 form.BeginInvoke(new MethodInvoker(delegate() { form.Menu.MenuItems[0].PerformClick(); }));
                 first.WaitForPush("SESSION_INVITED", "");

@@ -602,7 +602,7 @@ namespace Imps.Client.Mobile.Sp.ChatManage
 						{
 							this._selectedUris = new ArrayList();
 						}
-						if(this._selectedUris.Count>this._maxSelectedCount)
+						if(this._selectedUris.Count>=this._maxSelectedCount)
 						{
 							if (e.Node.Nodes.Count>0)
 							{
@@ -717,6 +717,7 @@ namespace Imps.Client.Mobile.Sp.ChatManage
 				Contact childNodeContact = childNode.Tag as Contact;
 				if (childNodeContact != null && childNodeContact._Uri == uri)
 				{
+					childNode.Checked = isChecked;
 					SetGroupNodeChecked(rootNode);
 				}
 			}
