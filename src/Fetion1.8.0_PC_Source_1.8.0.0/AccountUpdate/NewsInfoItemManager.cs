@@ -119,6 +119,8 @@ namespace Imps.Client.Mobile.Sp.Refactoring
                 _newsInfoMenuType = NewsInfoMenuType.NewsInfoTitle;
             NewsInfoCatalogEntry newsInfoCatalogEntry = new NewsInfoCatalogEntry();
           	newsInfoCatalogEntry = e.Details as NewsInfoCatalogEntry;
+            if (_sPid != newsInfoCatalogEntry.sID)
+                _nPageNo = 1;
             _sPid = newsInfoCatalogEntry.sID;
             int nArrCount = newsInfoCatalogEntry.oSubCatalogsArr.Count;
             SetNPMenuStatus(nArrCount); //根据数据列表总数量计算出是否显示上下页标识
