@@ -73,7 +73,7 @@ namespace Imps.Client.Mobile.Sp.Refactoring.TabPageRefactor
 
                 if (myUserinfo == null)
                 {
-                    if (chattingFlag.GetChattingContact._ChatType == ChatType.PgGroup)
+                    if (chattingFlag.GetChattingContact._ChatType == ChatType.PgGroup && myPgGroup != null)
                         SetInfoGroupInfo(myPgGroup);
                     else
                         SetInitUserInfo();
