@@ -221,13 +221,13 @@ namespace Imps.Client.Mobile.Sp
 				default:
 					if(_contact._parentContactListId != "" && _contactsID != "")
 					{
-						if(_contact._parentContactListId.Replace(_contactsID,"").Trim().Length < 1)
+						if(RemoveGroupId(_contact._parentContactListId).Trim().Length < 1)
 						{
 							MessageBox.Show(StringTable.StringTable.Contact.NotDeleteBuddy);
 							return;
 						}
 
-						string ss = _contact._parentContactListId.Replace(_contactsID, "");
+						string ss = RemoveGroupId(_contact._parentContactListId);
 						System.Text.StringBuilder sb = new System.Text.StringBuilder();
 						if (ss != null && ss.Length > 0)
 						{
@@ -246,6 +246,18 @@ namespace Imps.Client.Mobile.Sp
 					}
 					break;
 			}
+		}
+
+		private string RemoveGroupId(string ids)
+		{
+			StringBuilder sb = new StringBuilder();
+			foreach (string s in ids.Split(' '))
+				if (s != "" && s != _contactsID)
+				{
+					sb.Append(s);
+					sb.Append(" ");
+				}
+			return sb.ToString();
 		}
 
 		private void miCancel_Click(object sender, System.EventArgs e)
