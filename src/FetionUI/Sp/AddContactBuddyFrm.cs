@@ -293,7 +293,7 @@ namespace Imps.Client.Mobile.Sp
                 MessageBox.Show(StringTable.Contact.TipMessage4, StringTable.MessageBox.InfoCaption);
                 return false;
             }
-            string[] contactID = new string[] { ((ComboBoxItem) this.cmbContacts.SelectedItem).ID };
+            string[] contactID = (this.cmbContacts.SelectedItem == null) ? new string[0] : new string[] { ((ComboBoxItem) this.cmbContacts.SelectedItem).ID };
             WorkThread.GetFunctionWorkInstance().AddContact(this.txtMobileNo.Text.Trim(), this._addBuddyType, contactID, this.txtOwnerInfo.Text.Trim());
             return true;
         }
