@@ -240,7 +240,7 @@ namespace Imps.Client.IMCore
                 "name", ui.Name,
                 "province", ui.Province,
                 "birthday", FromDate(ui.BirthDate),
-                "birthday_valid", LineCodec.FromBool(ui.BirthDate != null),
+                "birthday_valid", LineCodec.FromBool(ui.BirthDate != null && ui.BirthDate.Length > 0),
                 "age", ui.age,
                 "blood", ui.BloodType,
                 "animal", ui.lunar_animal,
