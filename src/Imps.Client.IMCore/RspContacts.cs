@@ -64,7 +64,7 @@ namespace Imps.Client.IMCore
         {
             if (this._firstUserInfo != null && this._userInfoList.ContainsKey(Key(this._firstUserInfo.contact._Uri)))
             {
-                return this._firstUserInfo;
+                return this._userInfoList[Key(this._firstUserInfo.contact._Uri)] as UserInfo;
             }
             UserInfo[] all = this.GetUserInfoArray();
             return all.Length > 0 ? all[0] : null;
@@ -119,7 +119,7 @@ namespace Imps.Client.IMCore
         {
             if (this._firstGroup != null && this._groupList.ContainsKey(Key(this._firstGroup.id)))
             {
-                return this._firstGroup;
+                return this._groupList[Key(this._firstGroup.id)] as Group;
             }
             Group[] all = this.GetGroupArray();
             return all.Length > 0 ? all[0] : null;
