@@ -223,7 +223,7 @@ namespace Imps.Client.Mobile.Sp
         private void miOK_Click(object sender, EventArgs e)
         {
             this._IsConfirmOperator = true;
-            if (this._contact != null)
+            if (this._contact != null && this._authorization != null)
             {
                 WorkThread.GetFunctionWorkInstance().ChangePersonalAuthorizationWorkThread(this.CollectInfo());
             }
