@@ -210,7 +210,7 @@ namespace Imps.Client.Mobile.Sp.Refactoring
                 if (tag._ChatType == ChatType.P2P)
                 {
                     tag._ChatType = ChatType.P2MP;
-                    if (uriList != null)
+                    if (uriList != null && tag._MessageInstance != null && tag._MessageInstance._IMSendManager != null)
                     {
                         string[] list = uriList.ToArray(typeof(string)) as string[];
                         tag._MessageInstance._IMSendManager.UpgradeSession(list);
@@ -679,7 +679,7 @@ namespace Imps.Client.Mobile.Sp.Refactoring
                 }
 
             }
-            if (tag._MessageInstance._IMSendManager != null)
+            if (tag._MessageInstance != null && tag._MessageInstance._IMSendManager != null)
             {
                 if (tag._IsSmsModelOpenSession)
                 {
