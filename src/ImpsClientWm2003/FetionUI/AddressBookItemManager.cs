@@ -20,6 +20,8 @@ namespace Imps.Client.Mobile.Sp.Refactoring
 
         private static HybridDictionary addressListContactColl = null;
 
+        private static AddressBookInfo checkingAddressInfo = null;
+
         /// <summary>
         /// 初始化联系人列表
         /// </summary>
@@ -58,7 +60,9 @@ namespace Imps.Client.Mobile.Sp.Refactoring
                         {
                             bool flag = false;
 
+                                checkingAddressInfo = abi;
                                 flag = isFetionExistsById(abi.Id.ToString());
+                                checkingAddressInfo = null;
                             
 
                             if (flag == true)
@@ -337,7 +341,11 @@ namespace Imps.Client.Mobile.Sp.Refactoring
                     if (user.contact.MobileNo == MobilePhone && user.contact._friendsType != Utility.FriendsType.BlackList && user.contact._relation_status == Utility.RelationStatus.DEALED)
                     {
                         AddressListBoxItem node = MainFormControlManager.GetAddressListTabPage.AddressList.SelectedItem as AddressListBoxItem;
-                        node.AddressInfo.GetUri = user.contact._Uri;
+                        AddressBookInfo info = checkingAddressInfo != null ? checkingAddressInfo : (node != null ? node.AddressInfo : null);
+                        if (info != null)
+                        {
+                            info.GetUri = user.contact._Uri;
+                        }
                         blnExists = true;
                         break;
                     }
