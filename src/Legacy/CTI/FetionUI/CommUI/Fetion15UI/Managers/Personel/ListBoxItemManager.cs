@@ -150,6 +150,10 @@ namespace Imps.Client.Mobile.Sp.Refactoring
         public static void UpdateGroupListBoxInfoByPGGroupInfo(string sUri)
         {
             PGGroup pgGroup = PGGroupManager._PGGroup.GetPGGroup(sUri);
+            if (pgGroup == null)
+            {
+                return;
+            }
             UpdateGroupListBoxInfoByPGGroupInfo(pgGroup);
             MainFormControlManager.GetGroupListBoxPage.GroupListBox.Refresh();
         }
@@ -157,6 +161,10 @@ namespace Imps.Client.Mobile.Sp.Refactoring
         public static void UpdatePGGroupListItemPortrait(string sUri)
         {
             PGGroup pGGroup = PGGroupManager._PGGroup.GetPGGroup(sUri);
+            if (pGGroup == null)
+            {
+                return;
+            }
             MyGroupListBoxItem item = FindListBoxItemByGroupID(MainFormControlManager.GetGroupListBoxPage.GroupListBox, pGGroup.Sid);
             if (item != null)
             {
