@@ -167,7 +167,7 @@ namespace Imps.Client.Mobile.Sp.ChatManage
             {
                 if (!this.isDisposed)
                 {
-                    this.Invoke(new EventHandler(this.DoAddPortrait));
+                    this.BeginInvoke(new EventHandler(this.DoAddPortrait));
                 }
             }
         }
@@ -347,6 +347,7 @@ namespace Imps.Client.Mobile.Sp.ChatManage
                     {
                         this.PortraitType = ImageType.JPEG;
                         this.pbFace.Image = new Bitmap(pictureName);
+                        this.SelectPortraitPath = pictureName;
                     }
                 }
                 catch (Exception)
@@ -483,10 +484,19 @@ namespace Imps.Client.Mobile.Sp.ChatManage
                             break;
                     }
 
+                    string prevPortraitPath = this.SelectPortraitPath;
                     this.SelectPortraitPath = filename;
                     if (this.SelectPortraitPath.ToUpper() != this.FromPortraitPath.ToUpper())
                     {
-                        this.pbFace.Image = new Bitmap(this.SelectPortraitPath);
+                        try
+                        {
+                            this.pbFace.Image = new Bitmap(this.SelectPortraitPath);
+                        }
+                        catch (Exception)
+                        {
+                            this.SelectPortraitPath = prevPortraitPath;
+                            return;
+                        }
                         if (this.SelectPortraitPath != (ToolsUtility.CustPortrait + fileinfo.Name))
                         {
                             File.Copy(this.SelectPortraitPath, (ToolsUtility.CustPortrait + fileinfo.Name), true);
@@ -553,11 +563,20 @@ namespace Imps.Client.Mobile.Sp.ChatManage
                             tmpImageType = ImageType.BMP;
                             break;
                     }
+                    string prevPortraitPath = this.SelectPortraitPath;
                     this.SelectPortraitPath = filename;
                     
                     if (this.SelectPortraitPath.ToUpper() != this.FromPortraitPath.ToUpper())
                     {
-                        this.pbFace.Image = new Bitmap(this.SelectPortraitPath);
+                        try
+                        {
+                            this.pbFace.Image = new Bitmap(this.SelectPortraitPath);
+                        }
+                        catch (Exception)
+                        {
+                            this.SelectPortraitPath = prevPortraitPath;
+                            return;
+                        }
                         if (this.SelectPortraitPath != (ToolsUtility.CustPortrait + fileinfo.Name))//如果选择的不是图片，复制就会出错
                         {
                             if (!File.Exists((ToolsUtility.CustPortrait + fileinfo.Name)))
