@@ -123,6 +123,10 @@ namespace Imps.Client.Mobile.Sp.History
                     MessagesContactNode node = m_messagepanel.m_searchlist.m_list[0] as MessagesContactNode;
                     if (node != null)
                     {
+                        if (node.m_data != null)
+                        {
+                            HistoryManager.GetHistoryManagerInstance().DeleteHistoryTargetSid(ContactsManager.GetFemooNumber(node.m_data._Uri));
+                        }
                         MessageHistoryTree.RemoveContacts(node);
                     }
                 }
