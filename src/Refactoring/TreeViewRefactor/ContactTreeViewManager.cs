@@ -138,7 +138,7 @@ namespace Imps.Client.Mobile.Sp.Refactoring.TreeViewRefactor
 
 						MainFormControlManager.GetContactsTreeView.TreeNodes[i].TreeNodes.Remove(exTreeNode);
 
-						if(MainFormControlManager.GetContactsTreeView.TreeNodes[i].Contact._Uri == ToolsUtility._NotInGroupIdentity)
+						if(MainFormControlManager.GetContactsTreeView.TreeNodes[i].Contact._Uri == ToolsUtility._NotInGroupIdentity && MainFormControlManager.GetContactsTreeView.TreeNodes[i].TreeNodes.Count == 0)
 							MainFormControlManager.GetContactsTreeView.TreeNodes.Remove(MainFormControlManager.GetContactsTreeView.TreeNodes[i]);
 					}
 				}
