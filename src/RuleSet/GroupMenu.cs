@@ -227,7 +227,7 @@ namespace Imps.Client.Mobile.Sp.Refactoring.MenuRefactor
             infoForm.ShowDialog();
             ShowFormManager.CloseShowedForm(infoForm);
             CommonLogicLayerMethod.DisposeForm(infoForm, false);
-            TreeNodesManager.UpdateGroopTreeNodeInfoByPGGroupInfo(MainFormControlManager.GetPGGroupTreeView.SelectedNode.Contact._Uri);
+            TreeNodesManager.UpdateGroopTreeNodeInfoByPGGroupInfo(pgGroup.Uri);
         }
 
         /// <summary>
