@@ -183,6 +183,7 @@ namespace Imps.Client.Mobile.Sp.Refactoring.MenuRefactor
         void miBuddyInfo_Click(object sender, EventArgs e)
         {
             Contact c = MainFormControlManager.GetContactsTreeView.SelectedNode.Contact;
+            if (c == null) return;
             if (c != null && c._Uri != null && c._Uri.Length > 0)
             {
                 UserInfo info = ContactsManager.GetUserDetailsByUri(c._Uri);
@@ -306,6 +307,7 @@ namespace Imps.Client.Mobile.Sp.Refactoring.MenuRefactor
         void miGroupManageDeleteGroup_Click(object sender, EventArgs e)
         {
             Contact c = MainFormControlManager.GetContactsTreeView.SelectedNode.Contact;
+            if (c == null) return;
             if (c._Uri == "-1" || c._Uri == ToolsUtility._NotInGroupIdentity || c._Uri == "-3")
             {
                 System.Windows.Forms.MessageBox.Show(StringTable.StringTable.CommonClass.TreeView_Last_Contacts_No_Delete_Msg, StringTable.StringTable.CommonClass.Warn_Caption, System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Warning, System.Windows.Forms.MessageBoxDefaultButton.Button1);
