@@ -223,7 +223,10 @@ namespace Imps.Client.Mobile.Sp
 					_nPageNum);
 			}
 			else
+			{
+				_nIndex++;
 				ShowGroupSearchResult();
+			}
 		}
 
 		private void miChangeFind_Click(object sender, EventArgs e)	// 修改搜索条件
@@ -346,9 +349,9 @@ namespace Imps.Client.Mobile.Sp
 			PGGroup group;
 			
 			int num = _nIndex+10;
-			if(_groupArr.Count < 10)		// 如果结果数小于10 则有多少显示多少
+			if(_groupArr.Count - _nIndex < 10)		// 如果剩余结果数小于10 则有多少显示多少
 			{
-				num = _nIndex + _groupArr.Count;
+				num = _groupArr.Count;
 				this.miFindGroup.Enabled = false;
 			}
 			else
