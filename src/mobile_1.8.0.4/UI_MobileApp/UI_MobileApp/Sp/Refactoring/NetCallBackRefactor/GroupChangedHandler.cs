@@ -97,6 +97,7 @@ namespace Imps.Client.Mobile.Sp.Refactoring.NetCallBackRefactor
                 if (myPGGroup.MemberUri != AccountsManager._MyUserInfoConfig.userInfo.contact._Uri)
                 {
                     PGGroup mypggroup = Imps.Client.IMCore.PGGroupManager._PGGroup.GetPGGroup(myPGGroup.Uri);
+                    if (mypggroup == null) return;
                     mypggroup.CurrentMemberCount++;
                     mypggroup.MemberOnlineCount++;
                     TreeNodesManager.UpdateGroupTreeNodeInfoByApplyResult(mypggroup);
