@@ -835,6 +835,10 @@ namespace Imps.Client.Mobile.Sp.Refactoring.TreeViewRefactor
         public static void UpdateGroopTreeNodeInfoByPGGroupInfo(string sUri)
         {
             PGGroup pgGroup = PGGroupManager._PGGroup.GetPGGroup(sUri);
+            if (pgGroup == null)
+            {
+                return;
+            }
             UpdateGroupTreeNodeInfoByPGGroupInfo(pgGroup);
             MainFormControlManager.GetPGGroupTreeView.Refresh();
         }
@@ -852,6 +856,10 @@ namespace Imps.Client.Mobile.Sp.Refactoring.TreeViewRefactor
         public static void UpdatePGGroupTreeNodePortrait(string sUri)
         {
             PGGroup pgGroup = PGGroupManager._PGGroup.GetPGGroup(sUri);
+            if (pgGroup == null)
+            {
+                return;
+            }
             TreeNodeEx tnexPGGroupInfo = FindTreeNodeByGroupID(MainFormControlManager.GetPGGroupTreeView, pgGroup.Sid);
             if (tnexPGGroupInfo != null)
             {
