@@ -1,5 +1,5 @@
-// Namespaces under Imps.Client.Mobile.Utility that first-commit files name in a using line but take no type from
-// (gaps/02 §0, gaps/07 §2.5): each is declared empty here so that those using lines compile. No type lives in them.
+// Namespaces under Imps.Client.Mobile.Utility that first-commit files name in a using line but take no type from:
+// each is declared empty here so that those using lines compile. No type lives in them.
 // Code inside Imps.Client.Mobile.Utility must therefore not use the simple names Mobile, Status, Entity ... for
 // anything else (write Imps.Client.Mobile.X in full).
 

@@ -23,7 +23,7 @@ using MF = Imps.Client.Mobile.Utility.StringTable.StringTable.MainForm;
 
 namespace Fetion.Tests
 {
-    /// <summary>Jobs D1-D21: the chat window, messages, SMS, multi-party chat, files, voice, IVR, chatting list.</summary>
+    /// <summary>The chat window, messages, SMS, multi-party chat, files, voice, IVR, chatting list.</summary>
     public class ChatTests
     {
         private const string LiSi = "sip:600000002@fetion.com.cn";

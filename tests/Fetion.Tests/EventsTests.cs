@@ -33,7 +33,7 @@ namespace Fetion.Tests
         private const string WangWu = "sip:600000003@fetion.com.cn";
         private const string ZhangSan = "sip:600000001@fetion.com.cn";
 
-        /// <summary>J10: a buddy comes online, changes status and leaves; the tree's node and group count follow, the
+        /// <summary>A buddy comes online, changes status and leaves; the tree's node and group count follow, the
         /// online sound plays, and the open chat with him shows his new status.</summary>
         [Fact]
         public void BuddyPresenceChangesReachTheTreeAndTheOpenChat()
@@ -70,7 +70,7 @@ namespace Fetion.Tests
             FetionFixture.WaitUntil(delegate() { return GroupOnlineCount(LiSi) == offlineCount && !BuddyNode(LiSi).Contact.IsOnline; }, "李四 offline again");
         }
 
-        /// <summary>J10 with the tree grouped by device: a buddy moves to "PC online" when he logs in from a PC and to
+        /// <summary>With the tree grouped by device: a buddy moves to "PC online" when he logs in from a PC and to
         /// "SMS online" when he leaves.</summary>
         [Fact]
         public void PresenceMovesTheBuddyBetweenDeviceGroups()
@@ -113,7 +113,7 @@ namespace Fetion.Tests
             return (string)typeof(OutputPanel).GetField("_statusText", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(panel);
         }
 
-        /// <summary>J3: a buddy's message opens a chat item with an unread mark and is kept; once the chat window is
+        /// <summary>A buddy's message opens a chat item with an unread mark and is kept; once the chat window is
         /// open his next message is shown in it at once.</summary>
         [Fact]
         public void IncomingMessageOpensAChatAndShowsInTheOpenWindow()
@@ -143,7 +143,7 @@ namespace Fetion.Tests
             }
         }
 
-        /// <summary>J5, I5: a system notice is appended to the system-message file in the user's data folder.</summary>
+        /// <summary>A system notice is appended to the system-message file in the user's data folder.</summary>
         [Fact]
         public void SystemNoticeIsWrittenToTheSystemMessageFile()
         {
@@ -159,7 +159,7 @@ namespace Fetion.Tests
             }, "notice in systemmessage.txt");
         }
 
-        /// <summary>J13: someone asks to add me: the confirm dialog comes up; accepted he is in the tree; when he
+        /// <summary>Someone asks to add me: the confirm dialog comes up; accepted he is in the tree; when he
         /// deletes me he leaves the tree.</summary>
         [Fact]
         public void AddRequestIsConfirmedAndTheNewBuddyComesAndGoes()
@@ -182,7 +182,7 @@ namespace Fetion.Tests
             }
         }
 
-        /// <summary>J13: someone I asked to add accepts later: his pending node in the tree becomes an approved buddy.</summary>
+        /// <summary>Someone I asked to add accepts later: his pending node in the tree becomes an approved buddy.</summary>
         [Fact]
         public void MyAddRequestAcceptedLaterApprovesTheBuddyInTheTree()
         {
@@ -208,7 +208,7 @@ namespace Fetion.Tests
             return uri.Substring(0, uri.IndexOf(';'));
         }
 
-        /// <summary>J17: an SMS arriving on the phone while I am on the Today screen opens an SMS chat with an unread
+        /// <summary>An SMS arriving on the phone while I am on the Today screen opens an SMS chat with an unread
         /// mark, is listed on the Today item and in a bubble; tapping the Today item opens that chat.</summary>
         [Fact]
         public void SmsOnThePhoneOpensAnSmsChatThatTheTodayItemOpens()
@@ -253,7 +253,7 @@ namespace Fetion.Tests
             }
         }
 
-        /// <summary>J2: the connection is dropped and re-made: the tabs say "reconnecting", then show my nickname again;
+        /// <summary>The connection is dropped and re-made: the tabs say "reconnecting", then show my nickname again;
         /// a message sent to me while I was away arrives after the reconnect.</summary>
         [Fact]
         public void ReconnectingShowsOnTheTabsAndTheMessageSentWhileAwayArrives()
@@ -284,7 +284,7 @@ namespace Fetion.Tests
         }
 
         /// <summary>
-        /// J1: a second login of my account pushes me out: IMCore raises Error with the server's reason, whose branch
+        /// A second login of my account pushes me out: IMCore raises Error with the server's reason, whose branch
         /// shows it and ends the program (checked by hand). Here the UI's handler is held off and the program logs in again.
         /// </summary>
         [Fact]
@@ -315,7 +315,7 @@ namespace Fetion.Tests
             }
         }
 
-        /// <summary>J6: a buddy invites a third person into our chat: the chat becomes multi-party with his name; when
+        /// <summary>A buddy invites a third person into our chat: the chat becomes multi-party with his name; when
         /// the third leaves it is a one-to-one chat again. Both notices name him.</summary>
         [Fact]
         public void SomeoneJoinsAndLeavesAChat()
@@ -349,7 +349,7 @@ namespace Fetion.Tests
             }
         }
 
-        /// <summary>J9: a buddy offers a file while the chat is closed: a file row waits in the chat; when he cancels,
+        /// <summary>A buddy offers a file while the chat is closed: a file row waits in the chat; when he cancels,
         /// the row is marked cancelled.</summary>
         [Fact]
         public void OfferedFileIsKeptInTheChatAndItsCancelArrives()
@@ -383,7 +383,7 @@ namespace Fetion.Tests
             return null;
         }
 
-        /// <summary>J15: someone joins my Fetion group and quits it: the group node's member count follows.</summary>
+        /// <summary>Someone joins my Fetion group and quits it: the group node's member count follows.</summary>
         [Fact]
         public void MemberJoiningAndQuittingMyGroupChangesItsCount()
         {
@@ -408,7 +408,7 @@ namespace Fetion.Tests
             return -1;
         }
 
-        /// <summary>J4: my reply to someone who has blocked me fails: the open chat shows the error line.</summary>
+        /// <summary>My reply to someone who has blocked me fails: the open chat shows the error line.</summary>
         [Fact]
         public void SendErrorIsShownInTheOpenChat()
         {
@@ -471,7 +471,7 @@ namespace Fetion.Tests
             return text;
         }
 
-        /// <summary>J7: I invite a buddy to a voice chat and he declines: the chat gets the status line and an unread mark,
+        /// <summary>I invite a buddy to a voice chat and he declines: the chat gets the status line and an unread mark,
         /// and the call is over (I may invite again).</summary>
         [Fact]
         public void DeclinedVoiceInviteIsToldInTheChat()
@@ -507,7 +507,7 @@ namespace Fetion.Tests
             return text;
         }
 
-        /// <summary>J8: the session of my Fetion group is answered by the server: the group is marked joined.</summary>
+        /// <summary>The session of my Fetion group is answered by the server: the group is marked joined.</summary>
         [Fact]
         public void GroupSessionAnsweredMarksTheGroupJoined()
         {
@@ -519,7 +519,7 @@ namespace Fetion.Tests
             }, "飞信测试群 marked joined");
         }
 
-        /// <summary>J11: my changed profile is confirmed by the server: the tabs show my new nickname (then the old one again).</summary>
+        /// <summary>My changed profile is confirmed by the server: the tabs show my new nickname (then the old one again).</summary>
         [Fact]
         public void MyChangedNicknameReachesTheTabs()
         {
@@ -548,7 +548,7 @@ namespace Fetion.Tests
             });
         }
 
-        /// <summary>J12: a buddy changes his mood phrase: his node in the tree shows the new one.</summary>
+        /// <summary>A buddy changes his mood phrase: his node in the tree shows the new one.</summary>
         [Fact]
         public void BuddyInfoChangeReachesTheTree()
         {
@@ -569,7 +569,7 @@ namespace Fetion.Tests
             }
         }
 
-        /// <summary>In the data folder that closing the Fetion service (I5) deletes.</summary>
+        /// <summary>In the data folder that closing the Fetion service deletes.</summary>
         private static readonly string HistoryFile = Path.Combine(Path.Combine(fg.GdiHelper.GetMyDocumentFetionPath(), "SystemMsg"), "systemmessage.txt");
 
         /// <summary>

@@ -19,7 +19,7 @@ using StringTable = Imps.Client.Mobile.Utility.StringTable.StringTable;
 
 namespace Fetion.Tests
 {
-    /// <summary>Jobs E1-E9: the Groups tab, group chat, blocking, search, joining, properties, leaving.</summary>
+    /// <summary>The Groups tab, group chat, blocking, search, joining, properties, leaving.</summary>
     public class GroupTests
     {
         private const string TestGroup = "sip:PG700000001@fetion.com.cn";
@@ -232,7 +232,7 @@ namespace Fetion.Tests
                 }, "joined group in the tree");
                 FetionFixture.WaitUntil(delegate() { return PGGroupsManager.GetGroupInviteStatus(AlumniGroup); }, "joined group's session");
 
-                // E9: the owner cannot leave; a member confirms and leaves
+                // The owner cannot leave; a member confirms and leaves
                 app.OnUi(delegate() { SelectGroup(TestGroup); });
                 ClickLater(Item("退出群"));
                 Assert.Equal("您是该群组超级管理员,不能直接退出该群组", AnswerMessageBox(DialogResult.OK));

@@ -20,13 +20,13 @@ using Xunit;
 
 namespace Fetion.Tests
 {
-    /// <summary>Jobs G1-G5: the history manager window, message history and the phone's call log.</summary>
+    /// <summary>The history manager window, message history and the phone's call log.</summary>
     public class HistoryTests
     {
         private const string LiSiSid = "600000002";
 
         [Fact]
-        public void G1_G5_HistoryWindowShowsTheCallLogAndFiltersIt()
+        public void HistoryWindowShowsTheCallLogAndFiltersIt()
         {
             FetionFixture app = FetionFixture.Instance;
             WriteCallLog(
@@ -56,7 +56,7 @@ namespace Fetion.Tests
         }
 
         [Fact]
-        public void G2_AClosedChatIsListedAndDeletedFromTheMessageTab()
+        public void AClosedChatIsListedAndDeletedFromTheMessageTab()
         {
             FetionFixture app = FetionFixture.Instance;
             string text = "G2 历史 " + DateTime.Now.Ticks;
@@ -88,7 +88,7 @@ namespace Fetion.Tests
         }
 
         [Fact]
-        public void G3_AConversationsHistoryShowsTenMessagesAPageAndClears()
+        public void AConversationsHistoryShowsTenMessagesAPageAndClears()
         {
             FetionFixture app = FetionFixture.Instance;
             string mark = "G3-" + DateTime.Now.Ticks + "-";
@@ -131,7 +131,7 @@ namespace Fetion.Tests
         }
 
         [Fact]
-        public void G3_TheSystemMessagesNodeOpensTheSystemNotices()
+        public void TheSystemMessagesNodeOpensTheSystemNotices()
         {
             FetionFixture app = FetionFixture.Instance;
             string text = "G3 系统 " + DateTime.Now.Ticks;
@@ -171,7 +171,7 @@ namespace Fetion.Tests
         }
 
         [Fact]
-        public void G4_ReplyFromHistoryOpensTheChatAndClosesTheHistory()
+        public void ReplyFromHistoryOpensTheChatAndClosesTheHistory()
         {
             FetionFixture app = FetionFixture.Instance;
             ReceiveAndCloseChat("G4 回复 " + DateTime.Now.Ticks);
@@ -205,7 +205,7 @@ namespace Fetion.Tests
         }
 
         [Fact]
-        public void G5_CallLogItemsSaveToPhoneBookDeleteCallAndSms()
+        public void CallLogItemsSaveToPhoneBookDeleteCallAndSms()
         {
             FetionFixture app = FetionFixture.Instance;
             WriteCallLog(
@@ -264,7 +264,7 @@ namespace Fetion.Tests
         }
 
         [Fact]
-        public void K1_PhoneHistorySavesAMissedCallToThePhoneBook()
+        public void PhoneHistorySavesAMissedCallToThePhoneBook()
         {
             FetionFixture app = FetionFixture.Instance;
             WriteCallLog("21\t13911110021\t\tU\t2026-01-03 12:00:00\t2026-01-03 12:00:00\t0");

@@ -14,13 +14,13 @@ using Xunit;
 
 namespace Fetion.Tests
 {
-    /// <summary>Jobs B1-B7: main window tabs, keys, soft-key menus, dialog stack, scrolling dialogs, Today screen, sounds.</summary>
+    /// <summary>Main window tabs, keys, soft-key menus, dialog stack, scrolling dialogs, Today screen, sounds.</summary>
     public class MainWindowTests
     {
         private const string ZhangSan = "sip:600000001@fetion.com.cn";
         private const string LiSi = "sip:600000002@fetion.com.cn";
 
-        /// <summary>B1: a chat puts the Chatting tab first with my name in the header; closing the last chat removes it.</summary>
+        /// <summary>A chat puts the Chatting tab first with my name in the header; closing the last chat removes it.</summary>
         [Fact]
         public void ChattingTabComesFirstWithAChatAndGoesWithTheLast()
         {
@@ -49,7 +49,7 @@ namespace Fetion.Tests
         }
 
         /// <summary>
-        /// B2, B3: Right/Left switch tabs and the soft-key menu follows (contacts, groups, news); Down moves the contacts
+        /// Right/Left switch tabs and the soft-key menu follows (contacts, groups, news); Down moves the contacts
         /// tree, and on the phone-book node the phone-book menu shows.
         /// </summary>
         [Fact]
@@ -89,7 +89,7 @@ namespace Fetion.Tests
             });
         }
 
-        /// <summary>B4: an open dialog is known by its key, so the server's reply fills it; closing it takes it off the stack.</summary>
+        /// <summary>An open dialog is known by its key, so the server's reply fills it; closing it takes it off the stack.</summary>
         [Fact]
         public void OpenDialogIsFoundByKeyAndLeavesTheStackWhenClosed()
         {
@@ -108,7 +108,7 @@ namespace Fetion.Tests
             FetionFixture.WaitUntil(delegate() { return !fee.Visible && ShowFormManager.CheckUpShowedForm(HelpFeeInfoFrm.GetKeyToString()) == null; }, "dialog off the stack");
         }
 
-        /// <summary>B5: a tall dialog scrolls: scroll bar, focused control scrolled into view, shorter while the input panel shows.</summary>
+        /// <summary>A tall dialog scrolls: scroll bar, focused control scrolled into view, shorter while the input panel shows.</summary>
         [Fact]
         public void TallDialogScrollsToTheFocusedControlAndMakesRoomForTheInputPanel()
         {
@@ -160,7 +160,7 @@ namespace Fetion.Tests
             }
         }
 
-        /// <summary>B6: while Fetion is in the background a message goes to the Today item; tapping it opens that chat; the bubble opens the Chatting tab.</summary>
+        /// <summary>While Fetion is in the background a message goes to the Today item; tapping it opens that chat; the bubble opens the Chatting tab.</summary>
         [Fact]
         public void TodayItemOpensTheChatAndTheBubbleTheChattingTab()
         {
@@ -211,7 +211,7 @@ namespace Fetion.Tests
             }
         }
 
-        /// <summary>B7: a buddy coming online sounds; a new message plays Sounds\NewMessage.wav beside the program and
+        /// <summary>A buddy coming online sounds; a new message plays Sounds\NewMessage.wav beside the program and
         /// vibrates (settings on, as by default).</summary>
         [Fact]
         public void BuddyOnlineSoundsAndANewMessageSoundsAndVibrates()

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Fetion.Tests
 {
-    /// <summary>Jobs F1-F2: the News tab and browsing the news.</summary>
+    /// <summary>The News tab and browsing the news.</summary>
     public class NewsTests
     {
         [Fact]

@@ -10,7 +10,7 @@ using Xunit;
 namespace Fetion.Tests
 {
     /// <summary>
-    /// Screens of other versions that nothing in the program opens (JOBS.md K), opened here the way their own code
+    /// Screens of other versions that nothing in the program opens, opened here the way their own code
     /// expects.
     /// </summary>
     public class OtherScreensTests

@@ -14,11 +14,11 @@ using Xunit;
 
 namespace Fetion.Tests
 {
-    /// <summary>Jobs H1-H10: the phone book (address list) in the contacts tree, its menu, backup and restore.</summary>
+    /// <summary>The phone book (address list) in the contacts tree, its menu, backup and restore.</summary>
     public class PhoneBookTests
     {
         [Fact]
-        public void H1_PhoneBookGroupListsThePhoneContactsAndShowsItsMenu()
+        public void PhoneBookGroupListsThePhoneContactsAndShowsItsMenu()
         {
             FetionFixture app = FetionFixture.Instance;
             WriteContacts("701\t甲H1\t13911117001\t\t\t\t\t", "702\t乙H1\t\t\t\t\t\t");
@@ -41,7 +41,7 @@ namespace Fetion.Tests
         }
 
         [Fact]
-        public void H2_SmsToAPhoneBookContactGoesToThePickedNumber()
+        public void SmsToAPhoneBookContactGoesToThePickedNumber()
         {
             FetionFixture app = FetionFixture.Instance;
             WriteContacts("711\t甲H2\t13911117011\t\t\t01088887777\t\t", "712\t乙H2\t\t\t\t\t\t");
@@ -65,7 +65,7 @@ namespace Fetion.Tests
         }
 
         [Fact]
-        public void H3_CallingAPhoneBookContactDialsThePickedNumber()
+        public void CallingAPhoneBookContactDialsThePickedNumber()
         {
             FetionFixture app = FetionFixture.Instance;
             WriteContacts("721\t甲H3\t\t\t\t01066667721\t\t");
@@ -79,7 +79,7 @@ namespace Fetion.Tests
         }
 
         [Fact]
-        public void H3_TheOfflineCallDialsABuddysMobile()
+        public void TheOfflineCallDialsABuddysMobile()
         {
             FetionFixture app = FetionFixture.Instance;
             MenuItem call = null;
@@ -98,7 +98,7 @@ namespace Fetion.Tests
         }
 
         [Fact]
-        public void H4_H6_H7_NewEditAndDeleteAPhoneBookContact()
+        public void NewEditAndDeleteAPhoneBookContact()
         {
             FetionFixture app = FetionFixture.Instance;
             WriteContacts("731\t甲H4\t13911117031\t\t\t\t\t");
@@ -124,7 +124,7 @@ namespace Fetion.Tests
         }
 
         [Fact]
-        public void H8_RefreshReloadsThePhoneBook()
+        public void RefreshReloadsThePhoneBook()
         {
             FetionFixture app = FetionFixture.Instance;
             WriteContacts("741\t甲H8\t13911117041\t\t\t\t\t");
@@ -138,7 +138,7 @@ namespace Fetion.Tests
         }
 
         [Fact]
-        public void H5_AddingAPhoneBookContactAsBuddyFillsTheAddBuddyForm()
+        public void AddingAPhoneBookContactAsBuddyFillsTheAddBuddyForm()
         {
             FetionFixture app = FetionFixture.Instance;
             WriteContacts("761\t甲H5\t13911117061\t\t\t\t\t", "762\t乙H5\t13911117062\t\t\t\t13911117063\t");
@@ -161,7 +161,7 @@ namespace Fetion.Tests
         }
 
         [Fact]
-        public void H9_H10_BackupUploadsThePhoneBookAndRestoreBringsItBack()
+        public void BackupUploadsThePhoneBookAndRestoreBringsItBack()
         {
             FetionFixture app = FetionFixture.Instance;
             WriteContacts("771\t甲H9\t13911117071\t\t\t\t\t", "772\t乙H9\t13911117072\t\t\t01012345678\t\t");

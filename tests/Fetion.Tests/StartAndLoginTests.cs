@@ -16,7 +16,7 @@ using TabPage = TabControlEx.TabPage;
 namespace Fetion.Tests
 {
     /// <summary>
-    /// Jobs A1-A6: start, login, failed login, login from the offline menu, log out and exit, SMS mode.
+    /// Start, login, failed login, login from the offline menu, log out and exit, SMS mode.
     /// Logging out and exiting ends the process (PInvokeLib.ExitApplication): checked by hand in the real program;
     /// here only the parts that keep it running.
     /// </summary>
@@ -25,7 +25,7 @@ namespace Fetion.Tests
         private const string ZhangSan = "sip:600000001@fetion.com.cn";
         private static Exception _started;
 
-        /// <summary>A1: the start read the configuration, cleaned the logs and the temp graphics and showed the main window.</summary>
+        /// <summary>The start read the configuration, cleaned the logs and the temp graphics and showed the main window.</summary>
         [Fact]
         public void StartShowsTheMainWindowWithFreshLogs()
         {
@@ -41,7 +41,7 @@ namespace Fetion.Tests
             });
         }
 
-        /// <summary>A1: a custom background (CustomBg.png, set at the start) is drawn behind the contacts tree.</summary>
+        /// <summary>A custom background (CustomBg.png, set at the start) is drawn behind the contacts tree.</summary>
         [Fact]
         public void TheCustomBackgroundIsDrawnBehindTheContactsTree()
         {
@@ -73,7 +73,7 @@ namespace Fetion.Tests
             }
         }
 
-        /// <summary>A2: after the login at start the Groups and News tabs follow the Contacts tab, the header shows me online; the login told the server the program's own version.</summary>
+        /// <summary>After the login at start the Groups and News tabs follow the Contacts tab, the header shows me online; the login told the server the program's own version.</summary>
         [Fact]
         public void LoginAtStartAddsTheTabsAndShowsMeOnline()
         {
@@ -93,7 +93,7 @@ namespace Fetion.Tests
         }
 
         /// <summary>
-        /// A6, A3, A4: SMS mode logs out and leaves the Contacts tab with the offline menu; a failed login from the
+        /// SMS mode logs out and leaves the Contacts tab with the offline menu; a failed login from the
         /// offline menu keeps SMS mode (CheckLoginStatus after an SMS login); a good one brings the tabs back.
         /// </summary>
         [Fact]
@@ -155,7 +155,7 @@ namespace Fetion.Tests
             }
         }
 
-        /// <summary>A5 up to the confirmation: "exit" asks first; cancel keeps the program running and online.</summary>
+        /// <summary>Log out and exit up to the confirmation: "exit" asks first; cancel keeps the program running and online.</summary>
         [Fact]
         public void ExitAsksFirstAndCancelKeepsMeOnline()
         {
