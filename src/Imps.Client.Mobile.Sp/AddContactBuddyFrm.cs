@@ -68,15 +68,15 @@ namespace Imps.Client.Mobile.Sp
                 {
                     ToolsUtility._systemConfig.Parameters.max_buddies = "300";
                 }
-                int num = 0;
+                int buddyCount = 0;
                 foreach (UserInfo info in ContactManager._Contacts.UserInfoList.Values)
                 {
                     if (info.contact._friendsType != FriendsType.LocalContacts)
                     {
-                        num++;
+                        buddyCount++;
                     }
                 }
-                if (num >= int.Parse(ToolsUtility._systemConfig.Parameters.max_buddies))
+                if (buddyCount >= int.Parse(ToolsUtility._systemConfig.Parameters.max_buddies))
                 {
                     MessageBox.Show(StringTable.Contact.MaxBuddyTipInfo, StringTable.MessageBox.InfoCaption);
                     flag = false;
@@ -125,18 +125,18 @@ namespace Imps.Client.Mobile.Sp
                 items.Add(new ComboBoxItem(groupArray[i].id, groupArray[i].name));
             }
             items.Sort();
-            int num2 = 0;
+            int selectedIndex = 0;
             for (int j = 0; j < items.Count; j++)
             {
                 this.cmbContacts.Items.Add(items[j]);
                 if (((this._selectedGroupName != null) && (this._selectedGroupName.Length > 0)) && ((items[j] as ComboBoxItem).DisplayName == this._selectedGroupName))
                 {
-                    num2 = j;
+                    selectedIndex = j;
                 }
             }
             if (this.cmbContacts.Items.Count > 0)
             {
-                this.cmbContacts.SelectedIndex = num2;
+                this.cmbContacts.SelectedIndex = selectedIndex;
             }
         }
 
@@ -270,8 +270,7 @@ namespace Imps.Client.Mobile.Sp
             {
                 foreach (UserInfo info in ContactManager._Contacts.UserInfoList.Values)
                 {
-                    Imps.Client.Mobile.Util.AddBuddyType type2 = this._addBuddyType;
-                    if (type2 != Imps.Client.Mobile.Util.AddBuddyType.Sid)
+                    if (this._addBuddyType != Imps.Client.Mobile.Util.AddBuddyType.Sid)
                     {
                         if (((info.contact.MobileNo == this.txtMobileNo.Text.Trim()) && (info.contact._friendsType != FriendsType.LocalContacts)) && (info.contact._relation_status == RelationStatus.IsMyFriend))
                         {
