@@ -37,7 +37,7 @@ namespace Imps.Client.Mobile.Sp.AddressList
             this.lInfo.Text = "请选择号码:";
             this.miCancel.Text = StringTable.StringTable.DialogButton.Cancel;
             this.Text = StringTable.StringTable.Windows_Form_Title + "选择号码";
-            base.f = this.Text;
+            base.NormalTitle = this.Text;
             this.RefreshPhones();
         }
 

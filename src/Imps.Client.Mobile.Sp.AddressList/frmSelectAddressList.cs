@@ -34,7 +34,7 @@ namespace Imps.Client.Mobile.Sp.AddressList
             this.miOK.Text = StringTable.StringTable.DialogButton.Select;
             this.miCancel.Text = StringTable.StringTable.DialogButton.Cancel;
             this.Text = StringTable.StringTable.Windows_Form_Title + "选择联系人";
-            base.f = this.Text;
+            base.NormalTitle = this.Text;
             this.LoadAddressList();
         }
 

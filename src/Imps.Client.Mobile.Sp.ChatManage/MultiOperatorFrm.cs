@@ -34,7 +34,7 @@ namespace Imps.Client.Mobile.Sp.ChatManage
             InitializeComponent();
             this._blnInputPanelAffected = false;
             this.AddControl(tvMultiOperator);
-            this.f = StringTable.Windows_Form_Title + StringTable.CommonClass.Multi_Operator;
+            this.NormalTitle = StringTable.Windows_Form_Title + StringTable.CommonClass.Multi_Operator;
             this.SetDefaultText();
 
 			this.tvMultiOperator.Focus();
@@ -68,7 +68,7 @@ namespace Imps.Client.Mobile.Sp.ChatManage
 		{
 			this.miOk.Text = StringTable.DialogButton.OK;
 			this.miCancel.Text = StringTable.DialogButton.Cancel;
-			this.Text = this.f;
+			this.Text = this.NormalTitle;
 		}
 		#endregion		
 

@@ -28,7 +28,7 @@ namespace Imps.Client.Mobile.Sp.ChatManage
             this.miOK.Text = StringTable.DialogButton.OK;
             this.miCancel.Text = StringTable.DialogButton.Cancel;
             this.Text = StringTable.Windows_Form_Title + "插入表情";
-            base.f = this.Text;
+            base.NormalTitle = this.Text;
             this.LoadEmotions();
         }
 

@@ -39,7 +39,7 @@ namespace Imps.Client.Mobile.Sp
             miAdd.Text = StringTable.DialogButton.ContinueAdd;
             miCancel.Text = StringTable.DialogButton.Return;
             Text = StringTable.Windows_Form_Title + StringTable.Owner.AddCommonPhrase;
-            f = StringTable.Windows_Form_Title + StringTable.Owner.AddCommonPhrase;
+            NormalTitle = StringTable.Windows_Form_Title + StringTable.Owner.AddCommonPhrase;
             _phraseList = new ArrayList();
             InitFont();
         }

@@ -340,7 +340,7 @@ namespace Imps.Client.Mobile.Sp
             this.lblOwnerInfo.Text = StringTable.Contact.SelfIntro2;
             this.lblContacts.Text = StringTable.Contact.AddBuddyTo;
             this.Text = StringTable.Windows_Form_Title + StringTable.Contact.AddBuddy;
-            this.f = this.Text;
+            this.NormalTitle = this.Text;
         }
 
         private void InitializeComponent()

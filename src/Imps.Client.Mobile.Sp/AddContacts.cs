@@ -25,7 +25,7 @@ namespace Imps.Client.Mobile.Sp
             this.miOK.Text = StringTable.DialogButton.OK;
             this.miCancel.Text = StringTable.DialogButton.Cancel;
             this.Text = StringTable.Windows_Form_Title + StringTable.Contact.AddGroup;
-            this.f = StringTable.Windows_Form_Title + StringTable.Contact.AddGroup;
+            this.NormalTitle = StringTable.Windows_Form_Title + StringTable.Contact.AddGroup;
             this.InitFont();
         }
 

@@ -76,7 +76,7 @@ namespace Imps.Client.Mobile.Sp
 			miOK.Text=StringTable.DialogButton.Save;//"保存";
 			miCancel.Text=StringTable.DialogButton.Cancel;//"取消";
 			this.Text=StringTable.Windows_Form_Title+StringTable.Contact.SetScreenName;//"设置昵称";
-            f = this.Text;
+            NormalTitle = this.Text;
 			this.Closing+=new CancelEventHandler(BuddyNickSetFrm_Closing);
 		}
 		#endregion

@@ -39,7 +39,7 @@ namespace Imps.Client.Mobile.Sp
 			this.miOK.Text = Utility.StringTable.StringTable.DialogButton.OK;
 			this.miCancel.Text = Utility.StringTable.StringTable.DialogButton.Cancel;
 			this.Text = Utility.StringTable.StringTable.Windows_Form_Title + Utility.StringTable.StringTable.Register.ConfirmCloseServices;
-			f = this.Text;
+			NormalTitle = this.Text;
 			this.InitFont();
 		}
 

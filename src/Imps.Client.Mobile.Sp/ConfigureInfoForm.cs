@@ -53,7 +53,7 @@ namespace Imps.Client.Mobile.Sp
             this.ckbRejectSmsOffline.Text = "不接收飞信短信";
 
             this.Text = Imps.Client.Mobile.Utility.StringTable.StringTable.Windows_Form_Title + Imps.Client.Mobile.Utility.StringTable.StringTable.Configuration.SystemConfig;
-            f = this.Text;
+            NormalTitle = this.Text;
 
             InitConfigure();
             InitFont();

@@ -42,7 +42,7 @@ namespace Imps.Client.Mobile.Sp
             this.miAgree.Text = "同意";
             this.miCancel.Text = StringTable.StringTable.DialogButton.Cancel;
             this.Text = StringTable.StringTable.Windows_Form_Title + (isAddressBook ? "同步通讯录" : "好友搜索");
-            base.f = this.Text;
+            base.NormalTitle = this.Text;
             this.txtInfo.Font = StringTable.StringTable.CommonClass.systemFont;
             this.txtInfo.Text = "读取中...";
         }

@@ -130,7 +130,7 @@ namespace Imps.Client.Mobile.Sp
             this.miCancel.Text = StringTable.StringTable.DialogButton.Cancel;
             this.ckbBlock.Text = StringTable.StringTable.Contact.PreventBuddy; 
             this.Text = StringTable.StringTable.Windows_Form_Title + StringTable.StringTable.Contact.DeleteBuddy;
-            base.f = this.Text;
+            base.NormalTitle = this.Text;
 		}
 
 		/// <summary>

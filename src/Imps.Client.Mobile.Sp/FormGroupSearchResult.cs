@@ -32,7 +32,7 @@ namespace Imps.Client.Mobile.Sp
 		{
 
 			InitializeComponent();	
-			base.f = StringTable.Windows_Form_Title+"搜索结果";
+			base.NormalTitle = StringTable.Windows_Form_Title+"搜索结果";
 			AddControl(lvSearchResult);
 			OnResize(EventArgs.Empty); // AddControl rescaled the list laid out by OnResize
 			_nPageNum = 0;

@@ -47,7 +47,7 @@ namespace Imps.Client.Mobile.Sp
             //
             // Required for Windows Form Designer support
             //
-            this.f = "群组搜索";
+            this.NormalTitle = "群组搜索";
             InitializeComponent();
             InitFont();
             InitCaption();

@@ -110,7 +110,7 @@ namespace Imps.Client.Mobile.Sp
 		/// 非禁用状态显示标题
 		/// </summary>
 		protected string _strNormalTitle = string.Empty;
-		protected string f { get { return _strNormalTitle; } set { _strNormalTitle = value; } }
+		protected string NormalTitle { get { return _strNormalTitle; } set { _strNormalTitle = value; } }
 
 		/// <summary>
 		/// 窗体Menu菜单可用状态

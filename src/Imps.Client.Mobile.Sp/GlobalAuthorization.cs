@@ -58,7 +58,7 @@ namespace Imps.Client.Mobile.Sp
 			miCancel.Text = Imps.Client.Mobile.Utility.StringTable.StringTable.DialogButton.Cancel;
             this.Text = Imps.Client.Mobile.Utility.StringTable.StringTable.Windows_Form_Title + Imps.Client.Mobile.Utility.StringTable.StringTable.MainForm.miOwnerGlobalAuthorization + " - 读取中";
 
-			f = this.Text;
+			NormalTitle = this.Text;
 			
 		}
 
@@ -73,7 +73,7 @@ namespace Imps.Client.Mobile.Sp
 		public void Assign(Authorization p_objAuthroization)
 		{
             this.Text = Imps.Client.Mobile.Utility.StringTable.StringTable.Windows_Form_Title + Imps.Client.Mobile.Utility.StringTable.StringTable.MainForm.miOwnerGlobalAuthorization ;
-			f = this.Text;
+			NormalTitle = this.Text;
 			DisplayUI(p_objAuthroization);
 		}
 		

@@ -28,7 +28,7 @@ namespace Imps.Client.Mobile.Sp
 
         public GroupPropertiesForm()
         {
-            f = "群组属性";
+            NormalTitle = "群组属性";
             _fltBasicUIWidth = 240f;
             this._blnInputPanelAffected = true;
 

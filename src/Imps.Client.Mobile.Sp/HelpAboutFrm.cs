@@ -24,7 +24,7 @@ namespace Imps.Client.Mobile.Sp
                 + "版权所有";
             this.miReturn.Text = StringTable.StringTable.DialogButton.Return;
             this.Text = StringTable.StringTable.Windows_Form_Title + "关于";
-            base.f = this.Text;
+            base.NormalTitle = this.Text;
         }
 
         private void InitializeComponent()

@@ -41,7 +41,7 @@ namespace Imps.Client.Mobile.Sp
 			this.miOperator.Text = StringTable.Contact.MoveFromBlackList;
             this.cmiOperator.Text = StringTable.Contact.MoveFromBlackList;
             this.Text = StringTable.Windows_Form_Title +  StringTable.Contact.ManageBlackList;
-            this.f = this.Text;
+            this.NormalTitle = this.Text;
 		}
 		/// <summary>
 		/// Clean up any resources being used.

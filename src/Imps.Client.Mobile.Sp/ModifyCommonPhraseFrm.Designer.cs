@@ -37,7 +37,7 @@ namespace Imps.Client.Mobile.Sp
             miOK.Text = StringTable.DialogButton.OK;
             miCancel.Text = StringTable.DialogButton.Cancel;
             Text = StringTable.Windows_Form_Title + StringTable.Owner.ModifyCommonPhrase;
-            this.f = StringTable.Windows_Form_Title + StringTable.Owner.ModifyCommonPhrase;
+            this.NormalTitle = StringTable.Windows_Form_Title + StringTable.Owner.ModifyCommonPhrase;
             _phraseList = new System.Collections.ArrayList();
             InitFont();
         }

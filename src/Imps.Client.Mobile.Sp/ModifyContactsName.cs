@@ -30,7 +30,7 @@ namespace Imps.Client.Mobile.Sp
             this.miOK.Text = StringTable.DialogButton.OK;
             this.miCancel.Text = StringTable.DialogButton.Cancel;
             this.Text = StringTable.Windows_Form_Title + "修改组名";
-            base.f = this.Text;
+            base.NormalTitle = this.Text;
             this.lInfo.Font = StringTable.CommonClass.systemFont;
             this.txtContactsName.Font = StringTable.CommonClass.systemFont;
         }

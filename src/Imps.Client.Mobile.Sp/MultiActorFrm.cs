@@ -31,7 +31,7 @@ namespace Imps.Client.Mobile.Sp
             this.miDetail.Text = StringTable.StringTable.DialogButton.BrowseData;
             this.miReturn.Text = StringTable.StringTable.DialogButton.Return;
             this.Text = StringTable.StringTable.Windows_Form_Title + "会话成员";
-            base.f = this.Text;
+            base.NormalTitle = this.Text;
             this.LoadActors();
         }
 

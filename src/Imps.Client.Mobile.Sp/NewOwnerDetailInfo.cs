@@ -133,7 +133,7 @@ namespace Imps.Client.Mobile.Sp
             this.AddControl(this.txtCompanyWeb);
             this.AddControl(this.lblJob);
             this.AddControl(this.txtJob);
-            f = StringTable.StringTable.Windows_Form_Title + "个人资料";
+            NormalTitle = StringTable.StringTable.Windows_Form_Title + "个人资料";
         }
 
         protected override void Dispose(bool disposing)

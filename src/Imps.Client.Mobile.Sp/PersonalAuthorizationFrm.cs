@@ -54,7 +54,7 @@ namespace Imps.Client.Mobile.Sp
             this.InitFont();
 
             this.Text = this.GetTitle() + " - 读取中";
-            base.f = this.Text;
+            base.NormalTitle = this.Text;
         }
 
         #endregion
@@ -171,7 +171,7 @@ namespace Imps.Client.Mobile.Sp
         public void AsnycUpdate(Authorization authorization)
         {
             this.Text = this.GetTitle();
-            base.f = this.Text;
+            base.NormalTitle = this.Text;
             if (authorization == null)
             {
                 return;

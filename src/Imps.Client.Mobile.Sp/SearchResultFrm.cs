@@ -70,7 +70,7 @@ namespace Imps.Client.Mobile.Sp
             this.miSearch.Text = StringTable.ConditionSearch.Search2;
             this.miModifyCondition.Text = StringTable.ConditionSearch.ModifyConditionSearch;
             this.Text = StringTable.Windows_Form_Title + StringTable.ConditionSearch.ConditionSearchResult;
-            f = this.Text;
+            NormalTitle = this.Text;
             this.lvResult.Font = StringTable.CommonClass.systemFont;
             _strMessage = "";
             _online = ExBool.Unknow;

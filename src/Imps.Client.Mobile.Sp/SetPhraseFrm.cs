@@ -49,7 +49,7 @@ namespace Imps.Client.Mobile.Sp
             this.miCancel.Text = StringTable.DialogButton.Cancel;
             
             this.Text = StringTable.Windows_Form_Title + StringTable.Owner.SetCommonPhrase;
-            f = StringTable.Windows_Form_Title + StringTable.Owner.SetCommonPhrase;
+            NormalTitle = StringTable.Windows_Form_Title + StringTable.Owner.SetCommonPhrase;
             InitFont();
             this.lbPhrase.Focus();
         }

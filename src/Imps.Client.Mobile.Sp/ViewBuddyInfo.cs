@@ -60,7 +60,7 @@ namespace Imps.Client.Mobile.Sp
         {
             InitializeComponent();
 
-            this.f = StringTable.Contact.BuddyReading;
+            this.NormalTitle = StringTable.Contact.BuddyReading;
             this.lQNumber.Text = StringTable.Contact.ClientID;
             this.lGender.Text = StringTable.Contact.Gender;
             this.lNickName.Text = StringTable.Contact.NickName;
@@ -113,7 +113,7 @@ namespace Imps.Client.Mobile.Sp
             UpdateUI(this, null);
 
             this.Text = StringTable.Contact.BuddyReading;
-            this.f = Text;
+            this.NormalTitle = Text;
 
             AddScorePictureBox();
 
@@ -140,7 +140,7 @@ namespace Imps.Client.Mobile.Sp
         {
             InitializeComponent();
 
-            this.f = StringTable.Contact.BuddyReading;
+            this.NormalTitle = StringTable.Contact.BuddyReading;
             this.lQNumber.Text = StringTable.Contact.ClientID;
             this.lGender.Text = StringTable.Contact.Gender;
             this.lNickName.Text = StringTable.Contact.NickName;

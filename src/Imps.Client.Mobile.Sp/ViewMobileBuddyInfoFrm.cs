@@ -32,7 +32,7 @@ namespace Imps.Client.Mobile.Sp
 			this.miOK.Text = StringTable.DialogButton.Return;
 			this.Text = StringTable.Windows_Form_Title + StringTable.Contact.BuddyReading;
 			
-			this.f = this.Text;
+			this.NormalTitle = this.Text;
             
 			#endregion
 

@@ -91,7 +91,7 @@ namespace Imps.Client.Mobile.Sp
             
             this.Text = StringTable.Windows_Form_Title
                 + StringTable.ConditionSearch._ConditionSearch;
-            f = this.Text;
+            NormalTitle = this.Text;
 
             cmbDay.Items.Add(StringTable.ConditionSearch.UnLimited);
             for (int i = 1; i <= 12; i++)

@@ -37,7 +37,7 @@ namespace Imps.Client.Mobile.Sp
             this.miOK.Text = StringTable.DialogButton.OK;
             this.miCancel.Text = StringTable.DialogButton.Cancel;
             this.Text = StringTable.Windows_Form_Title + StringTable.Contact.CopyToGroup;
-            f = StringTable.Windows_Form_Title + StringTable.Contact.CopyToGroup;
+            NormalTitle = StringTable.Windows_Form_Title + StringTable.Contact.CopyToGroup;
         }
         
         protected override void Dispose(bool disposing)
@@ -369,11 +369,11 @@ namespace Imps.Client.Mobile.Sp
         {
             if (this._isCopy)
             {
-                f = StringTable.Windows_Form_Title + StringTable.Contact.CopyToGroup;
+                NormalTitle = StringTable.Windows_Form_Title + StringTable.Contact.CopyToGroup;
             }
             else
             {
-                f = StringTable.Windows_Form_Title + StringTable.Contact.MoveToGroup;
+                NormalTitle = StringTable.Windows_Form_Title + StringTable.Contact.MoveToGroup;
             }
             base.SetReConnectSuccessControls();
             this.ReActivateMenuItem();
