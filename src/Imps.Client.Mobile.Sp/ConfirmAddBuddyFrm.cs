@@ -43,13 +43,13 @@ namespace Imps.Client.Mobile.Sp
             base.AddControl(this.lGroup);
             base.AddLastControl(this.cmbGroups);
 
-            this.lGroup.Text = "添加到分组:";
+            this.lGroup.Text = StringTable.StringTable.Contact.AddBuddyTo;
             this.miAccept.Text = "接受";
             this.miMenu.Text = "菜单";
             this.miRefuse.Text = "拒绝";
             this.miDetail.Text = StringTable.StringTable.DialogButton.BrowseData;
             this.Text = StringTable.StringTable.Windows_Form_Title + "添加好友请求";
-            base.f = this.Text;
+            base.NormalTitle = this.Text;
             this.InitFont();
             this.InitGroups(groups);
             this.ShowCurrentRequest();

@@ -25,8 +25,8 @@ namespace Imps.Client.Mobile.Sp
             this.lMsg.Font = StringTable.StringTable.CommonClass.systemFont;
             this.miOK.Text = StringTable.StringTable.DialogButton.Confirm;
             this.miCancel.Text = StringTable.StringTable.DialogButton.Cancel;
-            this.Text = StringTable.StringTable.Windows_Form_Title + "删除分组";
-            base.f = this.Text;
+            this.Text = StringTable.StringTable.Windows_Form_Title + StringTable.StringTable.Contact.DelGroup;
+            base.NormalTitle = this.Text;
             this.RefreshMessage();
         }
 

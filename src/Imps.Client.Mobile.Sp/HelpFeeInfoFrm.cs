@@ -19,8 +19,8 @@ namespace Imps.Client.Mobile.Sp
             this.InitializeComponent();
             base.AddLastControl(this.txtFeeInfo);
             this.miReturn.Text = StringTable.StringTable.DialogButton.Return;
-            this.Text = StringTable.StringTable.Windows_Form_Title + "资费说明";
-            base.f = this.Text;
+            this.Text = StringTable.StringTable.Windows_Form_Title + StringTable.StringTable.Help.MainFeeInfo;
+            base.NormalTitle = this.Text;
             this.txtFeeInfo.Font = StringTable.StringTable.CommonClass.systemFont;
             this.txtFeeInfo.Text = "读取中...";
         }

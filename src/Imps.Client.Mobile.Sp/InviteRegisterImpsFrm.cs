@@ -30,8 +30,8 @@ namespace Imps.Client.Mobile.Sp
             this.txtInvite.Font = StringTable.StringTable.CommonClass.systemFont;
             this.miSend.Text = StringTable.StringTable.CommonClass.MenuItem_Send_Text;
             this.miCancel.Text = StringTable.StringTable.DialogButton.Cancel;
-            this.Text = StringTable.StringTable.Windows_Form_Title + "邀请开通飞信";
-            base.f = this.Text;
+            this.Text = StringTable.StringTable.Windows_Form_Title + StringTable.StringTable.LeftMenu.InviteToDredge;
+            base.NormalTitle = this.Text;
             this.txtInvite.Text = "我正在使用飞信，可以免费发短信、聊天，快来开通吧！";
             this.RefreshInfo();
         }

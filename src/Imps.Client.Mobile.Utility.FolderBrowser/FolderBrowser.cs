@@ -74,9 +74,9 @@ namespace Imps.Client.Mobile.Utility.FolderBrowser
             _lstItems.KeyDown += new KeyEventHandler(lstItems_KeyDown);
             _lstItems.DoubleClick += new EventHandler(lstItems_DoubleClick);
 
-            _miOK.Text = "确定";
+            _miOK.Text = Imps.Client.Mobile.Utility.StringTable.StringTable.DialogButton.OK;
             _miOK.Click += new EventHandler(miOK_Click);
-            _miCancel.Text = "取消";
+            _miCancel.Text = Imps.Client.Mobile.Utility.StringTable.StringTable.DialogButton.Cancel;
             _miCancel.Click += new EventHandler(miCancel_Click);
             _mainMenu.MenuItems.Add(_miOK);
             _mainMenu.MenuItems.Add(_miCancel);
