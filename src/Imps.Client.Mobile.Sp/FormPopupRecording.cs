@@ -16,7 +16,7 @@ namespace Imps.Client.Mobile.Sp
     {
         public const int VoiceClip_MaxTime = 15000;
 
-        private const SoundFormats VoiceClip_Format = (SoundFormats)0x2000;
+        private const SoundFormats VoiceClip_Format = SoundFormats.Mono16bit8kHz;
 
         private Recorder recorder;
         private Timer m_timer;

@@ -150,7 +150,7 @@ namespace Imps.Client.Mobile.Utility
         /// </summary>
         public bool IsOffline
         {
-            get { return _statuType == StatusType.Offline || _statuType == StatusType.Unknow || (int)_statuType == -1; }
+            get { return _statuType == StatusType.Offline || _statuType == StatusType.Unknow; }
         }
 
         /// <summary>

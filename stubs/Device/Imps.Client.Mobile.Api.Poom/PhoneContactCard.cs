@@ -35,7 +35,7 @@ namespace Imps.Client.Mobile.Api.Poom
                 _values[i] = values != null && i < values.Length && values[i] != null ? values[i] : string.Empty;
 
             this.Text = title;
-            this.ClientSize = new Size(240, 294);
+            this.ClientSize = new Size(PhoneStore.ScreenWidth, 294);
             this.FormBorderStyle = FormBorderStyle.FixedDialog;
             this.StartPosition = FormStartPosition.CenterScreen;
             _boxes = new TextBox[Labels.Length];
