@@ -329,8 +329,7 @@ namespace Imps.Client.IMCore
             }
             foreach (Hashtable rec in reply.NextRecordList())
             {
-                UserInfo user = RecordMapper.ToUserInfo(rec);
-                contacts.AddUserInfo(user);
+                contacts.AddUserInfo(RecordMapper.ToUserInfo(rec));
             }
             foreach (Hashtable rec in reply.NextRecordList())
             {

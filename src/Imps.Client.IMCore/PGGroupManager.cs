@@ -125,8 +125,7 @@ namespace Imps.Client.IMCore
                 }
                 else
                 {
-                    PGGroup group = new PGGroup(groupUri);
-                    args.Add(group);
+                    args.Add(new PGGroup(groupUri));
                 }
                 this.Raise(args);
             }, "PG_QUIT", groupUri);

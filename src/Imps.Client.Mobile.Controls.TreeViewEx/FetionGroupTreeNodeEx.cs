@@ -10,11 +10,8 @@ namespace Imps.Client.Mobile.Controls.TreeViewEx
     /// </summary>
     public class FetionGroupTreeNodeEx : TreeNodeEx
     {
-        private PGGroup _pgGroup;
-
         public FetionGroupTreeNodeEx(PGGroup pgGroup)
         {
-            this._pgGroup = pgGroup;
             this.Tag = pgGroup;
         }
 

@@ -109,10 +109,9 @@ namespace Imps.Client.Mobile.Controls
             base.OnPaint(e);
             if (!this._needPaint)
                 return;
-            int height = this.TitleHeight;
             using (Brush back = new SolidBrush(Color.FromArgb(0, 102, 204)))
             {
-                e.Graphics.FillRectangle(back, 0, 0, this.ClientSize.Width, height);
+                e.Graphics.FillRectangle(back, 0, 0, this.ClientSize.Width, this.TitleHeight);
             }
             e.Graphics.DrawString(this._title, this.Font, Brushes.White, 4, 4);
         }

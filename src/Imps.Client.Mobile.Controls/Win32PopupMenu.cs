@@ -175,14 +175,12 @@ namespace Imps.Client.Mobile.Controls
         /// </summary>
         private class PopupForm : Form
         {
-            private Win32PopupMenu _menu;
             private ListBox _list;
             private int _selectedId;
             private bool _inSubMenu;
 
             public PopupForm(Win32PopupMenu menu, Point location, Size size)
             {
-                this._menu = menu;
                 this.FormBorderStyle = FormBorderStyle.None;
                 this.StartPosition = FormStartPosition.Manual;
                 this.ShowInTaskbar = false;

@@ -17,8 +17,6 @@ namespace Imps.Client.Mobile.Sp.ChatManage
 
         private const string _keyString = "ChatFrm";
 
-        private ChattingSession _session;
-
         #endregion
 
         #region 构造
@@ -28,7 +26,6 @@ namespace Imps.Client.Mobile.Sp.ChatManage
         /// </summary>
         public ChatFrm(ChattingSession session)
         {
-            this._session = session;
             this.InitializeComponent();
 
             // 先放上菜单、建好窗口（Mono 这时才从客户区扣掉菜单的高度），会话页再按客户区排布
