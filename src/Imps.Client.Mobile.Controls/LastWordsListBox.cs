@@ -12,9 +12,9 @@ namespace Imps.Client.Mobile.Controls
         private const string ReceivedTitle = "最近收到的消息";
         private const string SentTitle = "最近发出的消息";
 
-        /// <summary>行：分节标题（以 null 文本区分）或一句话</summary>
+        /// <summary>行：分节标题或一句话；分节标题所在的行号记在 _titleRows 中</summary>
         private ArrayList _rows = new ArrayList();
-        private ArrayList _titles = new ArrayList();
+        private ArrayList _titleRows = new ArrayList();
 
         public LastWordsListBox()
         {
@@ -26,7 +26,7 @@ namespace Imps.Client.Mobile.Controls
         public void AddTexts(ArrayList received, ArrayList sent)
         {
             this._rows.Clear();
-            this._titles.Clear();
+            this._titleRows.Clear();
             this.AddSection(ReceivedTitle, received);
             this.AddSection(SentTitle, sent);
             this.SelectedRow = -1;
@@ -35,7 +35,7 @@ namespace Imps.Client.Mobile.Controls
 
         private void AddSection(string title, ArrayList texts)
         {
-            this._titles.Add(this._rows.Count);
+            this._titleRows.Add(this._rows.Count);
             this._rows.Add(title);
             if (texts == null)
                 return;
@@ -65,7 +65,7 @@ namespace Imps.Client.Mobile.Controls
 
         protected override bool IsRowSelectable(int row)
         {
-            return !this._titles.Contains(row);
+            return !this._titleRows.Contains(row);
         }
 
         protected override void DrawRow(Graphics g, int row, Rectangle bounds, bool selected)

@@ -24,7 +24,7 @@ namespace FetionServer
         private bool _handling;
         private bool _closeAfterReply;
         private ArrayList _deferred = new ArrayList();
-        private string[] _f;
+        private string[] _request;
 
         public Connection(Server server, TcpClient client)
         {
@@ -61,7 +61,7 @@ namespace FetionServer
                         ArrayList reply;
                         try
                         {
-                            _f = f;
+                            _request = f;
                             reply = Handle(f[0]);
                         }
                         catch (Exception ex)
@@ -170,7 +170,7 @@ namespace FetionServer
         /// <summary>Request field i (0 = the first after the call id), "" when absent.</summary>
         private string A(int i)
         {
-            return i + 2 < _f.Length ? _f[i + 2] : "";
+            return i + 2 < _request.Length ? _request[i + 2] : "";
         }
 
         /// <summary>The list starting at request field i (count, then items); next = the field after it.</summary>
@@ -455,8 +455,7 @@ namespace FetionServer
                 }
                 else if (kind == "notify")
                 {
-                    Hashtable user = UserOf(from);
-                    _server.Push(_uri, "CONTACT_NOTIFY", Wire.Get(q, "notify"), Wire.EncodeRecord(user), Wire.Get(q, "intro"));
+                    _server.Push(_uri, "CONTACT_NOTIFY", Wire.Get(q, "notify"), Wire.EncodeRecord(UserOf(from)), Wire.Get(q, "intro"));
                 }
                 else
                 {
@@ -995,8 +994,7 @@ namespace FetionServer
                 b["owner"] = _uri;
                 b["uri"] = uri;
                 _data.Table("blacklist").Add(b);
-                Hashtable acc = Me;
-                _server.Push(uri, "PRESENCE", _uri, "0", "", Wire.Get(acc, "impresa"));
+                _server.Push(uri, "PRESENCE", _uri, "0", "", Wire.Get(Me, "impresa"));
             }
             _data.Save("blacklist");
             return R(200, Wire.EncodeRecord(UserOf(first)));
@@ -1513,14 +1511,14 @@ namespace FetionServer
             }
             call.Id = _server.NextId();
             _server.IvrCalls[call.Id] = call;
-            foreach (string i in call.Invitees)
+            foreach (string invitee in call.Invitees)
             {
-                string mc = Wire.Get(_server.AuthOf(i, _uri), "mobile_chat");
+                string mc = Wire.Get(_server.AuthOf(invitee, _uri), "mobile_chat");
                 bool auto = mc == "all" || mc == "to_mobile";
-                if (_server.Push(i, "IVR_INVITED", call.Id, _uri, auto ? "1" : "0") && auto)
+                if (_server.Push(invitee, "IVR_INVITED", call.Id, _uri, auto ? "1" : "0") && auto)
                 {
-                    call.Answers[i] = "accept";
-                    _server.Push(_uri, "IVR_STATE", call.Id, "accept", i);
+                    call.Answers[invitee] = "accept";
+                    _server.Push(_uri, "IVR_STATE", call.Id, "accept", invitee);
                 }
             }
             call.AnswerTimer = new Timer(new TimerCallback(_server.IvrTimeout), call, ConfigInt("ivr_timeout", 60) * 1000, Timeout.Infinite);
@@ -1544,9 +1542,9 @@ namespace FetionServer
             if (!accept)
             {
                 bool allRejected = true;
-                foreach (string i in call.Invitees)
+                foreach (string invitee in call.Invitees)
                 {
-                    if (Wire.Get(call.Answers, i) != "reject")
+                    if (Wire.Get(call.Answers, invitee) != "reject")
                     {
                         allRejected = false;
                     }
@@ -1829,12 +1827,12 @@ namespace FetionServer
 
         private ArrayList NewsIcon()
         {
-            Hashtable i = _data.Find("newsicons", "url", A(0));
-            if (i == null)
+            Hashtable icon = _data.Find("newsicons", "url", A(0));
+            if (icon == null)
             {
                 return R(404, "图片不存在");
             }
-            byte[] bmp = Wire.BlankBitmap(Wire.GetInt(i, "width", 32), Wire.GetInt(i, "height", 32), Wire.GetInt(i, "color", 0xcccccc));
+            byte[] bmp = Wire.BlankBitmap(Wire.GetInt(icon, "width", 32), Wire.GetInt(icon, "height", 32), Wire.GetInt(icon, "color", 0xcccccc));
             return R(200, Convert.ToBase64String(bmp));
         }
 

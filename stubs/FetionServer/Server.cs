@@ -430,12 +430,12 @@ namespace FetionServer
         {
             if (who == call.Inviter)
             {
-                foreach (string i in call.Invitees)
+                foreach (string invitee in call.Invitees)
                 {
-                    string answer = Wire.Get(call.Answers, i);
+                    string answer = Wire.Get(call.Answers, invitee);
                     if (answer != "reject")
                     {
-                        Push(i, "IVR_STATE", call.Id, answer == "accept" ? "ended" : "cancelled", who);
+                        Push(invitee, "IVR_STATE", call.Id, answer == "accept" ? "ended" : "cancelled", who);
                     }
                 }
                 EndIvr(call);
@@ -475,16 +475,16 @@ namespace FetionServer
                     return;
                 }
                 bool anyAccepted = false;
-                foreach (string i in new ArrayList(call.Invitees))
+                foreach (string invitee in new ArrayList(call.Invitees))
                 {
-                    if (Wire.Get(call.Answers, i) == "accept")
+                    if (Wire.Get(call.Answers, invitee) == "accept")
                     {
                         anyAccepted = true;
                     }
-                    else if (!call.Answers.ContainsKey(i))
+                    else if (!call.Answers.ContainsKey(invitee))
                     {
-                        Push(i, "IVR_STATE", call.Id, "timeout", call.Inviter);
-                        call.Invitees.Remove(i);
+                        Push(invitee, "IVR_STATE", call.Id, "timeout", call.Inviter);
+                        call.Invitees.Remove(invitee);
                     }
                 }
                 if (call.AnswerTimer != null)
