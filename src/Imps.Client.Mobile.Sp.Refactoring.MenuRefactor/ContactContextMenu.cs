@@ -184,7 +184,7 @@ namespace Imps.Client.Mobile.Sp.Refactoring.MenuRefactor
         {
             Contact c = MainFormControlManager.GetContactsTreeView.SelectedNode.Contact;
             if (c == null) return;
-            if (c != null && c._Uri != null && c._Uri.Length > 0)
+            if (c._Uri != null && c._Uri.Length > 0)
             {
                 UserInfo info = ContactsManager.GetUserDetailsByUri(c._Uri);
                 if (info != null && info.provsioning == RelationStatus.ClosePhone)
@@ -311,11 +311,6 @@ namespace Imps.Client.Mobile.Sp.Refactoring.MenuRefactor
             if (c._Uri == "-1" || c._Uri == ToolsUtility._NotInGroupIdentity || c._Uri == "-3")
             {
                 System.Windows.Forms.MessageBox.Show(StringTable.StringTable.CommonClass.TreeView_Last_Contacts_No_Delete_Msg, StringTable.StringTable.CommonClass.Warn_Caption, System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Warning, System.Windows.Forms.MessageBoxDefaultButton.Button1);
-                return;
-            }
-
-            if (c == null)
-            {
                 return;
             }
 

@@ -20,8 +20,6 @@ namespace Imps.Client.Mobile.Sp.Refactoring
 
         private static HybridDictionary addressListContactColl = null;
 
-        private static AddressBookInfo checkingAddressInfo = null;
-
         /// <summary>
         /// 初始化联系人列表
         /// </summary>
@@ -60,9 +58,7 @@ namespace Imps.Client.Mobile.Sp.Refactoring
                         {
                             bool flag = false;
 
-                                checkingAddressInfo = abi;
-                                flag = isFetionExistsById(abi.Id.ToString());
-                                checkingAddressInfo = null;
+                                flag = isFetionExistsById(abi.Id.ToString(), abi);
                             
 
                             if (flag == true)
@@ -272,7 +268,7 @@ namespace Imps.Client.Mobile.Sp.Refactoring
 
         #endregion
 
-        public static bool isFetionExistsById(string keyid)
+        public static bool isFetionExistsById(string keyid, AddressBookInfo abi)
         {
             CPhoneContact phoneAddress;
 
@@ -314,7 +310,7 @@ namespace Imps.Client.Mobile.Sp.Refactoring
                             {
                                 phone = phone.Substring(3);
                             }
-                            val = FetionExists(phone, false);
+                            val = FetionExists(phone, false, abi);
                         }
 
                         if (val)
@@ -332,7 +328,7 @@ namespace Imps.Client.Mobile.Sp.Refactoring
             }
         }
 
-        public static bool FetionExists(string MobilePhone, bool blnExists)
+        public static bool FetionExists(string MobilePhone, bool blnExists, AddressBookInfo abi)
         {
             if ((ContactManager._Contacts != null))
             {
@@ -340,12 +336,7 @@ namespace Imps.Client.Mobile.Sp.Refactoring
                 {
                     if (user.contact.MobileNo == MobilePhone && user.contact._friendsType != Utility.FriendsType.BlackList && user.contact._relation_status == Utility.RelationStatus.DEALED)
                     {
-                        AddressListBoxItem node = MainFormControlManager.GetAddressListTabPage.AddressList.SelectedItem as AddressListBoxItem;
-                        AddressBookInfo info = checkingAddressInfo != null ? checkingAddressInfo : (node != null ? node.AddressInfo : null);
-                        if (info != null)
-                        {
-                            info.GetUri = user.contact._Uri;
-                        }
+                        abi.GetUri = user.contact._Uri;
                         blnExists = true;
                         break;
                     }

@@ -250,14 +250,7 @@ namespace Imps.Client.Mobile.Sp
 
 		private string RemoveGroupId(string ids)
 		{
-			StringBuilder sb = new StringBuilder();
-			foreach (string s in ids.Split(' '))
-				if (s != "" && s != _contactsID)
-				{
-					sb.Append(s);
-					sb.Append(" ");
-				}
-			return sb.ToString();
+			return (" " + ids + " ").Replace(" " + _contactsID + " ", " ");
 		}
 
 		private void miCancel_Click(object sender, System.EventArgs e)
