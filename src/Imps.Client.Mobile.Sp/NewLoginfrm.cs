@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Security.Cryptography;
 using System.Text;
 using System.Windows.Forms;
 using Imps.Client.IMCore;
@@ -214,7 +215,7 @@ namespace Imps.Client.Mobile.Sp
                 }
                 if (lines.Length > 1 && lines[1].Length > 0)
                 {
-                    this.txtPassword.Text = lines[1];
+                    this.txtPassword.Text = Encoding.UTF8.GetString(ProtectedData.Unprotect(Convert.FromBase64String(lines[1]), null, DataProtectionScope.CurrentUser));
                     this.ckbRemember.Checked = true;
                 }
             }
@@ -224,10 +225,16 @@ namespace Imps.Client.Mobile.Sp
             catch (UnauthorizedAccessException)
             {
             }
+            catch (FormatException)
+            {
+            }
+            catch (CryptographicException)
+            {
+            }
         }
 
         /// <summary>
-        /// 记下本次登录的帐号（勾选“记住密码”时连同密码）
+        /// 记下本次登录的帐号（勾选“记住密码”时连同只有本用户能解开的密码）
         /// </summary>
         private void SaveLastLogin()
         {
@@ -239,7 +246,7 @@ namespace Imps.Client.Mobile.Sp
                 {
                     Directory.CreateDirectory(folder);
                 }
-                string password = this.ckbRemember.Checked ? this.txtPassword.Text : string.Empty;
+                string password = this.ckbRemember.Checked ? Convert.ToBase64String(ProtectedData.Protect(Encoding.UTF8.GetBytes(this.txtPassword.Text), null, DataProtectionScope.CurrentUser)) : string.Empty;
                 File.WriteAllLines(file, new string[] { this.txtAccount.Text.Trim(), password }, Encoding.UTF8);
             }
             catch (IOException)

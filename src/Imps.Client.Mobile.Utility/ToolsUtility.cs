@@ -45,6 +45,8 @@ namespace Imps.Client.Mobile.Utility
         public static bool _IsQvgaModel;
         /// <summary>窗体设计时的宽度</summary>
         public static int _intBasicUIWidth = 176;
+        /// <summary>写日志的锁（下面两个路径在初始化时就可能写日志，故放在它们之前）</summary>
+        private static readonly object _logLock = new object();
         /// <summary>升级包下载到的文件</summary>
         public static string m_sCabFilePath = Path.Combine(FetionDocumentsPath, "Fetion.cab");
         /// <summary>工程模式的标记文件（FormBase 输入 22884466 时创建或删除，File.Create/File.Delete 用它）</summary>
@@ -61,7 +63,6 @@ namespace Imps.Client.Mobile.Utility
         private static Imps.Client.Mobile.Controls.TreeViewEx.TreeViewEx _treeView;
         private static bool _isCancelRecord;
         private static int _fileId;
-        private static readonly object _logLock = new object();
         private static Hashtable _images = new Hashtable();
         private static Hashtable _citiesByProvince = new Hashtable();
 

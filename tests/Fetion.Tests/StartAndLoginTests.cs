@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.Drawing;
 using System.IO;
 using System.Reflection;
@@ -6,6 +7,7 @@ using System.Windows.Forms;
 using Imps.Client.IMCore;
 using Imps.Client.Mobile.Api;
 using Imps.Client.Mobile.Sp;
+using Imps.Client.Mobile.Sp.Login;
 using Imps.Client.Mobile.Sp.Refactoring;
 using Imps.Client.Mobile.Util;
 using Imps.Client.Mobile.Utility;
@@ -39,6 +41,22 @@ namespace Fetion.Tests
                 Assert.True(FetionFixture.MainForm.Visible);
                 Assert.True(MainFormControlManager.GetContactPage.Controls.Contains(MainFormControlManager.GetContactsTreeView));
             });
+
+            // A start whose documents folder can't be made ends in the start's own log line, not in a crash.
+            string folder = Path.Combine(Path.GetTempPath(), "FetionNoDocuments-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            File.Copy(typeof(FetionDllProgram).Assembly.Location, Path.Combine(folder, "Fetion.exe"));
+            File.WriteAllText(Path.Combine(folder, "home"), "a file where the home folder should be");
+            ProcessStartInfo start = new ProcessStartInfo("mono", "\"" + Path.Combine(folder, "Fetion.exe") + "\"");
+            start.UseShellExecute = false;
+            start.EnvironmentVariables["HOME"] = Path.Combine(folder, "home");
+            using (Process fetion = Process.Start(start))
+            {
+                Assert.True(fetion.WaitForExit(30000), "the start ended");
+                Assert.Equal(0, fetion.ExitCode);
+            }
+            Assert.Contains("Application.Run.IOException", File.ReadAllText(Path.Combine(folder, "Imps_Log.txt")));
+            Directory.Delete(folder, true);
         }
 
         /// <summary>A custom background (CustomBg.png, set at the start) is drawn behind the contacts tree.</summary>
@@ -136,6 +154,7 @@ namespace Fetion.Tests
                         FetionFixture.OnUi(login, delegate()
                         {
                             login.Controls[3].Text = "111111";
+                            ((CheckBox)login.Controls[4]).Checked = true;
                             login.Menu.MenuItems[0].PerformClick();
                         });
                     }
@@ -145,6 +164,13 @@ namespace Fetion.Tests
                             && MainFormControlManager.TabPageContainer.TabPages.Contains(MainFormControlManager.GetNewsInfoTabPage);
                     }, "online again");
                 }
+                // The remembered password is filled in again, but the file doesn't show it.
+                Assert.DoesNotContain("111111", File.ReadAllText(fg.GdiHelper.GetMyDocumentFetionPath() + "LastLogin.txt"));
+                app.OnUi(delegate()
+                {
+                    using (NewLoginfrm again = new NewLoginfrm())
+                        Assert.Equal("111111", again.Controls[3].Text);
+                });
                 lisi.WaitForPush("PRESENCE", ZhangSan + "\t400");
                 app.OnUi(delegate()
                 {
