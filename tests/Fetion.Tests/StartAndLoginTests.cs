@@ -45,11 +45,13 @@ namespace Fetion.Tests
             // A start whose documents folder can't be made ends in the start's own log line, not in a crash.
             string folder = Path.Combine(Path.GetTempPath(), "FetionNoDocuments-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(folder);
-            File.Copy(typeof(FetionDllProgram).Assembly.Location, Path.Combine(folder, "Fetion.exe"));
-            File.WriteAllText(Path.Combine(folder, "home"), "a file where the home folder should be");
-            ProcessStartInfo start = new ProcessStartInfo("mono", "\"" + Path.Combine(folder, "Fetion.exe") + "\"");
+            string exe = Path.Combine(folder, "Fetion.exe");
+            string home = Path.Combine(folder, "home");
+            File.Copy(typeof(FetionDllProgram).Assembly.Location, exe);
+            File.WriteAllText(home, "a file where the home folder should be");
+            ProcessStartInfo start = new ProcessStartInfo("mono", "\"" + exe + "\"");
             start.UseShellExecute = false;
-            start.EnvironmentVariables["HOME"] = Path.Combine(folder, "home");
+            start.EnvironmentVariables["HOME"] = home;
             using (Process fetion = Process.Start(start))
             {
                 Assert.True(fetion.WaitForExit(30000), "the start ended");
